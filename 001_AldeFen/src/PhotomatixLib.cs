@@ -28,6 +28,15 @@ namespace AldeFen
 	public class PhotomatixLib
 	{
 		/// <summary>
+		/// EXIF orientation codes of the photos shot rotated: SW_SE is turned back by 270 degrees,
+		/// E_S by 90.
+		/// </summary>
+		public static class orientations
+		{
+			public const int SW_SE = 5, E_S = 6;
+		}
+
+		/// <summary>
 		/// Check if the source photos are similar enough to continue processing
 		/// </summary>
 		/// <param name="photos">An array of source photos</param>

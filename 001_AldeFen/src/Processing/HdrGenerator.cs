@@ -2,16 +2,12 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Quarevel.Misc;
-using Quarevel.Utils;
+using Photomatix.Misc;
+using Photomatix.Utils;
 
-using AldeFen.Processing.Blending;
-using AldeFen.Processing.Loading;
-using AldeFen.Processing.Renderers;
-using Quarevel.Misc.Exceptions;
+using Photomatix.Misc.Exceptions;
 using AldeFen.Processing.Settings;
 using AldeFen.Processing;
-using AldeFen.Saving;
 
 
 namespace AldeFen.Processing
@@ -253,8 +249,8 @@ namespace AldeFen.Processing
 
                 // Raw photos in either rotated orientation are turned back upright right after
                 // decoding: SW_SE by 270 degrees, E_S by 90.
-                if (inputPhoto.Flip == QuarevelLib.orientations.SW_SE || inputPhoto.Flip == QuarevelLib.orientations.E_S)
-                    inputPhoto.UnFlip(inputPhoto.Flip == QuarevelLib.orientations.SW_SE ? 270 : 90);
+                if (inputPhoto.Flip == PhotomatixLib.orientations.SW_SE || inputPhoto.Flip == PhotomatixLib.orientations.E_S)
+                    inputPhoto.UnFlip(inputPhoto.Flip == PhotomatixLib.orientations.SW_SE ? 270 : 90);
 
                 bytesUnAligned = false;
             }
@@ -264,8 +260,8 @@ namespace AldeFen.Processing
 
                 // Among non-raw photos, only JPEGs are unrotated here.
                 if (inputPhoto.ImageFormat == EImageFormatType.Jpeg
-                    && (inputPhoto.Flip == QuarevelLib.orientations.SW_SE || inputPhoto.Flip == QuarevelLib.orientations.E_S))
-                    inputPhoto.UnFlip(inputPhoto.Flip == QuarevelLib.orientations.SW_SE ? 270 : 90);
+                    && (inputPhoto.Flip == PhotomatixLib.orientations.SW_SE || inputPhoto.Flip == PhotomatixLib.orientations.E_S))
+                    inputPhoto.UnFlip(inputPhoto.Flip == PhotomatixLib.orientations.SW_SE ? 270 : 90);
             }
         }
 
@@ -284,7 +280,7 @@ namespace AldeFen.Processing
         {
             if (HasRaws)
             {
-                byte[] prof = QuarevelLib.GetColorProfileBuffer(OutputColorSpace);
+                byte[] prof = PhotomatixLib.GetColorProfileBuffer(OutputColorSpace);
                 if (prof != null && prof.Length > 0)
                 {
                     profileBuffer = prof;
@@ -484,7 +480,7 @@ namespace AldeFen.Processing
                         try
                         {
                             // The ghost mask stores one bit per pixel, rounded up to whole bytes.
-                            GhostMask = Quarevel.Misc.MemoryManager.AllocMem((long)Math.Ceiling((long)w * h / 8d), false);
+                            GhostMask = MemoryManager.AllocMem((long)Math.Ceiling((long)w * h / 8d), false);
                             GhostMask.ForceAllocation();
                             params_f[0] = GhostingStrength;
                             resultCode = InteropPM.pm_ghost_detect(params_f, NbImages, w, h, spp, bpsIn,
@@ -545,7 +541,7 @@ namespace AldeFen.Processing
                         { 
                             // Each mask rectangle must be paired with a photo index.
                             if (coordGhostedRects.Length != photoAssignedGhostedRects.Length)
-                                throw new QuarevelException("Ghosting coordinates and images arrays length does not match");
+                                throw new PhotomatixException("Ghosting coordinates and images arrays length does not match");
 
                             // Collects the distinct photo indexes in the order first seen into
                             // indexFixedExpo; dg ends up as their count.
@@ -612,7 +608,7 @@ namespace AldeFen.Processing
 
                             curveBlend = new float[1 << bpsIn];
                             MiscUtils.TraceMsg("About to call pm_hdr_merge for blending: k={0}, w={1}, h={2}, spp={3}, bps={4}", NbImages, w, h, spp, bpsIn);
-                            resultCode = InteropPM.pm_hdr_merge(new QuarevelCallbacks.ProgressCallback(HandleCallBack), 0,
+                            resultCode = InteropPM.pm_hdr_merge(new PhotomatixCallbacks.ProgressCallback(HandleCallBack), 0,
                                         NbImages,
                                         w, h, spp, bpsIn, 0,
                                         curveBlend, -1, deltaT, imagesBuffer,
@@ -684,7 +680,7 @@ namespace AldeFen.Processing
                             // dg + 1 is passed so that the merged image counts alongside the dg
                             // reference images.
                             resultCode = InteropPM.pm_deghost(prepareMemParams,
-                                                new QuarevelCallbacks.ProgressCallback(HandleCallBack),
+                                                new PhotomatixCallbacks.ProgressCallback(HandleCallBack),
                                                 params_f, dg + 1, w, h, 0,
                                                 0,
                                                 3,
@@ -732,7 +728,7 @@ namespace AldeFen.Processing
                     curveBlend = new float[1 << bpsIn];
                     try
                     {
-                        resultCode = InteropPM.pm_hdr_merge(new QuarevelCallbacks.ProgressCallback(HandleCallBack),
+                        resultCode = InteropPM.pm_hdr_merge(new PhotomatixCallbacks.ProgressCallback(HandleCallBack),
                             0,
                             NbImages,
                             w, h, spp, bpsIn, 0,
@@ -761,7 +757,7 @@ namespace AldeFen.Processing
                     GC.Collect();
                     // A negative merge result is an error and is thrown as an exception.
                     if (resultCode < 0)
-                        throw new QuarevelException(string.Format("Error while merging to HDR: {0}", resultCode));
+                        throw new PhotomatixException(string.Format("Error while merging to HDR: {0}", resultCode));
 
                     if (InputPhoto.IsRaw && !InputPhoto.Info.IsNonRawDNG)
                     {
@@ -791,9 +787,9 @@ namespace AldeFen.Processing
 
                 // Raws that were not flipped on load are rotated here after merging, with width
                 // and height swapped.
-                if (!FlipRawsOnLoad && (InputPhoto.IsRaw && (InputPhoto.Flip == QuarevelLib.orientations.SW_SE || InputPhoto.Flip == QuarevelLib.orientations.E_S)))
+                if (!FlipRawsOnLoad && (InputPhoto.IsRaw && (InputPhoto.Flip == PhotomatixLib.orientations.SW_SE || InputPhoto.Flip == PhotomatixLib.orientations.E_S)))
                 {
-                    resImage.ImageBuffer = InteropWrapper.GetRotatedHdr(resImage, InputPhoto.Flip == QuarevelLib.orientations.SW_SE ? 270 : 90);
+                    resImage.ImageBuffer = InteropWrapper.GetRotatedHdr(resImage, InputPhoto.Flip == PhotomatixLib.orientations.SW_SE ? 270 : 90);
                     resImage.Size = new Size(resImage.Height, resImage.Width);
                 }
 

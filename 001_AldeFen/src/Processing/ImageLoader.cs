@@ -1,14 +1,10 @@
 using System.Drawing;
-using Quarevel.Misc;
-using Quarevel.Utils;
+using Photomatix.Misc;
+using Photomatix.Utils;
 
-using AldeFen.Processing.Blending;
-using AldeFen.Processing.Loading;
-using AldeFen.Processing.Renderers;
-using Quarevel.Misc.Exceptions;
+using Photomatix.Misc.Exceptions;
 using AldeFen.Processing.Settings;
 using AldeFen.Processing;
-using AldeFen.Saving;
 
 namespace AldeFen.Processing
 {
@@ -104,9 +100,9 @@ namespace AldeFen.Processing
 
                     // Only non-raws are rotated here, with width and height swapped; raws are not
                     // rotated in this loop.
-                    if((inPhoto.Flip == QuarevelLib.orientations.SW_SE || inPhoto.Flip == QuarevelLib.orientations.E_S) && (! inPhoto.IsRaw))
+                    if((inPhoto.Flip == PhotomatixLib.orientations.SW_SE || inPhoto.Flip == PhotomatixLib.orientations.E_S) && (! inPhoto.IsRaw))
                     {
-                        inPhoto.ImageBuffer = InteropWrapper.GetRotatedLdr(inPhoto, inPhoto.Flip == QuarevelLib.orientations.SW_SE ? 270 : 90);
+                        inPhoto.ImageBuffer = InteropWrapper.GetRotatedLdr(inPhoto, inPhoto.Flip == PhotomatixLib.orientations.SW_SE ? 270 : 90);
                         inPhoto.Size = new Size(inPhoto.Height, inPhoto.Width);
                     }
                 }

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using AldeFen.Processing.Batch;
 using AldeFen.Processing.Settings;
-using Quarevel.Misc;
-using Quarevel.Misc.Exceptions;
-using Quarevel.Utils;
+using Photomatix.Misc;
+using Photomatix.Misc.Exceptions;
+using Photomatix.Utils;
 
 namespace AldeFen.Processing
 {
@@ -59,8 +59,8 @@ namespace AldeFen.Processing
 				conv.ScratchDisk = 1;
 				// Both handlers forward progress to the ProgressMeter supplied by the caller, so
 				// it must be set before ProcessPhoto runs.
-				conv.BatchProgressedLocally += new QuarevelEvents.BatchProgressNumberHandler(BatchProgressedLocally);
-				conv.BatchProgressing += new QuarevelEvents.BatchProgressHandler(BatchProgressing);
+				conv.BatchProgressedLocally += new PhotomatixEvents.BatchProgressNumberHandler(BatchProgressedLocally);
+				conv.BatchProgressing += new PhotomatixEvents.BatchProgressHandler(BatchProgressing);
 				conv.DetailsEnhancerSettings = CurrentSettings;
 				conv.ToneCompressorSettings = CurrentSettings;
 				conv.ContrastOptimizerSettings = CurrentSettings;
@@ -71,7 +71,7 @@ namespace AldeFen.Processing
 			catch (System.Exception e)
 			{
 				// Handle specific cases' error codes
-				if (e is QuarevelException)
+				if (e is PhotomatixException)
 				{
 					if(e is ProcessException)
 					{

@@ -1,4 +1,4 @@
-using Quarevel.Misc;
+using Photomatix.Misc;
 using AldeFen.Processing.Settings;
 
 namespace AldeFen.Processing
@@ -47,7 +47,7 @@ namespace AldeFen.Processing
 
 				// The output is twice as wide as the input at the same height, for example
 				// 1000x1000 becomes 2000x1000.
-				int dstRowStride = QuarevelLib.CalcRowStride(2 * inputPhoto.Width, inputPhoto.SamplesPerPixel);
+				int dstRowStride = PhotomatixLib.CalcRowStride(2 * inputPhoto.Width, inputPhoto.SamplesPerPixel);
 
 				PBuffer dstData = InteropWrapper.getUnwrappedImage(intMethod, inputPhoto.BitsPerSample, inputPhoto.Width,
 				                                                   inputPhoto.Height, inputPhoto.SamplesPerPixel,

@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using ImageProcessing.Merging.Utils;
 using AldeFen.Processing.Settings;
-using Quarevel.Misc;
-using Quarevel.Utils;
+using Photomatix.Misc;
+using Photomatix.Utils;
 
 namespace AldeFen.Processing
 {

@@ -15,8 +15,8 @@ using System.Diagnostics;
 
 using Photomatix.Misc;
 using Photomatix.Misc.Exceptions;
-using Photomatix.Misc.PhotomatixCallbacks;
-using Photomatix.Misc.InteropPMStructs;
+using static Photomatix.Misc.PhotomatixCallbacks;
+using static Photomatix.Misc.InteropPMStructs;
 using PBuffer = Photomatix.Misc.PBuffer;
 
 namespace AldeFen.Processing

@@ -4,9 +4,8 @@ using System.Collections.Specialized;	//for StringCollection
 using System.IO;
 
 using AldeFen.Processing.Settings;
-using Quarevel.Misc;
-using Quarevel.Misc.Exceptions;
-using AldeFen.Formats;
+using Photomatix.Misc;
+using Photomatix.Misc.Exceptions;
 
 namespace AldeFen.Processing
 {
@@ -160,7 +159,7 @@ namespace AldeFen.Processing
 					              InputPhoto.Width, InputPhoto.Height, newSize[0], newSize[1]);
 				InputPhoto.Width = newSize[0];
 				InputPhoto.Height = newSize[1];
-				QuarevelLib.FillRowStride(newSize[0],newSize[1],InputPhoto.SamplesPerPixel,InputPhoto.BitsPerSample,outputBuffer);
+				PhotomatixLib.FillRowStride(newSize[0],newSize[1],InputPhoto.SamplesPerPixel,InputPhoto.BitsPerSample,outputBuffer);
 			}
         	#endregion
 			// Output is the same object as the input, adjusted in place.

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 
-using Quarevel.Misc;
-using Quarevel.Misc.Exceptions;
+using Photomatix.Misc;
+using Photomatix.Misc.Exceptions;
 
 namespace AldeFen.Processing
 {
@@ -87,7 +87,7 @@ namespace AldeFen.Processing
 												   inputBps,outputBps,
 												   outputPhoto.ImageBuffer,
 												   imagesBuffer,
-												   new QuarevelCallbacks.ProgressCallback(updateProgress));
+												   new PhotomatixCallbacks.ProgressCallback(updateProgress));
 
 			// The native call reports -4 for an allocation failure; any other negative code
 			// becomes a ProcessException.

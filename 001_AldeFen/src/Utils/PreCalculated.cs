@@ -70,7 +70,7 @@ namespace AldeFen.Utils
                 if (expLut == null) 
                 {
                     expLut = new float[256];
-                    AldeFen.Processing.InteropWrapper.GetExpLut(expLut);
+                    AldeFen.InteropWrapper.GetExpLut(expLut);
                 }
                 return expLut; 
             }

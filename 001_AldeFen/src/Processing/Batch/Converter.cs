@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Drawing;
-using Quarevel.Misc.Exceptions;
-using Quarevel.Misc;
-using Quarevel.Utils;
+using Photomatix.Misc.Exceptions;
+using Photomatix.Misc;
+using Photomatix.Utils;
 using AldeFen.Processing.Settings;
 using System.Windows.Forms;
 
@@ -451,7 +451,7 @@ namespace AldeFen.Processing.Batch
 		/// <summary>
 		/// BatchProgressing event
 		/// </summary>
-		public event Quarevel.Misc.QuarevelEvents.BatchProgressHandler BatchProgressing;
+		public event Photomatix.Misc.PhotomatixEvents.BatchProgressHandler BatchProgressing;
 		
 		/// <summary>
 		/// notify the form or class that concerned when this event fires
@@ -464,9 +464,9 @@ namespace AldeFen.Processing.Batch
 				BatchProgressing(progressText,messageType);
 		}
 		
-		public event Quarevel.Misc.QuarevelEvents.BatchProgressNumberHandler BatchProgressedGlobally;
+		public event Photomatix.Misc.PhotomatixEvents.BatchProgressNumberHandler BatchProgressedGlobally;
 		
-		public event Quarevel.Misc.QuarevelEvents.BatchProgressNumberHandler BatchProgressedLocally;
+		public event Photomatix.Misc.PhotomatixEvents.BatchProgressNumberHandler BatchProgressedLocally;
 		
 		protected void NotifyProgress (bool local, int curVal, int maxVal)
 		{
@@ -482,7 +482,7 @@ namespace AldeFen.Processing.Batch
 			}
 		}
 		
-		public event Quarevel.Misc.QuarevelEvents.BatchFinishedHandler BatchFinished;
+		public event Photomatix.Misc.PhotomatixEvents.BatchFinishedHandler BatchFinished;
 		
 		private void FirstBactchFinished()
 		{
@@ -519,18 +519,18 @@ namespace AldeFen.Processing.Batch
 			{
 				switch (this.OutputImageFormat) {
 				case EImageFormatType.Jpeg:
-					return Quarevel.Misc.QuarevelConstants.JpegDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.JpegDefaultExtension;
 				case EImageFormatType.Tiff8:
-					return Quarevel.Misc.QuarevelConstants.TiffDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.TiffDefaultExtension;
 				case EImageFormatType.Rgbe:
-					return Quarevel.Misc.QuarevelConstants.HdrDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.HdrDefaultExtension;
 				case EImageFormatType.Openexr:
-					return Quarevel.Misc.QuarevelConstants.ExrDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.ExrDefaultExtension;
 				case EImageFormatType.Dng32:
 				case EImageFormatType.Dng16:
-					return Quarevel.Misc.QuarevelConstants.DngDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.DngDefaultExtension;
 				default:
-					return Quarevel.Misc.QuarevelConstants.TiffDefaultExtension;
+					return Photomatix.Misc.PhotomatixConstants.TiffDefaultExtension;
 				}
 			}
 		}
@@ -557,7 +557,7 @@ namespace AldeFen.Processing.Batch
 				var format = PhotoImage.GetProbableFileFormat(InputFileName);
 				if (format != EImageFormatType.None)
 				{
-					var info = QuarevelLib.GetImageFileInfo(InputFileName, format);
+					var info = PhotomatixLib.GetImageFileInfo(InputFileName, format);
 					if (info != null)
 					{
 						// Megapixels are width × height / 1,000,000. For example, 8000 × 6500
@@ -699,7 +699,7 @@ namespace AldeFen.Processing.Batch
 			// batch maps to the same XMP path.
 			string methodxmpoutput = string.Format("{0}\\{1}.{2}", dir,
 			                      LocalText.GetMethodNameShort(method),
-			                      QuarevelConstants.XmpDefaultExtension);
+			                      PhotomatixConstants.XmpDefaultExtension);
 			return methodxmpoutput;
 		}
 		
@@ -812,7 +812,7 @@ namespace AldeFen.Processing.Batch
 						tm.ApplySettings(this.settingsTC);
 						break;
 					default:
-						throw new QuarevelException("Unknown method " + method + " passed to Converter.ProcessHdrToLdr");
+						throw new PhotomatixException("Unknown method " + method + " passed to Converter.ProcessHdrToLdr");
 				}
 				
 				tm.InputPhoto = inputPhoto;
@@ -903,7 +903,7 @@ namespace AldeFen.Processing.Batch
 										newWidth = outputPhoto.Width;
 									if (newHeight > outputPhoto.Height)
 										newHeight = outputPhoto.Height;
-									int newRowStride = QuarevelLib.CalcRowStride(newWidth, outputPhoto.SamplesPerPixel);
+									int newRowStride = PhotomatixLib.CalcRowStride(newWidth, outputPhoto.SamplesPerPixel);
 									// The buffer size is given in bytes: the row stride in samples
 									// times the height times the bytes per sample. For example, a
 									// stride of 3000, a height of 2000 and 16 bits per sample give
@@ -1323,7 +1323,7 @@ namespace AldeFen.Processing.Batch
 							else
 								outputPhoto.SaveAsFloatingPointDNG();
 						} else
-							throw new QuarevelException("Unknown 32-bit output format {0} requested", OutputImageFormat);
+							throw new PhotomatixException("Unknown 32-bit output format {0} requested", OutputImageFormat);
 						hdrgen.DisposeInput = false;
 						hdrgen.DisposeOutput = true;
 					}

@@ -5,9 +5,9 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-using Quarevel.Misc;
+using Photomatix.Misc;
 using System.Windows.Forms;
-using Quarevel.Misc.Exceptions;
+using Photomatix.Misc.Exceptions;
 
 namespace AldeFen.Processing.Settings
 {
@@ -226,7 +226,7 @@ namespace AldeFen.Processing.Settings
 				return Path.Combine(RegistryAccess.XmpSettingsStickyPath, String.Format(
 					"{0}{1}.{2}", LocalText.GetMethodNameShort(BlendingType),
 					RegistryAccess.XmpSettingsSuffixSticky,
-					QuarevelConstants.XmpDefaultExtension));
+					PhotomatixConstants.XmpDefaultExtension));
 			}
 		}
 		#endregion
@@ -254,7 +254,7 @@ namespace AldeFen.Processing.Settings
 				SetDefault();
 		}
 
-		public BlendingSettings(EBlendingType method, XmpSettings.ESettingsType settingType, string[] categories):
+		public BlendingSettings(EBlendingType method, XmpSettings.ESettingsType settingType, params string[] categories):
 			this(method, settingType)
 		{
 			SettingsCategories.AddRange(categories);
@@ -279,13 +279,13 @@ namespace AldeFen.Processing.Settings
 		#endregion
 
 		#region with categories
-		public BlendingSettings(EBlendingType method, EFusionAdjustBuiltinPreset preset, string[] categories)
+		public BlendingSettings(EBlendingType method, EFusionAdjustBuiltinPreset preset, params string[] categories)
 			: this(method, preset)
 		{
 			SettingsCategories.AddRange(categories);
 		}
 
-		public BlendingSettings(EBlendingType method, EFusionRealisticBuiltinPreset preset, string[] categories)
+		public BlendingSettings(EBlendingType method, EFusionRealisticBuiltinPreset preset, params string[] categories)
 			: this(method, preset)
 		{
 			SettingsCategories.AddRange(categories);
@@ -297,7 +297,7 @@ namespace AldeFen.Processing.Settings
 		{
 		}
 
-		public BlendingSettings(EBlendingType method, string[] categories) : this(method)
+		public BlendingSettings(EBlendingType method, params string[] categories) : this(method)
 		{
 			SettingsCategories.AddRange(categories);
 		}
@@ -585,7 +585,7 @@ namespace AldeFen.Processing.Settings
 			}
 
 			if (rc < 0)
-				throw new QuarevelException ("Couldn't save XMP params, rc=" + rc.ToString ());
+				throw new PhotomatixException ("Couldn't save XMP params, rc=" + rc.ToString ());
 		}
 		#endregion
 

@@ -1,4 +1,4 @@
-using Quarevel.Misc;
+using Photomatix.Misc;
 
 namespace AldeFen.Processing.Settings
 {

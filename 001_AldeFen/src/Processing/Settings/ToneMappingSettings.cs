@@ -584,7 +584,7 @@ namespace AldeFen.Processing.Settings
         /// </summary>
         public ToneMappingSettings(EToneMappingMethod method,
             ToneMappingSettings.EDetailsEnhancerBuiltinPreset preset,
-            EHdrDocumentType docType, string[] categories) :
+            EHdrDocumentType docType, params string[] categories) :
                 this(method, preset, docType)
         {
             this.SettingsCategories.AddRange(categories);
@@ -595,7 +595,7 @@ namespace AldeFen.Processing.Settings
         /// </summary>
         public ToneMappingSettings(EToneMappingMethod method,
             ToneMappingSettings.EContrastOptimizerBuiltinPreset preset,
-            EHdrDocumentType docType, string[] categories) :
+            EHdrDocumentType docType, params string[] categories) :
                 this(method, preset, docType)
         {
             this.SettingsCategories.AddRange(categories);
@@ -637,7 +637,7 @@ namespace AldeFen.Processing.Settings
         /// </summary>
         public ToneMappingSettings(EToneMappingMethod method,
             ToneMappingSettings.EToneCompressorBuiltinPreset preset,
-            EHdrDocumentType docType, string[] categories) :
+            EHdrDocumentType docType, params string[] categories) :
                 this(method, preset, docType)
         {
             this.SettingsCategories.AddRange(categories);
@@ -671,7 +671,7 @@ namespace AldeFen.Processing.Settings
         /// </summary>
         public ToneMappingSettings(EToneMappingMethod method,
             ToneMappingSettings.EToneBalancerBuiltinPreset preset,
-            EHdrDocumentType docType, string[] categories) :
+            EHdrDocumentType docType, params string[] categories) :
                 this(method, preset, docType)
         {
             this.SettingsCategories.AddRange(categories);
@@ -696,7 +696,7 @@ namespace AldeFen.Processing.Settings
         /// Sticky or default constructor, with category list
         /// </summary>
         public ToneMappingSettings(EToneMappingMethod method, XmpSettings.ESettingsType settingType,
-            EHdrDocumentType docType, string[] categories)
+            EHdrDocumentType docType, params string[] categories)
             : this(method, settingType, docType)
         {
             this.SettingsCategories.AddRange(categories);
