@@ -488,7 +488,9 @@ namespace AldeFen
         {
             ifd0.Add(Longs(256, w));
             ifd0.Add(Longs(257, h));
-            ifd0.Add(Shorts(258, spp == 3 ? new[] { bps, bps, bps } : new[] { bps }));
+            int[] bits = new int[spp];
+            for (int i = 0; i < spp; i++) bits[i] = bps;
+            ifd0.Add(Shorts(258, bits));
             ifd0.Add(Shorts(259, 1));
             ifd0.Add(Longs(273, 0));
             ifd0.Add(Shorts(277, spp));
@@ -550,8 +552,8 @@ namespace AldeFen
                 tags.Add(Shorts(262, spp >= 3 ? 2 : 1));
                 if (profile != null && info[6] > 0) tags.Add(NewTag(34675, 7, info[6], Slice(profile, info[6])));
                 if (iptc != null && iptcLen > 0) tags.Add(NewTag(33723, 7, iptcLen, Slice(iptc, iptcLen)));
-                byte[] packet = xmpLen > 0 && xmp != null ? Slice(xmp, Array.IndexOf(xmp, (byte)0, 0, xmpLen) < 0 ? xmpLen : Array.IndexOf(xmp, (byte)0, 0, xmpLen))
-                    : SettingsPacket(tmMethod, tmParams, null);
+                int xmpEnd = xmp == null ? 0 : Array.IndexOf(xmp, (byte)0, 0, Math.Min(xmpLen, xmp.Length));
+                byte[] packet = xmpLen > 0 && xmp != null ? Slice(xmp, xmpEnd < 0 ? xmpLen : xmpEnd) : SettingsPacket(tmMethod, tmParams, null);
                 if (packet != null) tags.Add(NewTag(700, 1, packet.Length, packet));
                 byte* src = Ptr(buf);
                 WriteTiffFile(fileName, tags, ExifTags(exif), w, h, spp, bits, w * spp * (bits >> 3), (y, row) =>
