@@ -6,7 +6,8 @@ namespace Photomatix.Utils
 {
     /// <summary>
     /// File name helpers. Paths are split at both '\' and '/', since the code writes Windows
-    /// paths and runs on Mono too.
+    /// paths and runs on Mono too. An image that has no file yet has a null name, which reads as
+    /// an empty path.
     /// </summary>
     public static class FileUtils
     {
@@ -15,12 +16,14 @@ namespace Photomatix.Utils
         /// <summary>The folder part of the path, with its trailing separator; empty when there is none.</summary>
         public static string GetFilePath(string path)
         {
+            if (path == null) return string.Empty;
             return path.Substring(0, path.LastIndexOfAny(Separators) + 1);
         }
 
         /// <summary>The file name, without its folder.</summary>
         public static string GetFileOnly(string path)
         {
+            if (path == null) return string.Empty;
             return path.Substring(path.LastIndexOfAny(Separators) + 1);
         }
 
