@@ -115,7 +115,7 @@ namespace AldeFen
 
         /// <summary>
         /// Intensive fusion: weights from local contrast to a power that rises with the strength [0]
-        /// and [3], smoothed over the radius [2] in pixels; then saturation [13], brightness [6],
+        /// and [3], smoothed over the radius [2] in pixels; then saturation [1], brightness [6],
         /// temperature [12].
         /// </summary>
         public static int HSIntensive(int nProc, float[] prm, PBuffer map, long mapOff, int nb, InteropPMStructs.dim_param_struct d,
@@ -124,7 +124,7 @@ namespace AldeFen
             float cExp = Math.Max(0.1f, (1f + prm[0] / 10f) * Math.Max(1f, prm[3]) / 5f);
             float[] c = ImgOps.Fuse(ImgOps.Frames(imgs, nb, d, resOff), ImgOps.All(nb), d.wImage, d.hImage, 0.5f, 0.25f, cExp,
                                     Math.Max(1, (int)prm[2]), null, -1);
-            ImgOps.Finish(c, ImgOps.SatOf(prm[13]), prm[12], ImgOps.GammaOf(prm[6]), 0f, 0f);
+            ImgOps.Finish(c, ImgOps.SatOf(prm[1]), prm[12], ImgOps.GammaOf(prm[6]), 0f, 0f);
             ImgOps.FusionWrite(c, d, res, resOff);
             return 1;
         }
@@ -140,7 +140,7 @@ namespace AldeFen
         /// Adjustable fusion: the well-exposed level moves with the blending point [1], the weights
         /// narrow and favour local contrast as the accentuation or strength [0] rises; where the ghost
         /// mask is set only fixedExpo[0] counts. Then shadows [2], white and black clipping [4], [5],
-        /// midtone [6], saturation [13], temperature [12] and sharpness [8]. The result is written
+        /// midtone [6], saturation [3], temperature [12] and sharpness [8]. The result is written
         /// packed (rows of wImage x spp samples) and 0 is returned, so the caller compacts it.
         /// </summary>
         public static int pm_fusion5(InteropPMStructs.optim_param_struct o, PhotomatixCallbacks.ProgressCallback cb, float[] prm,
@@ -158,7 +158,7 @@ namespace AldeFen
                 float y = ImgOps.Lum(c[i], c[i + 1], c[i + 2]), k = Math.Max(0f, 1f + prm[2] / 10f * (1f - y) * (1f - y));
                 for (int j = 0; j < 3; j++) c[i + j] *= k;
             }
-            ImgOps.Finish(c, ImgOps.SatOf(prm[13]), prm[12], ImgOps.GammaOf(prm[6]), prm[4], prm[5]);
+            ImgOps.Finish(c, ImgOps.SatOf(prm[3]), prm[12], ImgOps.GammaOf(prm[6]), prm[4], prm[5]);
             ImgOps.Sharpen(c, w, h, prm[8] / 10f, 1, 0f);
             ImgOps.Write(c, res, resOff, w, h, w * d.spp, d.spp, d.bpsOut, d.isBGR != 0);
             ImgOps.Progress(cb, 1f);
