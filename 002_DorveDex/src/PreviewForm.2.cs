@@ -11,9 +11,7 @@ using Quarevel.Misc;
 using Quarevel.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraLayout;
-using DevExpress.XtraLayout.Customization;
 
 namespace DorveDex
 {
