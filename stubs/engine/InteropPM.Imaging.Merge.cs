@@ -25,28 +25,39 @@ namespace AldeFen
                 return o;
             }
 
+            private static float[] Columns(float[] a, int w, int h, int x0, int x1)
+            {
+                x1 = Math.Min(x1, w);
+                var o = new float[Math.Max(1, (x1 - x0) * h)];
+                for (int y = 0, i = 0; y < h; y++)
+                    for (int x = x0; x < x1; x++) o[i++] = a[y * w + x];
+                return o;
+            }
+
             /// <summary>
             /// The shift (sx, sy) for which frame f at (x + sx, y + sy) matches reference r at (x, y),
             /// found by comparing median threshold bitmaps (which don't depend on the exposure) on a
-            /// pyramid, up to maxShift pixels, counting only columns x0..x1 of the reference.
+            /// pyramid: every shift within maxShift of (ix, iy) on the coarsest level, then one pixel
+            /// either way on each finer one. Only columns x0..x1 of the reference count.
             /// </summary>
-            public static void MtbShift(float[] r, float[] f, int w, int h, int maxShift, int x0, int x1, out int sx, out int sy)
+            public static void MtbShift(float[] r, float[] f, int w, int h, int ix, int iy, int maxShift, int x0, int x1,
+                                        out int sx, out int sy)
             {
                 int levels = 0;
-                while ((2 << levels) <= maxShift && Math.Min(w, h) >> (levels + 1) >= 16) levels++;
-                sx = sy = 0;
+                while ((2 << levels) <= maxShift && Math.Min(w, h) >> (levels + 1) >= 32) levels++;
+                sx = (int)Math.Round(ix / (2.0 * (1 << levels)));
+                sy = (int)Math.Round(iy / (2.0 * (1 << levels)));
                 for (int lv = levels; lv >= 0; lv--)
                 {
-                    int s = 1 << lv, lw, lh;
+                    int s = 1 << lv, lw, lh, rad = lv == levels ? (maxShift >> lv) + 1 : 1;
                     float[] a = Down(r, w, h, s, out lw, out lh), b = Down(f, w, h, s, out lw, out lh);
-                    float ma = Percentile(a, 50f), mb = Percentile(b, 50f);
+                    float ma = Percentile(Columns(a, lw, lh, x0 / s, x1 / s), 50f), mb = Percentile(Columns(b, lw, lh, x0 / s, x1 / s), 50f);
                     int bx = 0, by = 0;
                     double best = double.MaxValue;
-                    for (int dy = -1; dy <= 1; dy++)
-                        for (int dx = -1; dx <= 1; dx++)
+                    for (int dy = -rad; dy <= rad; dy++)
+                        for (int dx = -rad; dx <= rad; dx++)
                         {
                             int cx = sx * 2 + dx, cy = sy * 2 + dy;
-                            if (lv == levels) { cx = sx + dx; cy = sy + dy; }
                             long err = 0, cnt = 0;
                             for (int y = Math.Max(0, -cy); y < Math.Min(lh, lh - cy); y++)
                                 for (int x = Math.Max(x0 / s, -cx); x < Math.Min(x1 / s, lw - cx); x++)
@@ -174,7 +185,7 @@ namespace AldeFen
 
         /// <summary>
         /// Aligns by translation and rotation: the rotation comes from the different vertical shifts of
-        /// the left and right halves. The perspective flag is not used.
+        /// the left and right quarters. The perspective flag is not used.
         /// </summary>
         public static int rt_align(int nProc, int sx, int sy, int persp, int nb, int w, int h, int spp, int bps, int[] dims,
                                    PBuffer big, PhotomatixCallbacks.ProgressCallback cb)
@@ -203,14 +214,15 @@ namespace AldeFen
                 if (k != refIndex)
                 {
                     int x, y, lx, ly, rx, ry;
-                    ImgOps.MtbShift(lum[refIndex], lum[k], w, h, Math.Max(1, maxShift), 0, w, out x, out y);
+                    ImgOps.MtbShift(lum[refIndex], lum[k], w, h, 0, 0, Math.Max(1, maxShift), 0, w, out x, out y);
                     tx[k] = x;
                     ty[k] = y;
                     if (rotate)
                     {
-                        ImgOps.MtbShift(lum[refIndex], lum[k], w, h, Math.Max(1, maxShift), 0, w / 2, out lx, out ly);
-                        ImgOps.MtbShift(lum[refIndex], lum[k], w, h, Math.Max(1, maxShift), w / 2, w, out rx, out ry);
-                        an[k] = (float)Math.Asin(Math.Max(-0.2, Math.Min(0.2, (ry - ly) / (w / 2.0))));
+                        int m = Math.Max(2, w / 64);
+                        ImgOps.MtbShift(lum[refIndex], lum[k], w, h, x, y, m, 0, w / 4, out lx, out ly);
+                        ImgOps.MtbShift(lum[refIndex], lum[k], w, h, x, y, m, w - w / 4, w, out rx, out ry);
+                        an[k] = (float)Math.Asin((ry - ly) / (w * 0.75));
                     }
                 }
                 int mx = (int)Math.Ceiling(Math.Abs(Math.Sin(an[k])) * h / 2), my = (int)Math.Ceiling(Math.Abs(Math.Sin(an[k])) * w / 2);
