@@ -52,16 +52,21 @@ namespace DevExpress.XtraEditors
         public UserLookAndFeel LookAndFeel { get { return lookAndFeel; } }
     }
 
-    /// <summary>A push button; as an IButtonControl its DialogResult closes a modal form.</summary>
+    /// <summary>
+    /// A push button; as an IButtonControl its DialogResult closes a modal form. It paints its
+    /// own face, so that its caption shows even where the button is barely taller than the text.
+    /// </summary>
     public class SimpleButton : Button
     {
         private readonly AppearanceObject appearance = new AppearanceObject();
         private readonly UserLookAndFeel lookAndFeel = new UserLookAndFeel();
+        private bool pressed;
 
         public SimpleButton()
         {
-            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
-            appearance.Changed += delegate { appearance.ApplyTo(this); };
+            SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint
+                | ControlStyles.OptimizedDoubleBuffer, true);
+            appearance.Changed += delegate { appearance.ApplyTo(this); Invalidate(); };
         }
 
         public AppearanceObject Appearance { get { return appearance; } }
@@ -73,6 +78,37 @@ namespace DevExpress.XtraEditors
         {
             get { return GetStyle(ControlStyles.Selectable); }
             set { SetStyle(ControlStyles.Selectable, value); }
+        }
+
+        /// <summary>True while the face is drawn pressed in.</summary>
+        internal virtual bool Down { get { return pressed; } }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left) { pressed = true; Invalidate(); }
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            pressed = false;
+            Invalidate();
+            base.OnMouseUp(e);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            Graphics g = e.Graphics;
+            Color back = BackColor.A == 0 ? SystemColors.Control : BackColor;
+            Color hi = SystemColors.Highlight;
+            if (Down) back = Color.FromArgb((back.R + hi.R) / 2, (back.G + hi.G) / 2, (back.B + hi.B) / 2);
+            using (Brush b = new SolidBrush(back))
+                g.FillRectangle(b, ClientRectangle);
+            using (Pen p = new Pen(Down ? hi : SystemColors.ControlDark))
+                g.DrawRectangle(p, 0, 0, Width - 1, Height - 1);
+            TextFormatFlags flags = appearance.TextOptions.ToFlags(HorzAlignment.Center, VertAlignment.Center, false) & ~TextFormatFlags.NoPrefix;
+            Rectangle r = new Rectangle(3, 1, Width - 6, Height - 2);
+            TextRenderer.DrawText(g, Text, Font, r, Enabled ? ForeColor : SystemColors.GrayText, flags);
         }
     }
 
@@ -125,15 +161,7 @@ namespace DevExpress.XtraEditors
             base.OnClick(e);
         }
 
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            if (!isChecked) return;
-            using (Brush b = new SolidBrush(Color.FromArgb(70, SystemColors.Highlight)))
-                e.Graphics.FillRectangle(b, ClientRectangle);
-            using (Pen p = new Pen(SystemColors.Highlight, 2))
-                e.Graphics.DrawRectangle(p, 1, 1, Width - 2, Height - 2);
-        }
+        internal override bool Down { get { return isChecked || base.Down; } }
     }
 
     /// <summary>
