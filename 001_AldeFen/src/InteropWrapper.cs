@@ -992,7 +992,8 @@ namespace AldeFen
             for(int i=0; i<cIndexes.Length; i++)
                 if(cIndexes[i]+1 > maxIndex) maxIndex = cIndexes[i]+1;
 
-            using(Bitmap bitmap = new Bitmap(imageWidth, imageHeight, System.Drawing.Imaging.PixelFormat.Format16bppRgb555))
+            // 32 bits a pixel: GDI+ on Mono (libgdiplus) can't draw into a 16-bit bitmap.
+            using(Bitmap bitmap = new Bitmap(imageWidth, imageHeight, System.Drawing.Imaging.PixelFormat.Format32bppRgb))
             {
                 using(Graphics graphics = Graphics.FromImage(bitmap))
                 {
@@ -1066,7 +1067,7 @@ namespace AldeFen
                                         bitmasks[2] = (byte)0x20;
                                         bitmasks[1] = (byte)0x40;
                                         bitmasks[0] = (byte)0x80;
-                                        // groups of 2 bytes are RGB-5 bits each
+                                        // groups of 4 bytes are B, G, R and an unused byte
 
                                         void * pscan = sourceStart.ToPointer();
 
@@ -1078,17 +1079,17 @@ namespace AldeFen
                                             byte* p = pscanline;
                                             for (int x = 0; x < imageWidth; x++) // x left to right
                                             {
-                                                // Only the low byte of each 16bpp RGB555 pixel is
-                                                // tested; it is non-zero for the white fill and zero
-                                                // for black.
+                                                // Only the low byte of each 32bpp pixel is tested;
+                                                // it is non-zero for the white fill and zero for
+                                                // black.
                                                 if (*p != 0)
                                                     mask[currentMask >> 3] |= bitmasks[currentMask & 7];
 
-                                                p += 2; // 16bpp
+                                                p += 4; // 32bpp
                                                 currentMask++;
                                             }
                                             // Rows are advanced by the bitmap stride, which can be
-                                            // wider than imageWidth*2 because of padding.
+                                            // wider than imageWidth*4 because of padding.
                                             pscanline += bitmapData.Stride;
                                         }
                                     }
