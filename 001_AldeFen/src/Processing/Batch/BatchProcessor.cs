@@ -429,10 +429,12 @@ namespace AldeFen.Processing.Batch {
             byte[][] savedBitmaps = null;
             // CreateNew throws if the output file already exists. The file holds the integer
             // dimensions in platform byte order, followed by the raw bitmaps. If an IO error
-            // leaves a partial file, that file is deleted.
+            // leaves a partial file, that file is deleted; a mask that can't be read counts as one.
             using (FileStream fileStream = new FileStream(ghostMaskBitmapOutFile, FileMode.CreateNew)) {
                 bool isIndividual = InteropWrapper.GetGhostMaskBitmaps(ghostMaskInFile, out savedNumImages, out savedMaskWidth, out savedMaskHeight, out savedDimensions, out savedBitmaps);
                 try {
+                    if (!isIndividual)
+                        throw new IOException(ghostMaskInFile);
                     foreach (int i in savedDimensions) { 
                         byte[] dimensionBytes = BitConverter.GetBytes(i);
                         fileStream.Write(dimensionBytes, 0, dimensionBytes.Length);
@@ -1168,7 +1170,9 @@ namespace AldeFen.Processing.Batch {
                     IAsyncResult readOutputResult = readOutputFunc.BeginInvoke(procPhotomatixCL.StandardOutput, null,
                         null);
                     procPhotomatixCL.WaitForExit();
-                    TreatReturnCode(procPhotomatixCL.ExitCode);
+                    // A Unix exit status keeps only the low byte, so a negative code comes back
+                    // from it sign-extended (codes below -128 can't pass).
+                    TreatReturnCode(Environment.OSVersion.Platform == PlatformID.Unix ? (sbyte)procPhotomatixCL.ExitCode : procPhotomatixCL.ExitCode);
                     readOutputResult.AsyncWaitHandle.WaitOne();
                 } catch (Exception e) {
                     NotifyProgress("** Error occured during batch: " + e.Message, ELoggingType.Process);
@@ -1437,14 +1441,14 @@ namespace AldeFen.Processing.Batch {
                     string presetName = ss.PresetName;
                     int method = ss.MethodNumber;
                     if (!String.IsNullOrEmpty(presetName))
-                        InteropPM.WriteXmp(string.Format("{0}\\{1}.xmp", outputPath, presetName), method, ss.GetParams());
+                        InteropPM.WriteXmp(Path.Combine(outputPath.Replace('\\', Path.DirectorySeparatorChar), presetName + ".xmp"), method, ss.GetParams());
                     else {
                         if (!seenMethods.Contains(method))
                             seenMethods.Add(method, 1);
                         else
                             seenMethods[method] = (int)seenMethods[method] + 1;
                         presetName = NameForMethod(method);
-                        InteropPM.WriteXmp(string.Format("{0}\\{1}{2:D2}.xmp", outputPath, presetName, (int)seenMethods[method]), method, ss.GetParams());
+                        InteropPM.WriteXmp(Path.Combine(outputPath.Replace('\\', Path.DirectorySeparatorChar), string.Format("{0}{1:D2}.xmp", presetName, (int)seenMethods[method])), method, ss.GetParams());
                     }
                 }
             }
