@@ -1,5 +1,3 @@
-extern alias HDRCommon;
-
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +10,6 @@ using System.Xml.Serialization;
 
 
 
-using Photomatix.ApplicationFramework;
 
 namespace DorveDex.Controls
 {
@@ -101,7 +98,7 @@ namespace DorveDex.Controls
             if (DorveDex.Misc.LightRegistry.IsRealEstateEdition)
             {
                 itemSmoothing.AppearanceItemCaption.Options.UseFont = true;
-                itemSmoothing.AppearanceItemCaption.Font = HDRCommon::Misc.Constants.FontRE10;
+                itemSmoothing.AppearanceItemCaption.Font = Constants.FontRE10;
             }
 			
 

@@ -15,6 +15,11 @@ namespace DorveDex.Controls
         Photomatix.Controls.Win32.TouchSupport touchSupport;
         bool touchPanning = false;
 
+        public TouchAwareTrackBarControl()
+        {
+            touchSupport = new TouchSupport(this, base.WndProc);
+        }
+
         protected override void WndProc(ref Message m)
         {
             // Touch messages handled here are consumed and never reach the base window procedure.
