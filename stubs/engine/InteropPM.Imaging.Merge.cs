@@ -52,7 +52,7 @@ namespace AldeFen
                     int s = 1 << lv, lw, lh, rad = lv == levels ? (maxShift >> lv) + 1 : 1;
                     float[] a = Down(r, w, h, s, out lw, out lh), b = Down(f, w, h, s, out lw, out lh);
                     float ma = Percentile(Columns(a, lw, lh, x0 / s, x1 / s), 50f), mb = Percentile(Columns(b, lw, lh, x0 / s, x1 / s), 50f);
-                    int bx = 0, by = 0;
+                    int bx = 0, by = 0, bd = int.MaxValue;
                     double best = double.MaxValue;
                     for (int dy = -rad; dy <= rad; dy++)
                         for (int dx = -rad; dx <= rad; dx++)
@@ -68,7 +68,14 @@ namespace AldeFen
                                     if ((va > ma) != (vb > mb)) err++;
                                 }
                             double e = cnt > 0 ? (double)err / cnt : 1.0;
-                            if (e < best - 1e-9) { best = e; bx = cx; by = cy; }
+                            // Equal scores (as where one frame is clipped) keep the shift nearest the estimate.
+                            if (e < best - 1e-9 || (e < best + 1e-9 && dx * dx + dy * dy < bd))
+                            {
+                                best = e;
+                                bx = cx;
+                                by = cy;
+                                bd = dx * dx + dy * dy;
+                            }
                         }
                     sx = bx;
                     sy = by;

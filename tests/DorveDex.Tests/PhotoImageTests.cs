@@ -44,7 +44,7 @@ namespace DorveDex.Tests
                 Assert.Equal(new DateTime(2021, 5, 4, 10, 20, 30), exif.Timestamp);
                 for (int c = 0; c < 3; c++)
                 {
-                    double expect = Math.Pow(TestImages.Scene(10, 4, c) * 250 / 60, 1 / 2.2) * 255;
+                    double expect = TestImages.Level(10, 4, c, 60);
                     Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - 3, expect + 3);
                 }
             }
@@ -63,7 +63,7 @@ namespace DorveDex.Tests
                 Assert.Equal(bps, photo.BitsPerSample);
                 for (int c = 0; c < 3; c++)
                 {
-                    double expect = Math.Pow(TestImages.Scene(10, 4, c) * 250 / 60, 1 / 2.2) * 255;
+                    double expect = TestImages.Level(10, 4, c, 60);
                     Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - 2, expect + 2);
                 }
             }
@@ -86,8 +86,8 @@ namespace DorveDex.Tests
                 Assert.Equal(new Size(TestImages.W, TestImages.H), photo.Size);
                 Assert.Equal(32, photo.BitsPerSample);
                 Assert.True(photo.IsHdr);
-                Assert.InRange(photo.PixelMax / photo.PixelMin, 100, 1000);
-                Assert.InRange(photo.DynamicRangeInEV, 6, 10);
+                Assert.InRange(photo.PixelMax / photo.PixelMin, 1000, 2000);
+                Assert.InRange(photo.DynamicRangeInEV, 8, 11);
                 for (int c = 0; c < 3; c++)
                     Assert.InRange(TestImages.HdrPixel(photo, 50, 20)[c] / (4.0 * TestImages.Scene(50, 20, c)), 0.97, 1.03);
                 if (format == EImageFormatType.HDR)
@@ -110,14 +110,14 @@ namespace DorveDex.Tests
                 if (savedBps == 8 && bps == 16) result.From16To8();
                 TestImages.Save(result, file, format);
                 // Saving swaps the channels for the writer and back: the result is left as it was.
-                Assert.Equal(Math.Pow(TestImages.Scene(10, 4, 0) * 250 / 60, 1 / 2.2) * 255, TestImages.Sample(result, 10, 4, 0), 0);
+                Assert.Equal(TestImages.Level(10, 4, 0, 60), TestImages.Sample(result, 10, 4, 0), 0);
             }
             using (var photo = new PhotoImage(file))
             {
                 Assert.Equal(savedBps, photo.BitsPerSample);
                 for (int c = 0; c < 3; c++)
                 {
-                    double expect = Math.Pow(TestImages.Scene(10, 4, c) * 250 / 60, 1 / 2.2) * 255;
+                    double expect = TestImages.Level(10, 4, c, 60);
                     Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - tolerance - 1, expect + tolerance + 1);
                 }
             }
@@ -133,7 +133,7 @@ namespace DorveDex.Tests
             {
                 Assert.Equal(new Size(TestImages.W, TestImages.H), bmp.Size);
                 Color px = bmp.GetPixel(10, 4);
-                Assert.Equal((int)(Math.Pow(TestImages.Scene(10, 4, 0) * 250 / 60, 1 / 2.2) * 255 + 0.5), px.R);
+                Assert.Equal((int)(TestImages.Level(10, 4, 0, 60) + 0.5), px.R);
                 Assert.True(px.R > px.G && px.G > px.B);
             }
         }

@@ -23,10 +23,13 @@ namespace DorveDex.Tests
             return folder;
         }
 
+        /// <summary>Light that makes a full-scale sample in a 1 s shot.</summary>
+        public const double Gain = 20;
+
         /// <summary>Linear light of the scene at (x, y) in colour c (0 red, 1 green, 2 blue).</summary>
         public static double Scene(int x, int y, int c)
         {
-            double light = Math.Exp(6.0 * x / W - 3) * (((x / 8 + y / 8) % 2 == 0) ? 1.0 : 0.4);
+            double light = Math.Exp(6.0 * x / W - 3) * (((x / 10 + y / 10) % 2 == 0) ? 1.0 : 0.25);
             return light * (1.0 - 0.2 * c);
         }
 
@@ -44,7 +47,7 @@ namespace DorveDex.Tests
                     for (int c = 0; c < 3; c++)
                     {
                         double light = (ghost && x >= 20 && x < 32 && y >= 12 && y < 24) ? 0.02 : Scene(x - shift, y, c);
-                        double v = Math.Min(1.0, Math.Pow(light * 250.0 / den, 1 / 2.2));
+                        double v = Math.Min(1.0, Math.Pow(light * Gain / den, 1 / 2.2));
                         long at = ((long)y * stride + x * 3 + 2 - c) * bytes;
                         if (bytes == 1)
                             buf.SetByte(at, (byte)(v * 255 + 0.5));
@@ -58,6 +61,12 @@ namespace DorveDex.Tests
             photo.ImageBuffer = buf;
             photo.ExifBuffer = Exif(den, "TestCam 1", new DateTime(2021, 5, 4, 10, 20, 30));
             return photo;
+        }
+
+        /// <summary>The sample (0..255) that a shot at 1/den s holds at (x, y) in colour c.</summary>
+        public static double Level(int x, int y, int c, int den)
+        {
+            return 255 * Math.Min(1.0, Math.Pow(Scene(x, y, c) * Gain / den, 1 / 2.2));
         }
 
         /// <summary>An EXIF buffer: 1/den s (none when den is 0), f/8, ISO 100, a model and a time.</summary>
@@ -169,7 +178,7 @@ namespace DorveDex.Tests
                     for (int y = 0; y < H; y++)
                         for (int x = 0; x < W; x++)
                         {
-                            double v = Math.Min(1.0, Math.Pow(Scene(x, y, c) * 250.0 / den, 1 / 2.2));
+                            double v = Level(x, y, c, den) / 255;
                             if (bps == 8) s.Write((byte)(v * 255 + 0.5)); else be16((int)(v * 65535 + 0.5));
                         }
             }

@@ -377,8 +377,8 @@ namespace AldeFen.Processing
             EExposureInfo expoDefault = ExifMissing();
 
             // Exposure values are estimated from image medians only when this option is on and the
-            // EXIF exposure info is complete.
-            if (GuessMultipleEV && expoDefault == EExposureInfo.Ok)
+            // EXIF exposure info is missing or can't tell the shots apart.
+            if (GuessMultipleEV && expoDefault != EExposureInfo.Ok)
             {
                 int[]  num = new int[NbImages];
                 resultCode = InteropPM.ImageMedian(NbImages, w, h, w * spp, spp, bpsIn, imagesBuffer, num);

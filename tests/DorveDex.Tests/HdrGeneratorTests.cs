@@ -1,0 +1,106 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using AldeFen;
+using AldeFen.Processing;
+using Photomatix.Misc;
+using Xunit;
+
+namespace DorveDex.Tests
+{
+    /// <summary>Merging bracketed exposures into an HDR image.</summary>
+    public class HdrGeneratorTests
+    {
+        private readonly string folder = TestImages.NewFolder();
+        private static readonly int[] Dens = { 250, 60, 15 };
+
+        /// <summary>The calculation thumbnails the program merges for its preview plate.</summary>
+        private static PhotoImage[] Thumbnails(string[] files)
+        {
+            return files.Select(f =>
+            {
+                var element = new ImageBrowserElement(new PhotoImage(f, false), new Size(100, 75));
+                element.LoadThumbnail();
+                return element.CalculationImage;
+            }).ToArray();
+        }
+
+        /// <summary>A generator set up as the program's preview plate sets it.</summary>
+        private static HdrGenerator PreviewPlateGenerator(PhotoImage[] inputs)
+        {
+            var generator = new HdrGenerator();
+            generator.IsIntegre = false;
+            generator.DisposeInput = false;
+            generator.ResizeInputImagesAfterAlign = false;
+            generator.InputPhotos = inputs;
+            generator.AlignImages = true;
+            generator.AlignmentCrop = true;
+            generator.AlignmentType = EAlignmentType.Sharp;
+            generator.UseGlobalBuffer = false;
+            generator.DisposeBufferOnDisk = false;
+            generator.GuessMultipleEV = true;
+            return generator;
+        }
+
+        /// <summary>Light at (x, y) of the merged image over light at (xr, yr), red.</summary>
+        private static double Ratio(PhotoImage hdr, int x, int y, int xr, int yr, int c = 0)
+        {
+            return TestImages.HdrPixel(hdr, x, y)[c] / TestImages.HdrPixel(hdr, xr, yr)[c];
+        }
+
+        [Fact]
+        public void Merge_BracketedShots_AsThePreviewPlateDoes_KeepsTheSceneLight()
+        {
+            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "b", Dens)));
+            Assert.True(generator.ExecuteProcess());
+            PhotoImage hdr = generator.OutputPhoto;
+            Assert.NotNull(hdr);
+            Assert.Equal(32, hdr.BitsPerSample);
+            Assert.Equal(new Size(TestImages.W, TestImages.H), hdr.Size);
+            // (40,4) is clipped in the longest shot and (1,12) nearly black in the shortest: the
+            // merged image holds both in the scene's proportion.
+            double expected = TestImages.Scene(40, 4, 0) / TestImages.Scene(1, 12, 0);
+            Assert.InRange(Ratio(hdr, 40, 4, 1, 12) / expected, 0.85, 1.15);
+            // The merge keeps the channel order of the photos it was given (blue first here).
+            double[] px = TestImages.HdrPixel(hdr, 20, 20);
+            Assert.InRange(px[0] / px[2], 0.55, 0.65);
+        }
+
+        [Fact]
+        public void Merge_ShotsWithoutExif_GuessesTheirExposures()
+        {
+            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "n", Dens, 0, false)));
+            generator.ExecuteProcess();
+            double expected = TestImages.Scene(40, 4, 0) / TestImages.Scene(1, 12, 0);
+            Assert.InRange(Ratio(generator.OutputPhoto, 40, 4, 1, 12, 2) / expected, 0.9, 1.1);
+        }
+
+        [Theory]
+        [InlineData(EAlignmentType.Sharp)]
+        [InlineData(EAlignmentType.TripodShot)]
+        public void Merge_ShiftedShots_AlignsThemAndCropsToTheCommonArea(EAlignmentType type)
+        {
+            // Each shot is 2 pixels right of the one before; the middle one is the reference.
+            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "s", Dens, 2)));
+            generator.AlignmentType = type;
+            generator.ExecuteProcess();
+            PhotoImage hdr = generator.OutputPhoto;
+            Assert.Equal(new Size(TestImages.W - 4, TestImages.H), hdr.Size);
+            // The crop leaves the scene where it was in the first shot. Across the edge of two
+            // blocks the light jumps as in the scene: unaligned shots would smear it.
+            Assert.InRange(Ratio(hdr, 20, 20, 18, 20, 2) / (TestImages.Scene(20, 20, 0) / TestImages.Scene(18, 20, 0)), 0.9, 1.1);
+        }
+
+        [Fact]
+        public void Merge_ShotsWithExif_UsesTheirExposuresNotGuesses()
+        {
+            // Most of the longest shot is clipped: its median says little of its exposure.
+            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "x", new[] { 60, 15, 4 })));
+            generator.AlignImages = false;
+            generator.ExecuteProcess();
+            double expected = TestImages.Scene(40, 4, 0) / TestImages.Scene(1, 12, 0);
+            Assert.InRange(Ratio(generator.OutputPhoto, 40, 4, 1, 12, 2) / expected, 0.9, 1.1);
+        }
+    }
+}
