@@ -1016,6 +1016,7 @@ namespace AldeFen
                                 // The bitmap is cleared to black for each image so only this
                                 // image's contours end up white.
                                 graphics.FillRectangle(editBrush, r);
+                                Array.Clear(mask, 0, mask.Length);
                                 int offset = 0;
                                 for(int i=0; i<cIndexes.Length; i++)
                                 {

@@ -102,5 +102,58 @@ namespace DorveDex.Tests
             double expected = TestImages.Scene(40, 4, 0) / TestImages.Scene(1, 12, 0);
             Assert.InRange(Ratio(generator.OutputPhoto, 40, 4, 1, 12, 2) / expected, 0.9, 1.1);
         }
+
+        private static readonly Rectangle GhostA = new Rectangle(20, 12, 12, 12), GhostB = new Rectangle(44, 30, 10, 10);
+
+        /// <summary>Light at the centre of a ghost's square against the scene there, both over a pixel away from ghosts.</summary>
+        private static double GhostLight(PhotoImage hdr, Rectangle ghost)
+        {
+            int x = ghost.X + ghost.Width / 2, y = ghost.Y + ghost.Height / 2;
+            return Ratio(hdr, x, y, 5, 25, 2) / (TestImages.Scene(x, y, 0) / TestImages.Scene(5, 25, 0));
+        }
+
+        /// <summary>A generator set up as the batch preview sets one up for a set, on the photos of files.</summary>
+        private static HdrGenerator SetGenerator(string[] files)
+        {
+            var generator = new HdrGenerator();
+            generator.InputPhotos = files.Select(f => new PhotoImage(f, false)).ToArray();
+            generator.AlignImages = false;
+            generator.IsPreview = true;
+            return generator;
+        }
+
+        [Theory]
+        [InlineData(EGhostingType.NoGhostReduction, false)]
+        [InlineData(EGhostingType.Movement, true)]
+        public void Merge_ShotWithAGhost_RemovesItWhenDeghosting(EGhostingType type, bool removed)
+        {
+            // Something moved through the longest shot only.
+            var files = TestImages.Set(folder, "g", Dens, 0, true, new[] { Rectangle.Empty, Rectangle.Empty, GhostA });
+            var generator = SetGenerator(files);
+            generator.GhostingType = type;
+            generator.GhostingStrength = 1;
+            Assert.True(generator.ExecuteProcess());
+            double light = GhostLight(generator.OutputPhoto, GhostA);
+            if (removed)
+                Assert.InRange(light, 0.9, 1.1);
+            else
+                Assert.InRange(light, 0, 0.85);
+        }
+
+        [Fact]
+        public void Merge_GhostMaskFile_TakesEachMarkedAreaFromItsShot()
+        {
+            // Ghosts in the longest shot (A) and the middle one (B): the mask file takes A from the
+            // middle shot and B from the shortest. Its y counts up from the bottom.
+            var files = TestImages.Set(folder, "m", Dens, 0, true, new[] { Rectangle.Empty, GhostB, GhostA });
+            string mask = Path.Combine(folder, "ghosts.txt");
+            File.WriteAllLines(mask, new[] { "64 48", "1 17 39 35 39 35 21 17 21", "0 41 21 57 21 57 5 41 5" });
+            var generator = SetGenerator(files);
+            generator.GhostingType = EGhostingType.ImportGhostMapFile;
+            generator.GhostingMaskFile = mask;
+            Assert.True(generator.ExecuteProcess());
+            Assert.InRange(GhostLight(generator.OutputPhoto, GhostA), 0.9, 1.1);
+            Assert.InRange(GhostLight(generator.OutputPhoto, GhostB), 0.9, 1.1);
+        }
     }
 }

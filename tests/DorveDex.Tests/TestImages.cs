@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Text;
 using AldeFen;
@@ -35,9 +36,9 @@ namespace DorveDex.Tests
 
         /// <summary>
         /// The scene shot at 1/den s, f/8, ISO 100 (kept in the EXIF buffer), moved right by shift
-        /// pixels; a ghost puts a dark square at (20,12)-(32,24).
+        /// pixels; a ghost is a dark object that only this shot caught.
         /// </summary>
-        public static PhotoImage Photo(int den, int bps = 8, int shift = 0, bool ghost = false, int w = W, int h = H)
+        public static PhotoImage Photo(int den, int bps = 8, int shift = 0, Rectangle ghost = default(Rectangle), int w = W, int h = H)
         {
             var photo = new PhotoImage(w, h, 3, bps);
             int stride = photo.RowStride, bytes = bps / 8;
@@ -46,7 +47,7 @@ namespace DorveDex.Tests
                 for (int x = 0; x < w; x++)
                     for (int c = 0; c < 3; c++)
                     {
-                        double light = (ghost && x >= 20 && x < 32 && y >= 12 && y < 24) ? 0.02 : Scene(x - shift, y, c);
+                        double light = ghost.Contains(x, y) ? 0.005 : Scene(x - shift, y, c);
                         double v = Math.Min(1.0, Math.Pow(light * Gain / den, 1 / 2.2));
                         long at = ((long)y * stride + x * 3 + 2 - c) * bytes;
                         if (bytes == 1)
@@ -148,11 +149,11 @@ namespace DorveDex.Tests
         }
 
         /// <summary>Bracketed shots of the scene saved as JPEGs, prefix1.jpg..., one per exposure.</summary>
-        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true)
+        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true, Rectangle[] ghosts = null)
         {
             var files = new string[dens.Length];
             for (int i = 0; i < dens.Length; i++)
-                using (var p = Photo(dens[i], 8, i * shift))
+                using (var p = Photo(dens[i], 8, i * shift, ghosts == null ? Rectangle.Empty : ghosts[i]))
                 {
                     if (!withExif) p.ExifBuffer = null;
                     files[i] = Save(p, Path.Combine(folder, prefix + (i + 1) + ".jpg"), EImageFormatType.JPEG);
