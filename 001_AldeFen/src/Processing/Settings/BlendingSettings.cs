@@ -20,10 +20,12 @@ namespace AldeFen.Processing.Settings
         #region Preset SettingsFilename Constants
 
         public enum EFusionAdjustBuiltinPreset
-        { FusionAdjusted, Surreal2, MonochromeNatural, Painterly5, Soft4 }
+        { FusionAdjusted, Surreal2, MonochromeNatural, Painterly5, Soft4,
+          // Second names the program's preview window uses.
+          Optimizer1 = Painterly5, Default = Surreal2, Use1Image = Soft4, BlackAndWhite = MonochromeNatural, Optimizer2 = FusionAdjusted }
 
         public enum EFusionRealisticBuiltinPreset
-        { Interior2 }
+        { Interior2, RealEstate1 = Interior2 }
 
         /// <summary>
         /// Order must match EFusionAdjustBuiltinPreset, since the enum value indexes this array.

@@ -39,7 +39,11 @@ namespace AldeFen.Processing.Settings
             Enhanced = 17,
             BlackAndWhite = 18,
             BlackAndWhite2 = 19,
-            MonochromeArtistic = 20
+            MonochromeArtistic = 20,
+            // Second names the program's preview window uses.
+            Painterly1 = Painterly, Surreal1 = Surreal, Grunge1 = Grunge, Creative1 = Creative, Soft1 = SoftDE,
+            Smooth1 = SmoothSkies, Smooth2 = SmoothSkies2, BlackAndWhite1 = BlackAndWhite,
+            BlackAndWhite3 = MonochromeArtistic, REOptimizer1 = Natural
         }
 
         /// <summary>
@@ -94,7 +98,9 @@ namespace AldeFen.Processing.Settings
         public enum EToneCompressorBuiltinPreset
         {
             Deep = 0,
-            MonochromePhotographic = 1
+            MonochromePhotographic = 1,
+            // Second names the program's preview window uses.
+            Default = Deep, BlackAndWhite = MonochromePhotographic
         }
 
         public static readonly string[] BuiltinPresetFilesToneCompressor =
@@ -114,7 +120,9 @@ namespace AldeFen.Processing.Settings
             Vibrant = 1,
             Enhanced2 = 2,
             Interior3 = 3,
-            BlackAndWhite3 = 4
+            BlackAndWhite3 = 4,
+            // Second names the program's preview window uses.
+            Default = Vibrant, Optimizer2 = Enhanced2, BlackAndWhite = BlackAndWhite3, OptimizerArchitecture = Interior3
         }
 
         public static readonly string[] BuiltinPresetFilesContrastOptimizer =
@@ -148,7 +156,9 @@ namespace AldeFen.Processing.Settings
             Realistic2 = 0,
             Interior4 = 1,
             Vibrant2 = 2,
-            RealisticBW = 3
+            RealisticBW = 3,
+            // Second names the program's preview window uses.
+            RealisticAlternative1 = Realistic2, Vibrant = Vibrant2, BlackAndWhite = RealisticBW, RealEstate = Interior4
         }
 
         public static readonly string[] BuiltinPresetFilesToneBalancer =
