@@ -407,7 +407,7 @@ namespace DorveDex
             touchSupport = new TouchSupport(this, WndProc);
             touchSupport.TouchConfigurationChanged += OnTouchConfigurationChanged;
 
-            tabletResizedControls = new[]
+            tabletResizedControls = new Control[]
                                         {
                                             btnNext,
                                             btnBrowse,
@@ -417,7 +417,7 @@ namespace DorveDex
                                             this
                                         };
 
-            tabletMovedControls = new[]
+            tabletMovedControls = new Control[]
                                       {
                                           btnNext,
                                           btnBrowse,
@@ -1470,6 +1470,15 @@ namespace DorveDex
 
             SetProgressText("");
 
+            // No preview was made yet (the first one failed or found no checked photo): there is
+            // nothing to place or show, only the counter to balance.
+            if (resImage == null)
+            {
+                Interlocked.Decrement(ref backgroundLoaders);
+                if (backgroundLoaders == 0) btnReset.Enabled = true;
+                return;
+            }
+
             // The size is scaled by the horizontal ratio, matching the zoom factor set next, so
             // the displayed image fills the control.
             previewImage.Size = new Size((int)(resImage.Width * GraphicsUtils.DpiRatioX), (int)(resImage.Height * GraphicsUtils.DpiRatioX));
@@ -1696,7 +1705,8 @@ namespace DorveDex
                 MessageBox.Show(errMsg1);
             }
 
-            int loadCount = (int)e.Result;
+            // After an error the worker left no result: nothing counts as loaded.
+            int loadCount = e.Error == null ? (int)e.Result : 0;
             if (badImages != null)
             {
                 StringBuilder errImgText = new StringBuilder(DynamicText.TextErrorLoadingSomeImages);

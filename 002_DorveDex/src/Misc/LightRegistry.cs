@@ -72,6 +72,7 @@ namespace DorveDex.Misc
         public static bool SelectSingleThumbnail
         {
             get { return GetInt("SelectSingleThumbnail", 1) != 0; }
+            set { SetValue("SelectSingleThumbnail", value ? 1 : 0); }
         }
 
         /// <summary>
@@ -80,6 +81,7 @@ namespace DorveDex.Misc
         public static bool SlidersAreRealtime
         {
             get { return GetInt("SlidersAreRealtime", 0) != 0; }
+            set { SetValue("SlidersAreRealtime", value ? 1 : 0); }
         }
 
         public static bool CropRatioIsFixed
@@ -125,6 +127,14 @@ namespace DorveDex.Misc
         {
             get { return GetInt("PreviewZoom", 0); }
             set { SetValue("PreviewZoom", value); }
+        }
+
+        /// <summary>
+        /// Stores a preference that RegistryAccess reads (it reads the same key).
+        /// </summary>
+        public static void SetPreference(string name, int value)
+        {
+            SetValue(name, value);
         }
 
         private static object GetValue(string name, object defaultValue)

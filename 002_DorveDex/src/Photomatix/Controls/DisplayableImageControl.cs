@@ -57,7 +57,10 @@ namespace Photomatix.Controls
         {
             PhotoImage copy = new PhotoImage(img);
             copy.ImageBuffer = img.GetImageBufferCopy();
-            Bitmap bmp = copy.GetAsBitmap();
+            Bitmap bmp;
+            // Kept at 32 bits: Mono draws nothing of a 24-bit bitmap through a double buffer.
+            using (Bitmap flat = copy.GetAsBitmap())
+                bmp = new Bitmap(flat);
 
             ReleaseImage();
             photo = copy;
