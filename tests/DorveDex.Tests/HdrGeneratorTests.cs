@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using AldeFen;
 using AldeFen.Processing;
+using AldeFen.Processing.Settings;
 using Photomatix.Misc;
 using Xunit;
 
@@ -154,6 +155,63 @@ namespace DorveDex.Tests
             Assert.True(generator.ExecuteProcess());
             Assert.InRange(GhostLight(generator.OutputPhoto, GhostA), 0.9, 1.1);
             Assert.InRange(GhostLight(generator.OutputPhoto, GhostB), 0.9, 1.1);
+        }
+
+        /// <summary>Spread of the merged light against the scene's over a bright block (where the shortest shot counts most).</summary>
+        private static double Noise(PhotoImage hdr)
+        {
+            var r = new System.Collections.Generic.List<double>();
+            for (int y = 1; y < 9; y++)
+                for (int x = 41; x < 49; x++)
+                    r.Add(TestImages.HdrPixel(hdr, x, y)[2] / TestImages.Scene(x, y, 0));
+            double mean = r.Average();
+            return Math.Sqrt(r.Sum(v => (v - mean) * (v - mean)) / r.Count) / mean;
+        }
+
+        [Theory]
+        [InlineData(ENoiseReductionType.EnhanceDetails)]
+        [InlineData(ENoiseReductionType.GenerateHDR)]
+        public void Merge_NoisyShots_ReducesTheNoise(ENoiseReductionType type)
+        {
+            var files = TestImages.Set(folder, "z", Dens, 0, true, null, 0.04);
+            var plain = SetGenerator(files);
+            plain.ExecuteProcess();
+            var generator = SetGenerator(files);
+            generator.ReduceNoise = type;
+            generator.NoiseReductionStrength = 100;
+            generator.ExecuteProcess();
+            Assert.InRange(Noise(generator.OutputPhoto), 0, 0.7 * Noise(plain.OutputPhoto));
+        }
+
+        [Fact]
+        public void Merge_RawShots_TakesEachShotsWhiteBalance()
+        {
+            var generator = SetGenerator(TestImages.RawSet(folder, "w", Dens));
+            generator.WhiteBalancesToUse = new WhiteBalanceInfos(generator);
+            // Only the over-exposed shot is balanced for tungsten light, which turns it blue.
+            generator.WhiteBalancesToUse.ApplyWhiteBalance(EWhiteBalance.Tungsten, 0, false, false, true);
+            Assert.True(generator.ExecuteProcess());
+            PhotoImage hdr = generator.OutputPhoto;
+            // Raws merge in R, G, B order. The dark block at (1,12) comes mostly from the long
+            // shot; the bright one at (44,4) only from the others, where the long one is clipped.
+            Func<int, int, double> blueOverRed = (x, y) => TestImages.HdrPixel(hdr, x, y)[2] / TestImages.HdrPixel(hdr, x, y)[0];
+            Assert.InRange(blueOverRed(1, 12), 0.6 * 1.3, 0.6 * 3);
+            Assert.InRange(blueOverRed(44, 4), 0.6 * 0.9, 0.6 * 1.1);
+        }
+
+        [Fact]
+        public void WhiteBalanceInfos_ShotsOutOfOrder_RankAndLabelEachShotByItsOwnExposure()
+        {
+            var generator = new HdrGenerator();
+            generator.InputPhotos = new[] { 60, 85, 15 }.Select(d => TestImages.Photo(d)).ToArray();
+            var infos = new WhiteBalanceInfos(generator);
+            Assert.Equal(new[] { EEXposureSide.Normal, EEXposureSide.Under, EEXposureSide.Over },
+                         Enumerable.Range(0, 3).Select(i => infos.GetWhiteBalanceForPhoto(i).ExposureSide).ToArray());
+            // Ranked by exposure, the shots come 1, 0, 2.
+            Assert.Same(infos.GetWhiteBalanceForPhoto(1), infos[0]);
+            Assert.Same(infos.GetWhiteBalanceForPhoto(0), infos[1]);
+            Assert.Same(infos.GetWhiteBalanceForPhoto(2), infos[2]);
+            Assert.Equal(new[] { "0", "-  1/2", "+2" }, Enumerable.Range(0, 3).Select(i => infos.GetWhiteBalanceForPhoto(i).ToString()));
         }
     }
 }

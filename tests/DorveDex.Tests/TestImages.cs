@@ -36,9 +36,10 @@ namespace DorveDex.Tests
 
         /// <summary>
         /// The scene shot at 1/den s, f/8, ISO 100 (kept in the EXIF buffer), moved right by shift
-        /// pixels; a ghost is a dark object that only this shot caught.
+        /// pixels; a ghost is a dark object that only this shot caught; noise adds up to that much
+        /// (of full scale) either way to each sample.
         /// </summary>
-        public static PhotoImage Photo(int den, int bps = 8, int shift = 0, Rectangle ghost = default(Rectangle), int w = W, int h = H)
+        public static PhotoImage Photo(int den, int bps = 8, int shift = 0, Rectangle ghost = default(Rectangle), double noise = 0, int w = W, int h = H)
         {
             var photo = new PhotoImage(w, h, 3, bps);
             int stride = photo.RowStride, bytes = bps / 8;
@@ -49,6 +50,8 @@ namespace DorveDex.Tests
                     {
                         double light = ghost.Contains(x, y) ? 0.005 : Scene(x - shift, y, c);
                         double v = Math.Min(1.0, Math.Pow(light * Gain / den, 1 / 2.2));
+                        if (noise > 0)
+                            v = Math.Max(0, Math.Min(1, v + noise * (((x * 7919 + y * 104729 + c * 1299709 + den) * 2654435761L % 1000) / 500.0 - 1)));
                         long at = ((long)y * stride + x * 3 + 2 - c) * bytes;
                         if (bytes == 1)
                             buf.SetByte(at, (byte)(v * 255 + 0.5));
@@ -149,14 +152,31 @@ namespace DorveDex.Tests
         }
 
         /// <summary>Bracketed shots of the scene saved as JPEGs, prefix1.jpg..., one per exposure.</summary>
-        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true, Rectangle[] ghosts = null)
+        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true, Rectangle[] ghosts = null, double noise = 0)
         {
             var files = new string[dens.Length];
             for (int i = 0; i < dens.Length; i++)
-                using (var p = Photo(dens[i], 8, i * shift, ghosts == null ? Rectangle.Empty : ghosts[i]))
+                using (var p = Photo(dens[i], 8, i * shift, ghosts == null ? Rectangle.Empty : ghosts[i], noise))
                 {
                     if (!withExif) p.ExifBuffer = null;
                     files[i] = Save(p, Path.Combine(folder, prefix + (i + 1) + ".jpg"), EImageFormatType.JPEG);
+                }
+            return files;
+        }
+
+        /// <summary>
+        /// Bracketed raws: the library's own DNGs of the scene, prefix1.dng..., their EXIF copied
+        /// from a JPEG of the same shot, as results take it from their sources.
+        /// </summary>
+        public static string[] RawSet(string folder, string prefix, int[] dens)
+        {
+            var files = new string[dens.Length];
+            for (int i = 0; i < dens.Length; i++)
+                using (var shot = Photo(dens[i]))
+                using (var raw = Photo(dens[i], 16))
+                {
+                    raw.SourceImageFileForMetaData = Save(shot, Path.Combine(folder, prefix + (i + 1) + "-exif.jpg"), EImageFormatType.JPEG);
+                    files[i] = Save(raw, Path.Combine(folder, prefix + (i + 1) + ".dng"), EImageFormatType.DRDNG);
                 }
             return files;
         }

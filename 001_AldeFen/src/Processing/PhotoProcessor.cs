@@ -931,7 +931,7 @@ namespace AldeFen.Processing
       int _previewWidth = previewSize.Width;
       int _previewHeight = previewSize.Height;
       long inputFrameSize = (long)_iMax * _spp * _jMax * (_bps >> 3);
-      long frameSize = (_previewWidth * _spp) * _previewHeight;
+      long frameSize = (long)_previewWidth * _spp * _previewHeight * (_bps >> 3);
 
       int _expoIndex = 0;
       int r = 0;

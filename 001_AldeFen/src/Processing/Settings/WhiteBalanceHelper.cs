@@ -83,6 +83,8 @@ namespace AldeFen.Processing.Settings
             var sign = "";
             if (ii > 0)
                 sign = "+";
+            else if (ii < 0 && intPart == 0)
+                sign = "-";
             var wholeString = String.Format("{0}", intPart);
             // A zero whole part with a fraction is printed as a space, so 0.33 shows as "+ 1/3"
             // rather than "+0 1/3".

@@ -111,7 +111,7 @@ namespace AldeFen.Processing.Settings
                 {
                     ValueEV = deltaEV,
                     ExposureSide = exposureSide,
-                    IndexOrderByIncreasingEV = deltaOrder[iPhoto],
+                    IndexOrderByIncreasingEV = Array.IndexOf(deltaOrder, iPhoto),
                     WhiteBalance = new WhiteBalanceValue()
                 };
 
