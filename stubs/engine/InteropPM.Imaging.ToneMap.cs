@@ -282,8 +282,9 @@ namespace AldeFen
         /// <summary>
         /// Blends inOut (rowOut samples at bpsOut) with a source: with several frames (packed, rowIn
         /// samples at bpsIn) the one whose relative EV is nearest to prm[52], with one the RGBE image
-        /// shown at 2^prm[52], gamma 2.2. The opacity is prm[51] (0..100); isBGR reverses the source's
-        /// channels. Returns 0 when there is nothing to blend.
+        /// shown at 2^prm[52], gamma 2.2. The opacity is prm[51] (0..100). isBGR says the sources are
+        /// in BGR order, as results are; RGB sources (0: an RGBE image) have their channels reversed.
+        /// Returns 0 when there is nothing to blend.
         /// </summary>
         public static int pm_blend(int nbProc, InteropPMStructs.dim_param_struct d, int nEV, float[] prm, float[] relEV,
                                    PBuffer localMap, PBuffer sources, PBuffer inOut)
@@ -306,7 +307,7 @@ namespace AldeFen
                 for (int i = 0; i < s.Length; i++) s[i] = Math.Min(1f, ImgOps.Pow(s[i] * e, 1f / 2.2f));
             }
             for (int i = 0; i < o.Length; i++)
-                o[i] += alpha * (s[d.isBGR != 0 ? i - i % 3 + 2 - i % 3 : i] - o[i]);
+                o[i] += alpha * (s[d.isBGR != 0 ? i : i - i % 3 + 2 - i % 3] - o[i]);
             ImgOps.Write(o, inOut, 0, w, h, d.rowOut, d.spp, d.bpsOut, false);
             return 1;
         }

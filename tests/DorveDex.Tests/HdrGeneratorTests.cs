@@ -14,10 +14,10 @@ namespace DorveDex.Tests
     public class HdrGeneratorTests
     {
         private readonly string folder = TestImages.NewFolder();
-        private static readonly int[] Dens = { 250, 60, 15 };
+        internal static readonly int[] Dens = { 250, 60, 15 };
 
         /// <summary>The calculation thumbnails the program merges for its preview plate.</summary>
-        private static PhotoImage[] Thumbnails(string[] files)
+        internal static PhotoImage[] Thumbnails(string[] files)
         {
             return files.Select(f =>
             {
@@ -28,7 +28,7 @@ namespace DorveDex.Tests
         }
 
         /// <summary>A generator set up as the program's preview plate sets it.</summary>
-        private static HdrGenerator PreviewPlateGenerator(PhotoImage[] inputs)
+        internal static HdrGenerator PreviewPlateGenerator(PhotoImage[] inputs)
         {
             var generator = new HdrGenerator();
             generator.IsIntegre = false;
