@@ -12,15 +12,26 @@ namespace AldeFen
         private static partial class ImgOps
         {
             /// <summary>
-            /// The frames of a fusion (nb packed frames of rowIn samples at bpsIn) as 0..1 values,
+            /// The frames of a fusion (nb packed frames of rowIn samples at bpsIn) as 0..1 RGB values,
             /// for the hImage rows that the result at resOff starts with (a brush stroke renders a band).
+            /// isBGR says the frames, and so the result, are in BGR order: they are read in reverse
+            /// here and written back in reverse (FusionWrite), so a fusion keeps their order.
             /// </summary>
             public static float[][] Frames(PBuffer imgs, int nb, InteropPMStructs.dim_param_struct d, long resOff)
             {
                 long rowOut = (long)d.rowOut * (d.bpsOut >> 3), row = (long)d.rowIn * (d.bpsIn >> 3);
                 long top = rowOut > 0 ? resOff / rowOut : 0, frame = top > 0 ? imgs.Length / nb : row * d.hImage;
                 var f = new float[nb][];
-                for (int k = 0; k < nb; k++) f[k] = Read(imgs, k * frame + top * row, d.wImage, d.hImage, d.rowIn, d.spp, d.bpsIn);
+                for (int k = 0; k < nb; k++)
+                {
+                    f[k] = Read(imgs, k * frame + top * row, d.wImage, d.hImage, d.rowIn, d.spp, d.bpsIn);
+                    for (int i = 0; d.isBGR != 0 && i < f[k].Length; i += 3)
+                    {
+                        float r = f[k][i + 2];
+                        f[k][i + 2] = f[k][i];
+                        f[k][i] = r;
+                    }
+                }
                 return f;
             }
 

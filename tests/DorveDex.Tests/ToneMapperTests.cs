@@ -135,5 +135,22 @@ namespace DorveDex.Tests
                 Assert.InRange(TestImages.Sample(tm.OutputPhoto, 5, 25, c), 255 * Math.Pow(4 * TestImages.Scene(5, 25, c), 1 / 2.2) - 3,
                                255 * Math.Pow(4 * TestImages.Scene(5, 25, c), 1 / 2.2) + 3);
         }
+
+        [Fact]
+        public void ToneMap_BlendedWithTheShots_ShowsTheShotNearestTheChosenEV()
+        {
+            var generator = HdrGeneratorTests.PreviewPlateGenerator(HdrGeneratorTests.Thumbnails(TestImages.Set(folder, "e", HdrGeneratorTests.Dens)));
+            generator.ExecuteProcess();
+            var mapper = PlateMapper(generator.OutputPhoto);
+            mapper.CurrentSettings.SetDefault();
+            mapper.CurrentSettings.BlendOpacity = 100;
+            mapper.CurrentSettings.BlendRelativeEV = 2;
+            mapper.BlendingSourceImages = generator.InputPhotosBuffer;
+            mapper.RelativeEV = new float[] { -2, 0, 2 };
+            Assert.True(mapper.ExecuteProcess());
+            // Fully opaque, the longest shot (+2 EV) shows as it is.
+            for (int c = 0; c < 3; c++)
+                Assert.InRange(TestImages.Sample(mapper.OutputPhoto, 5, 25, c), TestImages.Level(5, 25, c, 15) - 3, TestImages.Level(5, 25, c, 15) + 3);
+        }
     }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using AldeFen;
+using AldeFen.Processing;
+using AldeFen.Processing.Settings;
+using Photomatix.Misc;
+using Xunit;
+
+namespace DorveDex.Tests
+{
+    /// <summary>Fusing bracketed exposures without an HDR image.</summary>
+    public class BlenderTests
+    {
+        private readonly string folder = TestImages.NewFolder();
+
+        [Theory]
+        [InlineData(EBlendingType.Fusion)]
+        [InlineData(EBlendingType.Intensive)]
+        [InlineData(EBlendingType.HighSpeedPreview)]
+        [InlineData(EBlendingType.TwoImagesMixing)]
+        [InlineData(EBlendingType.BrushAverage)]
+        [InlineData(EBlendingType.RealisticFusion)]
+        public void Fuse_EachBlendingType_AsThePresetThumbnailsDo_RendersTheScene(EBlendingType type)
+        {
+            var blender = new Blender();
+            blender.InputPhotos = TestImages.Set(folder, "f", HdrGeneratorTests.Dens).Select(f => new PhotoImage(f, false)).ToArray();
+            blender.AlignImages = false;
+            blender.IsPreview = true;
+            blender.ApplySettings(new BlendingSettings(type, XmpSettings.ESettingsType.Default));
+            Assert.True(blender.ExecuteProcess());
+            ToneMapperTests.AssertRendersTheScene(blender.OutputPhoto, 8);
+        }
+
+        [Fact]
+        public void Fuse_FinalResult_Gives16BitsWithTheTrialMark()
+        {
+            var blender = new Blender(EBlendingType.Intensive);
+            blender.InputPhotos = TestImages.Set(folder, "i", HdrGeneratorTests.Dens).Select(f => new PhotoImage(f, false)).ToArray();
+            blender.AlignImages = false;
+            Assert.True(blender.ExecuteProcess());
+            ToneMapperTests.AssertRendersTheScene(blender.OutputPhoto, 16);
+            Assert.True(ToneMapperTests.HasWatermark(blender.OutputPhoto));
+        }
+    }
+}
