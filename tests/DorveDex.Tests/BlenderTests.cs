@@ -41,5 +41,25 @@ namespace DorveDex.Tests
             ToneMapperTests.AssertRendersTheScene(blender.OutputPhoto, 16);
             Assert.True(ToneMapperTests.HasWatermark(blender.OutputPhoto));
         }
+
+        [Fact]
+        public void Fuse_IntensivePreviewAtFullSize_LooksLikeTheFinalResult()
+        {
+            var files = TestImages.Set(folder, "p", HdrGeneratorTests.Dens);
+            PhotoImage[] results = new[] { true, false }.Select(preview =>
+            {
+                var blender = new Blender(EBlendingType.Intensive);
+                blender.InputPhotos = files.Select(f => new PhotoImage(f, false)).ToArray();
+                blender.AlignImages = false;
+                blender.IsPreview = preview;
+                blender.ExecuteProcess();
+                return blender.OutputPhoto;
+            }).ToArray();
+            double diff = 0;
+            for (int y = 0; y < 36; y++)
+                for (int x = 0; x < TestImages.W; x++)
+                    diff += Math.Abs(TestImages.Sample(results[0], x, y, 1) - TestImages.Sample(results[1], x, y, 1));
+            Assert.InRange(diff / (36 * TestImages.W), 0, 6);
+        }
     }
 }

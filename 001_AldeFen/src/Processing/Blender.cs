@@ -187,16 +187,15 @@ namespace AldeFen.Processing
 			int intensiveStrengthUsed = 5;
 			if (this.IsPreview && !this.isLoupe)
 			{
-				// The radius is scaled to preview size and then rounded up by comparing against
-				// the scaled value once more. For example, with radius 10 and ratio 0.25, the
-				// truncated result is 2.
-				intensiveRadiusUsed = (int)(intensiveRadiusUsed * previewToSourceRatio);
-				float f = intensiveRadiusUsed * this.previewToSourceRatio;
+				// The radius is scaled to preview size and rounded to the nearest whole value. For
+				// example, with radius 10 and ratio 0.25, 2.5 gives 2.
+				float f = intensiveRadiusUsed * this.PreviewToSourceRatio;
+				intensiveRadiusUsed = (int)f;
 				if (f - intensiveRadiusUsed > 0.5)
 					intensiveRadiusUsed++;
 				
-				intensiveStrengthUsed = (int)(intensiveStrengthUsed * this.previewToSourceRatio);
-				f = intensiveStrengthUsed * this.previewToSourceRatio;
+				f = intensiveStrengthUsed * this.PreviewToSourceRatio;
+				intensiveStrengthUsed = (int)f;
 				if (f - intensiveStrengthUsed > 0.5)
 					intensiveStrengthUsed++;
 
