@@ -169,14 +169,17 @@ namespace AldeFen
 
         #region Post-processing
 
-        /// <summary>Hue (0..255 for 0..360°), saturation and lightness of each pixel, 3 bytes per pixel.</summary>
+        /// <summary>
+        /// Hue (0..255 for 0..360°), saturation and lightness of each pixel, 3 bytes per pixel; x != 0
+        /// says the samples are in BGR order.
+        /// </summary>
         public static int get_hsl(int nbProc, int w, int h, int spp, int x, int rowStride, int bps, PBuffer src, PBuffer hslMap)
         {
             float[] c = ImgOps.Read(src, 0, w, h, rowStride, spp, bps);
             byte* m = Ptr(hslMap);
             for (int i = 0; i < w * h; i++)
             {
-                float r = c[3 * i], g = c[3 * i + 1], b = c[3 * i + 2];
+                float r = c[3 * i + (x != 0 ? 2 : 0)], g = c[3 * i + 1], b = c[3 * i + (x != 0 ? 0 : 2)];
                 float mx = Math.Max(r, Math.Max(g, b)), mn = Math.Min(r, Math.Min(g, b)), l = (mx + mn) / 2f;
                 float s = mx - mn <= 0f ? 0f : (mx - mn) / (1f - Math.Abs(2f * l - 1f) + 1e-6f);
                 m[3 * i] = (byte)(ImgOps.Hue(r, g, b) * 256 / 360);
@@ -190,11 +193,18 @@ namespace AldeFen
         /// Post adjustments in place: the 16-bit contrast curve on each sample, saturation scaled by
         /// 1 + satAdj[hue] (hue from the HSL map when given), then sharpening: the detail (value minus
         /// its blur over radius sharpen[1]) multiplied by sharpen[0] where it exceeds sharpen[2] levels.
+        /// x != 0 says the samples are in BGR order.
         /// </summary>
         public static int post_adj(int nbProc, int w, int h, int spp, int x, int rowStride, int bps, ushort[] lut16, float[] satAdj,
                                    float[] sharpen, PBuffer hslMap, PBuffer inOut)
         {
             float[] c = ImgOps.Read(inOut, 0, w, h, rowStride, spp, bps);
+            for (int i = 0; x != 0 && i < c.Length; i += 3)
+            {
+                float r = c[i + 2];
+                c[i + 2] = c[i];
+                c[i] = r;
+            }
             byte* m = hslMap == null ? null : Ptr(hslMap);
             for (int i = 0; i < w * h; i++)
             {
@@ -207,7 +217,7 @@ namespace AldeFen
             }
             if (sharpen != null && sharpen[0] > 0f)
                 ImgOps.Sharpen(c, w, h, sharpen[0] - 1f, Math.Max(1, (int)(sharpen[1] + 0.5f)), sharpen[2] / 255f);
-            ImgOps.Write(c, inOut, 0, w, h, rowStride, spp, bps, false);
+            ImgOps.Write(c, inOut, 0, w, h, rowStride, spp, bps, x != 0);
             return 1;
         }
 

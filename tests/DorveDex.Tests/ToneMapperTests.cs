@@ -80,7 +80,7 @@ namespace DorveDex.Tests
         }
 
         /// <summary>An HDR file of the scene (4 times its light) opened as the batch conversion opens one.</summary>
-        private PhotoImage HdrFile()
+        internal static PhotoImage HdrFile(string folder)
         {
             string file = Path.Combine(folder, "merged.hdr");
             using (var hdr = TestImages.Hdr(4.0))
@@ -89,7 +89,7 @@ namespace DorveDex.Tests
         }
 
         /// <summary>A final (not preview) tone mapper on a photo, set up as the batch conversion sets one.</summary>
-        private static ToneMapper FinalMapper(PhotoImage photo, ToneMappingSettings settings)
+        internal static ToneMapper FinalMapper(PhotoImage photo, ToneMappingSettings settings)
         {
             var tm = new ToneMapper(settings.Method);
             tm.ApplySettings(settings);
@@ -112,7 +112,7 @@ namespace DorveDex.Tests
         [Fact]
         public void ToneMap_FinalRender_Gives16BitsWithTheTrialMark()
         {
-            var tm = FinalMapper(HdrFile(), new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer, XmpSettings.ESettingsType.Default));
+            var tm = FinalMapper(HdrFile(folder), new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer, XmpSettings.ESettingsType.Default));
             Assert.True(tm.ExecuteProcess());
             AssertRendersTheScene(tm.OutputPhoto, 16);
             Assert.True(HasWatermark(tm.OutputPhoto));
@@ -124,7 +124,7 @@ namespace DorveDex.Tests
             // As the batch conversion blends a result with the HDR image it came from.
             var settings = new ToneMappingSettings(EToneMappingMethod.ContrastOptimizer, XmpSettings.ESettingsType.Default);
             settings.BlendOpacity = 100;
-            PhotoImage photo = HdrFile();
+            PhotoImage photo = HdrFile(folder);
             var tm = FinalMapper(photo, settings);
             Assert.True(tm.NeedsBlending);
             tm.BlendingSourceImages = photo.ImageBuffer.GetNewRef();
