@@ -37,7 +37,7 @@ namespace DorveDex.Tests
         /// <summary>
         /// The scene shot at 1/den s, f/8, ISO 100 (kept in the EXIF buffer), moved right by shift
         /// pixels; a ghost is a dark object that only this shot caught; noise adds up to that much
-        /// (of full scale) either way to each sample.
+        /// (of full scale) either way to each sample. Another size scales the scene to it.
         /// </summary>
         public static PhotoImage Photo(int den, int bps = 8, int shift = 0, Rectangle ghost = default(Rectangle), double noise = 0, int w = W, int h = H)
         {
@@ -48,7 +48,7 @@ namespace DorveDex.Tests
                 for (int x = 0; x < w; x++)
                     for (int c = 0; c < 3; c++)
                     {
-                        double light = ghost.Contains(x, y) ? 0.005 : Scene(x - shift, y, c);
+                        double light = ghost.Contains(x, y) ? 0.005 : Scene((x - shift) * W / w, y * H / h, c);
                         double v = Math.Min(1.0, Math.Pow(light * Gain / den, 1 / 2.2));
                         if (noise > 0)
                             v = Math.Max(0, Math.Min(1, v + noise * (((x * 7919 + y * 104729 + c * 1299709 + den) * 2654435761L % 1000) / 500.0 - 1)));
@@ -152,11 +152,12 @@ namespace DorveDex.Tests
         }
 
         /// <summary>Bracketed shots of the scene saved as JPEGs, prefix1.jpg..., one per exposure.</summary>
-        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true, Rectangle[] ghosts = null, double noise = 0)
+        public static string[] Set(string folder, string prefix, int[] dens, int shift = 0, bool withExif = true, Rectangle[] ghosts = null,
+                                   double noise = 0, int w = W, int h = H)
         {
             var files = new string[dens.Length];
             for (int i = 0; i < dens.Length; i++)
-                using (var p = Photo(dens[i], 8, i * shift, ghosts == null ? Rectangle.Empty : ghosts[i], noise))
+                using (var p = Photo(dens[i], 8, i * shift, ghosts == null ? Rectangle.Empty : ghosts[i], noise, w, h))
                 {
                     if (!withExif) p.ExifBuffer = null;
                     files[i] = Save(p, Path.Combine(folder, prefix + (i + 1) + ".jpg"), EImageFormatType.JPEG);

@@ -153,14 +153,14 @@ namespace AldeFen.Processing
 						}	
 
 						// A relative exposure value is formed as the aperture squared divided by
-						// the shutter time, scaled by the ISO when present. For example, f/8 at
-						// 1/125 s gives 64 / 0.008 = 8000.
+						// the shutter time, divided by the ISO (against 100) when present. For
+						// example, f/8 at 1/125 s gives 64 / 0.008 = 8000.
 						if (exifBuffer[1]>0 && exifBuffer[3]>0 && exptime>0)
 						{
 							// Calculate pixel size based on data stored in Exif
 							pixelsize=apertureh_tmp*apertureh_tmp / exptime;
 							if (exifBuffer[5] > 0)
-								pixelsize = (float)(pixelsize * exifBuffer[5] / 100f);
+								pixelsize = (float)(pixelsize * 100f / exifBuffer[5]);
 							pixelsizetab.Add(pixelsize);
 						}
 					} //end analyze exif                                           
