@@ -144,9 +144,6 @@ namespace AldeFen
                     // be disposed with tmpThumb.
                     preview = tmpThumb;
                     PhotoImage thumb = ApplyGammaToHdr(tmpThumb);
-                    // Safe despite preview pointing at the same object only if dispose leaves it
-                    // usable; calcThumb later keeps preview.
-                    tmpThumb.Dispose(); //non-gamma-adjusted version no longer needed
                     tmpThumb = thumb;
                 }
                 else

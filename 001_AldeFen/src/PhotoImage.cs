@@ -2785,9 +2785,8 @@ namespace AldeFen {
 
             int rowStride = this.w * this.spp;
             PBuffer newBuf = MemoryManager.AllocOptimal(this.ImageBuffer.Length / 2, false);
-            // The source rows are read as flat, with width*spp samples at 2 bytes each. This
-            // assumes no row padding in the 16-bit buffer.
-            InteropPM.from16to8copy(this.w, h, this.spp, this.w * this.spp * 2, this.ImageBuffer,0,newBuf,0);
+            // The rows are padded to the row stride, at 2 bytes a sample in and 1 out.
+            InteropPM.from16to8copy(this.w, h, this.spp, this.RowStride * 2, this.ImageBuffer,0,newBuf,0);
             // Assigning through ImageBuffer disposes the old 16-bit buffer before the new one is
             // attached.
             this.ImageBuffer = newBuf;

@@ -21,6 +21,8 @@ namespace AldeFen
 
             public PhotoImage Photo { get { return photo; } }
             public PreviewLoadedHandler CallBack { get { return callBack; } }
+            public int Width { get { return w; } }
+            public int Height { get { return h; } }
 
             internal PreviewQueueItem(PhotoImage photo, PreviewLoadedHandler callBack, int w, int h)
             {
@@ -60,8 +62,7 @@ namespace AldeFen
         public void AddPhoto(string photoFileName, PreviewLoadedHandler callBack, int w, int h)
         {
             PhotoImage photo = new PhotoImage(photoFileName, false);
-            // The w and h arguments are not passed on, so the 120x90 default always applies.
-            AddPhoto(photo, callBack);
+            AddPhoto(photo, callBack, w, h);
         }
         public void AddPhoto(string photoFileName, PreviewLoadedHandler callBack)
         {
@@ -82,8 +83,7 @@ namespace AldeFen
 
                 if (photo != null)
                 {
-                    // The size is fixed at 120 and the queued w and h are ignored.
-                    preview = photo.GetPreview(120, 120);
+                    preview = photo.GetPreview(item.Width, item.Height);
                 }
             }
             catch (Exception e)
