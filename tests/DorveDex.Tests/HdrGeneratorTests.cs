@@ -213,5 +213,23 @@ namespace DorveDex.Tests
             Assert.Same(infos.GetWhiteBalanceForPhoto(2), infos[2]);
             Assert.Equal(new[] { "0", "-  1/2", "+2" }, Enumerable.Range(0, 3).Select(i => infos.GetWhiteBalanceForPhoto(i).ToString()));
         }
+
+        [Fact]
+        public void Merge_ShotsThatDoNotMatch_IsRefused()
+        {
+            // Sizes more than 5% apart.
+            var generator = new HdrGenerator();
+            generator.InputPhotos = new[] { TestImages.Photo(250), TestImages.Photo(60, 8, 0, Rectangle.Empty, 0, 60, 48) };
+            var e = Assert.Throws<Photomatix.Misc.Exceptions.PhotomatixException>(() => generator.ExecuteProcess());
+            Assert.Equal(LocalText.TextMsgErrDim, e.Message);
+            // Depths that differ.
+            generator = new HdrGenerator();
+            generator.InputPhotos = new[] { TestImages.Photo(250), TestImages.Photo(60, 16) };
+            Assert.Contains("has 8 bits per channel, but", Assert.Throws<Photomatix.Misc.Exceptions.CantOpenImageException>(() => generator.ExecuteProcess()).Message);
+            // No photos at all.
+            generator = new HdrGenerator();
+            generator.InputPhotos = new PhotoImage[0];
+            Assert.Equal(LocalText.TextMsgErrProcessNoImages, Assert.Throws<Photomatix.Misc.Exceptions.PhotomatixException>(() => generator.ExecuteProcess()).Message);
+        }
     }
 }

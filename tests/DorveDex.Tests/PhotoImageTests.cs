@@ -162,5 +162,32 @@ namespace DorveDex.Tests
                     Assert.InRange((at[c] / reference[c]) / (TestImages.Scene(50, 20, c) / TestImages.Scene(5, 30, c)), 0.95, 1.05);
             }
         }
+
+        [Theory]
+        [InlineData("broken.jpg", "Can't open")]
+        [InlineData("broken.tif", "Can't open")]
+        [InlineData("broken.psd", "is not a Photoshop file")]
+        [InlineData("broken.hdr", "Can't open")]
+        [InlineData("broken.dng", "Can't open")]
+        [InlineData("missing.jpg", "Can't open")]
+        public void Open_UnreadableFile_IsRefusedWithTheReason(string name, string reason)
+        {
+            string file = Path.Combine(folder, name);
+            if (!name.StartsWith("missing")) File.WriteAllText(file, "not a photo");
+            var e = Assert.Throws<CantOpenImageException>(() => new PhotoImage(file));
+            Assert.Contains(reason, e.Message);
+        }
+
+        [Fact]
+        public void Open_FileOfAnUnknownKind_GivesNoFormatAndNoPixels()
+        {
+            string file = Path.Combine(folder, "notes.txt");
+            File.WriteAllText(file, "not a photo");
+            using (var photo = new PhotoImage(file))
+            {
+                Assert.Equal(EImageFormatType.UNKNOWN, photo.ImageFormat);
+                Assert.False(photo.HasBuffer);
+            }
+        }
     }
 }

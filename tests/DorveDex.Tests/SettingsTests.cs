@@ -56,6 +56,23 @@ namespace DorveDex.Tests
         }
 
         [Fact]
+        public void Preset_OfAnotherMethodOrUnreadable_IsRefused()
+        {
+            string file = Path.Combine(folder, "details.xmp");
+            Changed(false).SaveXmpParams(file);
+            // Read from the file, then from the cache that reading the method fills.
+            Assert.Throws<XmpSettingsException>(() => new ToneMappingSettings(EToneMappingMethod.Tones).LoadXmpParams(file));
+            Assert.Equal((int)EToneMappingMethod.Details, XmpSettings.DetermineXmpFileMethod(file));
+            Assert.Throws<XmpSettingsException>(() => new ToneMappingSettings(EToneMappingMethod.Tones).LoadXmpParams(file));
+
+            string junk = Path.Combine(folder, "junk.xmp");
+            File.WriteAllText(junk, "not a preset");
+            Assert.Equal(0, XmpSettings.DetermineXmpFileMethod(junk));
+            Assert.Null(XmpSettings.GetSettingsForFile(junk));
+            Assert.Throws<XmpSettingsException>(() => new ToneMappingSettings(EToneMappingMethod.Details).LoadXmpParams(Path.Combine(folder, "missing.xmp")));
+        }
+
+        [Fact]
         public void StickySettings_KeepTheLastSavedOrFallBackToTheDefaults()
         {
             var tones = new ToneMappingSettings(EToneMappingMethod.Tones, XmpSettings.ESettingsType.Default);

@@ -688,7 +688,7 @@ namespace AldeFen.Processing
           throw new CantOpenImageException(CantOpenImageException.ELoadingImageError.HdrBatchOfFPSupported);
 
         Size[] bounds = this.GetInputPhotoBounds();
-        // differentSize is never set to true, so this dimension check cannot add an error.
+        differentSize = bounds[0] != bounds[1];
         if (differentSize && (bounds[1].Width > bounds[0].Width * AllowedSizeVariation || bounds[1].Height > bounds[0].Height * AllowedSizeVariation))
           errors.Add(LocalText.TextMsgErrDim);
         
