@@ -7,8 +7,8 @@ using DorveDex.Misc;
 using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
-using Quarevel.Misc;
-using Quarevel.Utils;
+using Photomatix.Misc;
+using Photomatix.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraLayout;
@@ -779,7 +779,7 @@ namespace DorveDex
 				imgZoomOutOn = (Image)rm.GetObject("zoom_out");
 				imgZoomOutOff = (Image)rm.GetObject("zoom_out_disabled");
 			}
-			else if (Quarevel.Controls.Win32.TouchSupport.InTabletMode)
+			else if (Photomatix.Controls.Win32.TouchSupport.InTabletMode)
 			{
 				float zoomFactor = GraphicsUtils.DpiRatioX;
 
@@ -837,7 +837,7 @@ namespace DorveDex
 			btnProcessTablet.Click += new EventHandler(ProcessButtonClick);
 			// The tablet buttons are created in every mode, but they are shown only when tablet
 			// mode is on at construction.
-			btnProcessTablet.Visible = Quarevel.Controls.Win32.TouchSupport.InTabletMode;
+			btnProcessTablet.Visible = Photomatix.Controls.Win32.TouchSupport.InTabletMode;
 
 			// Skins
 			btnProcessTablet.LookAndFeel.SkinName = "EssentialsMainSkin";
@@ -860,7 +860,7 @@ namespace DorveDex
 
 			// Event
 			btnShowSettingsTablet.Click += new EventHandler(ShowSettingsClicked);
-			btnShowSettingsTablet.Visible = Quarevel.Controls.Win32.TouchSupport.InTabletMode;
+			btnShowSettingsTablet.Visible = Photomatix.Controls.Win32.TouchSupport.InTabletMode;
 
 			// Skins
 			btnShowSettingsTablet.LookAndFeel.SkinName = "EssentialsMainSkin";
@@ -883,7 +883,7 @@ namespace DorveDex
 
 			// Event
 			btnShowPreview.Click += new EventHandler(ShowPreviewButtonClicked);
-			btnShowPreview.Visible = Quarevel.Controls.Win32.TouchSupport.InTabletMode;
+			btnShowPreview.Visible = Photomatix.Controls.Win32.TouchSupport.InTabletMode;
 
 			// Skins
 			btnShowPreview.LookAndFeel.SkinName = "EssentialsMainSkin";
@@ -893,6 +893,8 @@ namespace DorveDex
 			{
 				pnlSettings.VerticalScrollbar.UseFlatSkin = true;
 			}
+
+			InitPreviewLayout();
 		}
 	}
 }

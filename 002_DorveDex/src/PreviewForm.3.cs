@@ -19,7 +19,6 @@ using AldeFen.Processing.Settings;
 using Photomatix.Utils;
 
 using MiscStrings = DorveDex.Misc.Strings;
-using GlobalStrings = Photomatix.Globals.Strings;
 using Padding = DevExpress.XtraLayout.Utils.Padding;
 
 namespace DorveDex
@@ -295,7 +294,7 @@ namespace DorveDex
                         Size size = slider.Size;
                         slider.SizeConstraintsType = SizeConstraintsType.Custom;
                         slider.MinSize = new Size(size.Width, additionalXforZoomButtonsInRE);
-                        slider.MaxSize = slider.MaxSize;
+                        slider.MaxSize = slider.MinSize;
 
                         slider.Spacing = new Padding(0, 0, 0, 0);
                     }
@@ -442,7 +441,7 @@ namespace DorveDex
                 {
                     // Single-image mode uses different positions in the preset and edit lists, and
                     // for this button a different method number.
-                    index = isSingle ? 17 : 4;
+                    index = isSingle ? 18 : 4;
                     editListIndex = isSingle ? 15 : 4;
                     methodNumber = isSingle ? 1 : 10;
                 }

@@ -8,7 +8,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 
 using DorveDex.Controls;
-using DorveDex.Desktop;
 using DorveDex.Misc;
 using AldeFen;
 using AldeFen.Processing;

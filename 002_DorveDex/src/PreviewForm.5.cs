@@ -15,14 +15,9 @@ using Photomatix.Controls.Win32;
 using DorveDex.Controls;
 using DorveDex.Misc;
 using AldeFen;
-using AldeFen.Misc;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
-using Photomatix.Math.Interpolation;
 using Photomatix.Misc;
-using Photomatix.Properties;
-using Photomatix.Threading;
-using Photomatix.TransferLibrary.Misc;
 using Photomatix.Utils;
 
 namespace DorveDex
@@ -655,8 +650,9 @@ namespace DorveDex
                 PresetsComboBoxItem[] list2 = GetPresetsFiles(LightRegistry.PhotomatixProPresetsLocation());
                 if (list2 != null)
                 {
-                    // list1 comes from XmpSettingsPath. If that folder does not exist it is null,
-                    // and this line throws.
+                    // list1 is null when the XmpSettingsPath folder does not exist.
+                    if (list1 == null)
+                        return list2;
                     PresetsComboBoxItem[] both = new PresetsComboBoxItem[list1.Length + list2.Length];
                     list1.CopyTo(both, 0);
                     list2.CopyTo(both, list1.Length);

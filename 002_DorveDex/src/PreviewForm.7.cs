@@ -10,19 +10,11 @@ using Photomatix.Controls;
 using Photomatix.Controls.Win32;
 using DorveDex.Controls;
 using DorveDex.Misc;
-using DorveDex.Tutorials;
 using AldeFen;
-using AldeFen.Exceptions;
-using AldeFen.ExifTool;
-using AldeFen.HdrFormatHandler;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
 using Photomatix.Misc;
 using Photomatix.Utils;
-using PhotomatixControls.Properties;
-using DorveDex.Exposure;
-using DorveDex.ShadowsHighlights;
-using DorveDex.SimpleEnhancer;
 
 namespace DorveDex
 {

@@ -10,13 +10,10 @@ using DevExpress.XtraEditors.Controls;
 
 
 using DorveDex.Misc;
-using Quarevel.Utils;
+using Photomatix.Utils;
 using AldeFen;
-using Quarevel.Controls;
-using Quarevel.Controls.Win32;
-using Quarevel.MessageBox;
-using Quarevel.Localization;
-using DorveDex.WindowInterface;
+using Photomatix.Controls;
+using Photomatix.Controls.Win32;
 
 namespace DorveDex
 {
@@ -33,7 +30,7 @@ namespace DorveDex
 
             var pictThumb = new MyPictureEdit();
 
-            pictThumb.Size = QuarevelLib.GetProportionalSize(resImage.Size, new Size(ThumbnailLongSide, ThumbnailLongSide));
+            pictThumb.Size = PhotomatixLib.GetProportionalSize(resImage.Size, new Size(ThumbnailLongSide, ThumbnailLongSide));
             
 
             // Check if this is a Tablet for different thumb sizes
@@ -238,7 +235,7 @@ namespace DorveDex
                     PictureEdit pct = thumbBoxes[i];
                     LabelControl lbl = thumbLabels[i];
                     pct.Properties.SizeMode = PictureSizeMode.Stretch;
-                    pct.Size = QuarevelLib.GetProportionalSize(pct.Image.Size, new Size(ThumbnailLongSide, ThumbnailLongSide));
+                    pct.Size = PhotomatixLib.GetProportionalSize(pct.Image.Size, new Size(ThumbnailLongSide, ThumbnailLongSide));
                     bool hasLandscape = pct.Image.Width > pct.Image.Height;
                     actualTopMargin = hasLandscape ? 10 : 6;
                     singleThumbHeight = pct.Height + actualTopMargin + lbl.Height + hGap;
@@ -530,9 +527,7 @@ namespace DorveDex
                 else if (value < zoomLevel && value >= -MinFactorLevel)
                 {
                     zoomLevel = value;
-                    // Math.Abs also matches +MinFactorLevel, so a positive zoom equal to
-                    // MinFactorLevel disables zoom out as well.
-                    if (Math.Abs(zoomLevel) == MinFactorLevel)
+                    if (zoomLevel == -MinFactorLevel)
                     {
                         btnZoomOut.EditValue = imgZoomOutOff;
                         zoomOutEnabled = false;
@@ -546,7 +541,7 @@ namespace DorveDex
                         btnZoomIn.EditValue = imgZoomInOff;
                         zoomInEnabled = false;
                     }
-                    if (Math.Abs(zoomLevel) == MinFactorLevel)
+                    if (zoomLevel == -MinFactorLevel)
                     {
                         btnZoomOut.EditValue = imgZoomOutOff;
                         zoomOutEnabled = false;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 
-using Quarevel.Controls;
 
 namespace DorveDex
 {
@@ -127,7 +126,7 @@ namespace DorveDex
 			this.itemButtonProcess = new DevExpress.XtraLayout.LayoutControlItem();
 			this.itemHelp = new DevExpress.XtraLayout.LayoutControlItem();
 			this.emptySpaceBeforeHelp = new DevExpress.XtraLayout.EmptySpaceItem();
-			this.pnlSettings = new Quarevel.Controls.KScrollablePanel();
+			this.pnlSettings = new Photomatix.Controls.KScrollablePanel();
 			this.pnlSettingsInner = new System.Windows.Forms.Panel();
 			this.layPreview = new DevExpress.XtraLayout.LayoutControl();
 			this.grpPreview = new DevExpress.XtraLayout.LayoutControlGroup();
@@ -744,7 +743,7 @@ namespace DorveDex
 			this.btnRealistic.Appearance.Font = new System.Drawing.Font("Tahoma", 10F);
 			this.btnRealistic.Appearance.Options.UseFont = true;
 			this.btnRealistic.GroupIndex = 2;
-			this.btnRealistic.Location = new System.Drawing.Point(0, this.additionalXforZoomButtonsInRE);
+			this.btnRealistic.Location = new System.Drawing.Point(0, additionalXforZoomButtonsInRE);
 			this.btnRealistic.Name = "btnRealistic";
 			this.btnRealistic.Size = new System.Drawing.Size(108, 22);
 			this.btnRealistic.StyleController = this.laySettings;
@@ -796,7 +795,7 @@ namespace DorveDex
 			this.btnSurreal.Appearance.Font = new System.Drawing.Font("Tahoma", 10F);
 			this.btnSurreal.Appearance.Options.UseFont = true;
 			this.btnSurreal.GroupIndex = 2;
-			this.btnSurreal.Location = new System.Drawing.Point(110, this.additionalXforZoomButtonsInRE);
+			this.btnSurreal.Location = new System.Drawing.Point(110, additionalXforZoomButtonsInRE);
 			this.btnSurreal.Name = "btnSurreal";
 			this.btnSurreal.Size = new System.Drawing.Size(108, 22);
 			this.btnSurreal.StyleController = this.laySettings;
@@ -2089,14 +2088,14 @@ namespace DorveDex
 			this.pnlSettings.BackColor = System.Drawing.Color.Transparent;
 			this.pnlSettings.Flipped = false;
 			this.pnlSettings.HorizontalScrollEnabled = false;
-			this.pnlSettings.HorizontalScrollSize = Quarevel.Misc.ECustomControlSize.Normal;
+			this.pnlSettings.HorizontalScrollSize = Photomatix.Misc.ECustomControlSize.Normal;
 			this.pnlSettings.HorizontalScrollVisible = false;
 			this.pnlSettings.Location = new System.Drawing.Point(0, 0);
 			this.pnlSettings.Name = "pnlSettings";
 			this.pnlSettings.Size = new System.Drawing.Size(250, 1512);
 			this.pnlSettings.TabIndex = 15;
 			this.pnlSettings.VerticalScrollEnabled = true;
-			this.pnlSettings.VerticalScrollSize = Quarevel.Misc.ECustomControlSize.Normal;
+			this.pnlSettings.VerticalScrollSize = Photomatix.Misc.ECustomControlSize.Normal;
 			this.pnlSettings.VerticalScrollVisible = false;
 			this.pnlSettings.Visible = false;
 			// 

@@ -4,14 +4,10 @@ namespace DorveDex
   using DevExpress.XtraLayout;
   using Photomatix.Controls;
   using Photomatix.Controls.Win32;
-  using Photomatix.Drawing.ColorManagement;
   using DorveDex.Controls;
   using AldeFen;
   using AldeFen.Processing.Settings;
-  using AldeFen.Processing.Thumbnails;
-  using Photomatix.IO;
   using Photomatix.Misc;
-  using Photomatix.Resources;
   using Photomatix.Utils;
   using System;
   using System.Collections.Generic;
