@@ -357,9 +357,9 @@ namespace AldeFen.Processing.Batch
 		{
 			set
 			{
-				// Guarantees a trailing backslash, for example "C:\out" becomes "C:\out\". A null
+				// Guarantees a trailing separator, for example "C:\out" becomes "C:\out\". A null
 				// value throws.
-				outputPath = value + (value.LastIndexOf("\\") != value.Length - 1 ? "\\" : "");
+				outputPath = value + (value.LastIndexOf(Path.DirectorySeparatorChar) != value.Length - 1 ? Path.DirectorySeparatorChar.ToString() : "");
 			}
 			get
 			{
@@ -594,7 +594,7 @@ namespace AldeFen.Processing.Batch
 			{
 				var file = FileUtils.GetFileWithoutExt(InputFileName);
 				string filePath;
-				if (outputPath.EndsWith("\\"))
+				if (outputPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 					filePath = string.Format("{0}{1}{3}{4}.{2}", OutputPath, file,
 					                         OutputFileExt,
 					                         addSuffix ? OutputFileSuffix : string.Empty, Suffix);
@@ -666,7 +666,7 @@ namespace AldeFen.Processing.Batch
 				var file = FileUtils.GetFileWithoutExt(InputFileName);
 				
 				string filePath;
-				if (outputPath.EndsWith("\\")) {
+				if (outputPath.EndsWith(Path.DirectorySeparatorChar.ToString())) {
 					if (method == EToneMappingMethod.DetailsEnhancer)
 						filePath = string.Format("{0}{1}{3}{4}.{2}", OutputPath, file,
 						                         OutputFileExt,
@@ -1238,10 +1238,16 @@ namespace AldeFen.Processing.Batch
 			var spp = pImage.SamplesPerPixel;
 			
 			var dir = RegistryAccess.MainApplicationPath;
+			int rc;
 			if (dir.EndsWith("\\"))
-				InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}pm.dat", dir), pImage.ImageBuffer);
+				rc = InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}pm.dat", dir), pImage.ImageBuffer);
 			else
-				InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}\\pm.dat", dir), pImage.ImageBuffer);
+				rc = InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}\\pm.dat", dir), pImage.ImageBuffer);
+			// A refusal (negative code) leaves the watermark in place, so no file is written.
+			if (rc < 0) {
+				NotifyProgress(string.Format("## Watermark removal refused for {0}, code {1}", FileUtils.GetFileOnly(InputFileName), rc), ELoggingType.Error);
+				return;
+			}
 			
 			// The name is computed again after the buffer is modified. Reading OutputFileName
 			// re-probes the disk, and nothing has been written since the first call.

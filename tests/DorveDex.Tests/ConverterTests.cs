@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using AldeFen;
+using AldeFen.Processing;
+using AldeFen.Processing.Batch;
+using AldeFen.Processing.Settings;
+using Photomatix.Misc;
+using Xunit;
+
+namespace DorveDex.Tests
+{
+    public class ConverterTests
+    {
+        /// <summary>A Radiance file of the test scene: RGBE pixels, light from 0.01 to 100.</summary>
+        private static string HdrFile(string folder, string name)
+        {
+            var hdr = new PhotoImage(BatchTestFiles.W, BatchTestFiles.H, 3, 32);
+            var buf = MemoryManager.AllocOptimal((long)BatchTestFiles.W * BatchTestFiles.H * 4, false);
+            for (int y = 0; y < BatchTestFiles.H; y++)
+                for (int x = 0; x < BatchTestFiles.W; x++)
+                {
+                    double light = Math.Pow(10, 4.0 * x / BatchTestFiles.W - 2) * (y < 24 ? 1 : 0.5);
+                    int e = (int)Math.Ceiling(Math.Log(light, 2) + 1e-6);
+                    long at = ((long)y * BatchTestFiles.W + x) * 4;
+                    for (int c = 0; c < 3; c++)
+                        buf.SetByte(at + c, (byte)(light * (1 - 0.1 * c) / Math.Pow(2, e) * 256));
+                    buf.SetByte(at + 3, (byte)(e + 128));
+                }
+            hdr.ImageBuffer = buf;
+            return BatchTestFiles.Save(hdr, Path.Combine(folder, name), EImageFormatType.HDR);
+        }
+
+        private static Converter NewConverter(EConvertType type, string input, string output, List<string> log)
+        {
+            var conv = new Converter();
+            conv.ConversionType = type;
+            conv.InputImages = new[] { input };
+            conv.OutputPath = output;
+            conv.BatchProgressing += (text, kind) => log.Add(text);
+            return conv;
+        }
+
+        [Fact]
+        public void HdrFile_IsToneMappedWithEachSelectedMethod_WithoutOverwritingEarlierResults()
+        {
+            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            Directory.CreateDirectory(output);
+            string hdr = HdrFile(folder, "scene.hdr");
+            var log = new List<string>();
+            var conv = NewConverter(EConvertType.Hdr2Ldr, hdr, output, log);
+            conv.OutputImageFormat = EImageFormatType.Tiff8;
+            conv.OutputImageBitDepth = 8;
+            conv.DetailsEnhance = true;
+            conv.DetailsEnhancerSettings = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer);
+            conv.ToneCompress = true;
+            conv.ToneCompressorSettings = new ToneMappingSettings(EToneMappingMethod.ToneCompressor);
+
+            conv.StartBatchProcess();
+            conv.StartBatchProcess();
+
+            string[] names = Array.ConvertAll(Directory.GetFiles(output), Path.GetFileName);
+            Array.Sort(names, StringComparer.Ordinal);
+            Assert.Equal(new[] { "scene_Compressor.tif", "scene_Compressor_1.tif", "scene_Enhancer.tif", "scene_Enhancer_1.tif" }, names);
+            using (var enhanced = new PhotoImage(Path.Combine(output, "scene_Enhancer.tif")))
+            {
+                Assert.Equal(8, enhanced.BitsPerSample);
+                // The light grows from left to right; the render keeps that order.
+                Assert.True(BatchTestFiles.Mean(enhanced, new Rectangle(0, 0, 16, 24)) + 20 < BatchTestFiles.Mean(enhanced, new Rectangle(48, 0, 16, 24)));
+            }
+            Assert.StartsWith(LocalText.TextMsgBatchEnd.Substring(0, 10), log[log.Count - 1]);
+        }
+
+        [Theory]
+        [InlineData(EImageFormatType.Openexr, "exr")]
+        [InlineData(EImageFormatType.Rgbe, "hdr")]
+        public void OnePhoto_BecomesA32BitHdrFile(EImageFormatType format, string extension)
+        {
+            // The conversion loads raw photos and 16-bit TIFFs.
+            string folder = BatchTestFiles.NewFolder();
+            string photo = BatchTestFiles.Save(BatchTestFiles.Photo(120, 0, 16), Path.Combine(folder, "single.tif"), EImageFormatType.TIFF8);
+            var conv = NewConverter(EConvertType.Ldr2Hdr, photo, folder, new List<string>());
+            conv.OutputImageFormat = format;
+
+            conv.StartBatchProcess();
+
+            using (var hdr = new PhotoImage(Path.Combine(folder, "single." + extension), false))
+            {
+                Assert.Equal(32, hdr.BitsPerSample);
+                Assert.Equal(new Size(BatchTestFiles.W, BatchTestFiles.H), hdr.Size);
+            }
+        }
+
+        [Fact]
+        public void WatermarkRemoval_IsRefusedInTheUnregisteredCopy_AndWritesNoFile()
+        {
+            string folder = BatchTestFiles.NewFolder();
+            string photo = BatchTestFiles.Save(BatchTestFiles.Photo(120), Path.Combine(folder, "marked.jpg"), EImageFormatType.JPEG);
+            var log = new List<string>();
+            var conv = NewConverter(EConvertType.Watermark, photo, folder, log);
+
+            conv.StartBatchProcess();
+
+            Assert.Equal(new[] { "marked.jpg" }, Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName));
+            Assert.Contains(log, m => m.StartsWith("## Watermark removal refused for marked.jpg"));
+        }
+
+        [Fact]
+        public void LargeFileToneMapper_ToneMapsTheFileOnDiskIntoTheDestination()
+        {
+            string folder = BatchTestFiles.NewFolder();
+            string hdr = HdrFile(folder, "large.hdr"), dest = Path.Combine(folder, "large-mapped.tif");
+            var mapper = new LargeFileToneMapper(EToneMappingMethod.DetailsEnhancerTM, hdr, dest, EImageFormatType.Tiff8);
+            mapper.InputPhoto = new PhotoImage(hdr, false);
+            mapper.ProgressMeter = new ProgressNotifier();
+
+            Assert.True(mapper.ExecuteProcess());
+
+            using (var result = new PhotoImage(dest))
+            {
+                Assert.Equal(new Size(BatchTestFiles.W, BatchTestFiles.H), result.Size);
+                Assert.Equal(16, result.BitsPerSample);
+            }
+        }
+    }
+}
