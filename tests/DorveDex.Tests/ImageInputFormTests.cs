@@ -120,6 +120,8 @@ namespace DorveDex.Tests
         public void Browse_ChoosingTwoPhotos_AddsThem()
         {
             string[] photos = Photos("a", "b");
+            // The dialog opens in the last folder photos came from: an empty one here.
+            RegistryAccess.LastOpenDirectory = Directory.CreateDirectory(Path.Combine(folder, "empty")).FullName;
             OnUi(() =>
             {
                 using (var s = new Session())
