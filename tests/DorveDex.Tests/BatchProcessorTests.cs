@@ -69,13 +69,16 @@ namespace DorveDex.Tests
             return file;
         }
 
-        /// <summary>A bracketed set of three TIFFs, prefix1..3.tif, one EV apart.</summary>
-        public static string[] Set(string folder, string prefix, int shift = 0)
+        /// <summary>
+        /// A bracketed set of three TIFFs, prefix1..3.tif, one EV apart, each shot shift pixels
+        /// right of the one before; view moves the whole set.
+        /// </summary>
+        public static string[] Set(string folder, string prefix, int shift = 0, int view = 0)
         {
             int[] dens = { 240, 120, 60 };
             var files = new string[dens.Length];
             for (int i = 0; i < dens.Length; i++)
-                files[i] = Save(Photo(dens[i], i * shift), Path.Combine(folder, prefix + (i + 1) + ".tif"), EImageFormatType.TIFF8);
+                files[i] = Save(Photo(dens[i], view + i * shift), Path.Combine(folder, prefix + (i + 1) + ".tif"), EImageFormatType.TIFF8);
             return files;
         }
 

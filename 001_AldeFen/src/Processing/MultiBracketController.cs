@@ -737,6 +737,9 @@ namespace AldeFen.Processing
 							else
 							{
 								p.LoadBuffer(true);
+								// The thumbnail is 8-bit, so 16-bit photos are reduced first.
+								if (p.BitsPerSample == 16)
+									p.ReduceBitDepth();
 							}
 
 							// Check if we have invert dimensions ...

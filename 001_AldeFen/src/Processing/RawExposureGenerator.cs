@@ -74,6 +74,10 @@ namespace AldeFen.Processing
 			}
 
             imagesBuffer = MemoryManager.AllocMem(lngBufferLength, false);
+			// Each exposure keeps its own reference to the shared buffer, so its slot keeps its
+			// pixels after the generator lets go of the buffer below.
+			foreach (PhotoImage exposure in InputPhotos)
+				exposure.GlobalImageBuffer = imagesBuffer.GetNewRef();
 		
             // Clamp the configured thread count to the processors actually present.
             int nbThr = RegistryAccess.NumberOfProcessorsToUse;
@@ -103,8 +107,8 @@ namespace AldeFen.Processing
 				lowResSize = new Size(3000, (int)(3000f*(float)h/(float)w));
 			lowResImagesBuffer = GetPreviewBigBuffer(lowResSize,false);
 
-			// The full-size exposures go to disk before the big buffer is released; only the
-			// low-resolution preview stays in memory.
+			// The full-size exposures go to disk before the generator releases its reference to
+			// the big buffer; it keeps only the low-resolution preview, the exposures the full size.
 			WriteBigBufferToDisk();
 			DisposeImagesBuffer(true);
 			lowResImagesBuffer.Reallocate();

@@ -1,0 +1,48 @@
+using System;
+using System.Drawing;
+using System.Threading;
+using AldeFen;
+using AldeFen.Processing;
+using Xunit;
+
+namespace DorveDex.Tests
+{
+    public class MultiBracketControllerTests
+    {
+        [Fact]
+        public void Photos_SplitIntoSets_EachGetsAnHdrPreview_AndTheUserMovesBetweenThem()
+        {
+            string folder = BatchTestFiles.NewFolder();
+            // The second set is a different view of the scene.
+            string[] photos = BatchTestFiles.Concat(BatchTestFiles.Set(folder, "m"), BatchTestFiles.Set(folder, "n", 0, 12));
+            var options = new MultiBracketController.BatchProcessingOptions { NumberOfImagesPerSet = 3 };
+            using (var controller = new MultiBracketController(photos, options))
+            {
+                Assert.Equal(2, controller.NUmberOfBrackets);
+                Assert.Equal(photos, controller.AllPhotoFileNames);
+                var done = new ManualResetEvent(false);
+                controller.HdrGenerationFinished += (sender, e) => done.Set();
+
+                controller.StartMultiBracketProcess(new HdrGenerator { AlignImages = false });
+
+                Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)), "the previews weren't made");
+                Assert.Empty(controller.BracketErrors);
+                var area = new Rectangle(0, 0, BatchTestFiles.W, BatchTestFiles.H);
+                PhotoImage first = controller.GetCurrentHdrImage();
+                Assert.Equal(32, first.BitsPerSample);
+                Assert.Equal(area.Size, first.Size);
+                double firstMean = BatchTestFiles.Mean(first, area);
+                Assert.Equal(3L * BatchTestFiles.W * BatchTestFiles.H * 3, controller.GetCurrentBigBuffer().Length);
+
+                Assert.True(controller.YieldToNextSetIndex());
+                Assert.Equal(1, controller.CurrentSetIndex);
+                Assert.False(controller.HasNextSet);
+                double secondMean = BatchTestFiles.Mean(controller.GetCurrentHdrImage(), area);
+                Assert.True(Math.Abs(secondMean - firstMean) > 0.01 * firstMean);
+
+                Assert.True(controller.GoToPreviousSetIndex());
+                Assert.Equal(firstMean, BatchTestFiles.Mean(controller.GetCurrentHdrImage(), area), 6);
+            }
+        }
+    }
+}
