@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DorveDex.Tests
 {
-    /// <summary>Presets: files, sticky settings, the built-in presets; undo and redo of settings.</summary>
+    /// <summary>Presets: files, sticky settings, the built-in presets; undo and redo of settings and edits.</summary>
     public class SettingsTests
     {
         private readonly string folder = TestImages.NewFolder();
@@ -166,6 +166,27 @@ namespace DorveDex.Tests
             XmpSettings defaults = list.SetDefault();
             Assert.True(defaults.Equals(first));
             Assert.Same(loaded, list.Undo());
+        }
+
+        [Fact]
+        public void UndoRedoStack_OfEditedImages_StepsBackAndForthAndFreesTheDroppedSteps()
+        {
+            AldeFen.PhotoImage first = TestImages.Photo(60), brighter = TestImages.Photo(15), darker = TestImages.Photo(250);
+            var stack = new AldeFen.Utils.UndoRedoStack(first);
+            stack.AddAction(new AldeFen.Utils.UndoRedoStack.UndoRedoObject("Brighter", "Brighter", brighter));
+            Assert.Same(first, stack.Undo().StepImage);
+            Assert.False(stack.CanUndo);
+            Assert.Same(brighter, stack.Redo().StepImage);
+            Assert.Same(first, stack.Undo().StepImage);
+            // A new step drops the one that could be redone, and frees its image.
+            stack.AddAction(new AldeFen.Utils.UndoRedoStack.UndoRedoObject("Darker", "Darker", darker));
+            Assert.False(stack.CanRedo);
+            Assert.False(brighter.HasBuffer);
+            Assert.Same(darker, stack.CurrentAction.StepImage);
+            Assert.Equal("Darker", stack.CurrentAction.UndoText);
+            Assert.True(darker.HasBuffer);
+            stack.Dispose();
+            Assert.False(darker.HasBuffer || first.HasBuffer);
         }
     }
 }
