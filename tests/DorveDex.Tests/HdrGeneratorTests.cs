@@ -50,21 +50,25 @@ namespace DorveDex.Tests
             return TestImages.HdrPixel(hdr, x, y)[c] / TestImages.HdrPixel(hdr, xr, yr)[c];
         }
 
-        [Fact]
-        public void Merge_BracketedShots_AsThePreviewPlateDoes_KeepsTheSceneLight()
+        /// <summary>Photos larger than the calculation size (160 x 120) are reduced for the preview plate.</summary>
+        [Theory]
+        [InlineData(64, 48)]
+        [InlineData(200, 150)]
+        public void Merge_BracketedShots_AsThePreviewPlateDoes_KeepsTheSceneLight(int w, int h)
         {
-            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "b", Dens)));
+            var generator = PreviewPlateGenerator(Thumbnails(TestImages.Set(folder, "b", Dens, 0, true, null, 0, w, h)));
             Assert.True(generator.ExecuteProcess());
             PhotoImage hdr = generator.OutputPhoto;
             Assert.NotNull(hdr);
             Assert.Equal(32, hdr.BitsPerSample);
-            Assert.Equal(new Size(TestImages.W, TestImages.H), hdr.Size);
-            // (40,4) is clipped in the longest shot and (1,12) nearly black in the shortest: the
+            Assert.Equal(new Size(Math.Min(w, 160), Math.Min(h, 120)), hdr.Size);
+            // (45,5) is clipped in the longest shot and (5,15) nearly black in the shortest: the
             // merged image holds both in the scene's proportion.
-            double expected = TestImages.Scene(40, 4, 0) / TestImages.Scene(1, 12, 0);
-            Assert.InRange(Ratio(hdr, 40, 4, 1, 12) / expected, 0.85, 1.15);
+            Func<int, int> at = v => v * hdr.Width / TestImages.W;
+            double expected = TestImages.Scene(45, 5, 0) / TestImages.Scene(5, 15, 0);
+            Assert.InRange(Ratio(hdr, at(45), at(5), at(5), at(15)) / expected, 0.85, 1.15);
             // The merge keeps the channel order of the photos it was given (blue first here).
-            double[] px = TestImages.HdrPixel(hdr, 20, 20);
+            double[] px = TestImages.HdrPixel(hdr, at(25), at(25));
             Assert.InRange(px[0] / px[2], 0.55, 0.65);
         }
 
