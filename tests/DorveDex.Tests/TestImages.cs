@@ -17,9 +17,23 @@ namespace DorveDex.Tests
     {
         public const int W = 64, H = 48;
 
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "dd-lib-tests", Guid.NewGuid().ToString("N"));
+
+        static TestImages()
+        {
+            EventHandler clean = (sender, e) =>
+            {
+                try { Directory.Delete(Root, true); }
+                catch (IOException) { }
+            };
+            AppDomain.CurrentDomain.DomainUnload += clean;
+            AppDomain.CurrentDomain.ProcessExit += clean;
+        }
+
+        /// <summary>A new folder for a test's files; all of them go when the test run ends.</summary>
         public static string NewFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "dd-lib-tests", Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
