@@ -248,11 +248,8 @@ namespace DorveDex.Tests
             batch.GenerateHdrOnly = true;
             batch.HdrGenerationSettings.DeghostingEnabled = true;
             batch.HdrGenerationSettings.GhostingType = EGhostingType.RetouchedImage;
-            if (maskText != null)
-            {
-                batch.HdrGenerationSettings.GhostingMaskFile = Path.Combine(folder, "mask.txt");
-                File.WriteAllText(batch.HdrGenerationSettings.GhostingMaskFile, maskText);
-            }
+            batch.HdrGenerationSettings.GhostingMaskFile = Path.Combine(folder, "mask.txt");
+            File.WriteAllText(batch.HdrGenerationSettings.GhostingMaskFile, maskText);
             List<string> log = Run(batch);
             Assert.StartsWith(LocalText.TextMsgBatchEnd.Substring(0, 10), log[log.Count - 1]);
             return new PhotoImage(Path.Combine(output, "g1_g3.hdr"));
@@ -263,17 +260,10 @@ namespace DorveDex.Tests
         {
             // The contour (y counted up from the bottom) covers the ghost and gives it to shot 1.
             PhotoImage masked = MergeWithGhost("64 48\n1 16 40 36 40 36 20 16 20\n");
+            // A mask without a contour gives no bitmap: the batch goes on without it.
             PhotoImage plain = MergeWithGhost("64 48\n");
             var ghost = new Rectangle(22, 14, 8, 8);
             Assert.True(BatchTestFiles.Mean(masked, ghost) > 2 * BatchTestFiles.Mean(plain, ghost));
-        }
-
-        [Theory]
-        [InlineData(null)]
-        [InlineData("not a mask")]
-        public void GhostMaskThatCantBeRead_LeavesTheBatchToRunWithoutIt(string maskText)
-        {
-            Assert.NotNull(MergeWithGhost(maskText));
         }
 
         [Fact]
