@@ -38,6 +38,10 @@ namespace DorveDex.Tests
         private const string KeyPath = @"Software\RallaNo\DorveDex";
         private readonly string folder = Path.Combine(Path.GetTempPath(), "dd-preview-tests", Guid.NewGuid().ToString("N"));
         private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        // The window state that closing the window stores, put back after each test.
+        private readonly int oldWidthDiff = LightRegistry.WidthDiff, oldHeightDiff = LightRegistry.HeightDiff, oldZoom = LightRegistry.PreviewZoom;
+        private readonly bool oldMaximized = LightRegistry.PreviewWindowMaximized;
+        private readonly string oldPosition = LightRegistry.WindowPosition;
 
         public PreviewFormTests()
         {
@@ -49,6 +53,11 @@ namespace DorveDex.Tests
 
         public void Dispose()
         {
+            LightRegistry.WidthDiff = oldWidthDiff;
+            LightRegistry.HeightDiff = oldHeightDiff;
+            LightRegistry.PreviewZoom = oldZoom;
+            LightRegistry.PreviewWindowMaximized = oldMaximized;
+            LightRegistry.WindowPosition = oldPosition;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }
@@ -334,46 +343,34 @@ namespace DorveDex.Tests
         [Fact]
         public void ResizeThenClose_FitsThePreviewToTheWindowAndKeepsItsState()
         {
-            int oldWidthDiff = LightRegistry.WidthDiff, oldHeightDiff = LightRegistry.HeightDiff, oldZoom = LightRegistry.PreviewZoom;
-            string oldPosition = LightRegistry.WindowPosition;
-            try
+            OnUi(() =>
             {
-                OnUi(() =>
-                {
-                    PreviewForm form = Open(false);
-                    var view = Get<ScrollableDisplayableImageControl>(form, "previewImage");
-                    Control thumbnails = Get<Control>(form, "pnlThumbnails");
-                    Size viewSize = view.Size;
-                    int thumbnailsLeft = thumbnails.Left;
+                PreviewForm form = Open(false);
+                var view = Get<ScrollableDisplayableImageControl>(form, "previewImage");
+                Control thumbnails = Get<Control>(form, "pnlThumbnails");
+                Size viewSize = view.Size;
+                int thumbnailsLeft = thumbnails.Left;
 
-                    // A drag on the window's border: enter the size-move loop, resize, leave it.
-                    SendMessage(form, 0x0231);
-                    form.Size = new Size(form.Width + 100, form.Height + 40);
-                    Pump();
-                    SendMessage(form, 0x0232);
+                // A drag on the window's border: enter the size-move loop, resize, leave it.
+                SendMessage(form, 0x0231);
+                form.Size = new Size(form.Width + 100, form.Height + 40);
+                Pump();
+                SendMessage(form, 0x0232);
 
-                    Assert.Equal(new Size(viewSize.Width + 100, viewSize.Height + 40), view.Size);
-                    Assert.Equal(thumbnailsLeft + 100, thumbnails.Left);
+                Assert.Equal(new Size(viewSize.Width + 100, viewSize.Height + 40), view.Size);
+                Assert.Equal(thumbnailsLeft + 100, thumbnails.Left);
 
-                    form.ZoomLevel = -2;
-                    form.Location = new Point(20, 30);
-                    int widthDiff = form.Width - form.MinimumSize.Width, heightDiff = form.Height - form.MinimumSize.Height;
-                    form.Close();
-                    form.Dispose();
+                form.ZoomLevel = -2;
+                form.Location = new Point(20, 30);
+                int widthDiff = form.Width - form.MinimumSize.Width, heightDiff = form.Height - form.MinimumSize.Height;
+                form.Close();
+                form.Dispose();
 
-                    Assert.Equal(widthDiff, LightRegistry.WidthDiff);
-                    Assert.Equal(heightDiff, LightRegistry.HeightDiff);
-                    Assert.Equal(-2, LightRegistry.PreviewZoom);
-                    Assert.Equal("20,30", LightRegistry.WindowPosition);
-                });
-            }
-            finally
-            {
-                LightRegistry.WidthDiff = oldWidthDiff;
-                LightRegistry.HeightDiff = oldHeightDiff;
-                LightRegistry.PreviewZoom = oldZoom;
-                LightRegistry.WindowPosition = oldPosition;
-            }
+                Assert.Equal(widthDiff, LightRegistry.WidthDiff);
+                Assert.Equal(heightDiff, LightRegistry.HeightDiff);
+                Assert.Equal(-2, LightRegistry.PreviewZoom);
+                Assert.Equal("20,30", LightRegistry.WindowPosition);
+            });
         }
 
         [Fact]
