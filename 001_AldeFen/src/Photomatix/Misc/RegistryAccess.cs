@@ -83,10 +83,10 @@ namespace Photomatix.Misc
             }
         }
 
-        /// <summary>The user's presets.</summary>
+        /// <summary>The user's presets; ends with a separator, as the preview window joins file names to it.</summary>
         public static string XmpSettingsPath
         {
-            get { return Path.Combine(UserDataPath, "Presets"); }
+            get { return Path.Combine(UserDataPath, "Presets") + Path.DirectorySeparatorChar; }
         }
 
         /// <summary>The settings each method kept from its last use; created when asked for.</summary>
