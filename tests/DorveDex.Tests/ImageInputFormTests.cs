@@ -285,7 +285,7 @@ namespace DorveDex.Tests
         /// <summary>
         /// How much the green of a row of the sky varies across the photo.
         /// </summary>
-        private static int SkyDetail(PhotoImage photo)
+        internal static int SkyDetail(PhotoImage photo)
         {
             int min = 255, max = 0;
             for (int x = 0; x < photo.Width; x++)
@@ -304,18 +304,26 @@ namespace DorveDex.Tests
         /// 4 times the middle exposure (names a, b, c), in the test's folder: only the dark shot
         /// keeps the sky's stripes.
         /// </summary>
-        private string[] Photos(params string[] names)
+        internal string[] Photos(params string[] names)
+        {
+            return Photos(new Size(Width, Height), names);
+        }
+
+        /// <summary>
+        /// The same photos at another size.
+        /// </summary>
+        internal string[] Photos(Size size, params string[] names)
         {
             return names.Select(name =>
             {
                 double exposure = name == "a" ? 0.25 : name == "b" ? 1 : 4;
                 string file = Path.Combine(folder, name + ".jpg");
-                using (var bmp = new Bitmap(Width, Height, PixelFormat.Format24bppRgb))
+                using (var bmp = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb))
                 {
-                    for (int y = 0; y < Height; y++)
-                        for (int x = 0; x < Width; x++)
+                    for (int y = 0; y < size.Height; y++)
+                        for (int x = 0; x < size.Width; x++)
                         {
-                            double light = (y < Height / 3 ? 3.0 : 0.15) * (0.7 + 0.3 * Math.Sin(x / 12.0));
+                            double light = (y < size.Height / 3 ? 3.0 : 0.15) * (0.7 + 0.3 * Math.Sin(x / 12.0));
                             int v = (int)Math.Min(255, 255 * Math.Pow(light * exposure, 1 / 2.2));
                             bmp.SetPixel(x, y, Color.FromArgb(v, v * 9 / 10, v * 8 / 10));
                         }
@@ -334,7 +342,7 @@ namespace DorveDex.Tests
         /// opens: the trial window and message boxes are closed (their texts kept), the others go
         /// to the handler that a Click names.
         /// </summary>
-        private sealed class Session : IDisposable
+        internal sealed class Session : IDisposable
         {
             public readonly ImageInputForm Form;
             public bool TrialShown;
@@ -378,8 +386,15 @@ namespace DorveDex.Tests
             /// </summary>
             public void Click(string button, Func<Form, bool> handler)
             {
+                Click(Find<Button>(button), handler);
+            }
+
+            /// <summary>
+            /// Clicks a button of any window as the named one is clicked.
+            /// </summary>
+            public void Click(Control b, Func<Form, bool> handler)
+            {
                 answer = handler;
-                Button b = Find<Button>(button);
                 // Raised as a mouse click raises it (PerformClick skips a button that takes no
                 // focus), and posted, so that the dialog's own loop runs the timer.
                 Form.BeginInvoke((MethodInvoker)(() => Call(b, "OnClick", EventArgs.Empty)));
@@ -419,7 +434,7 @@ namespace DorveDex.Tests
             }
         }
 
-        private static IEnumerable<Control> All(Control parent)
+        internal static IEnumerable<Control> All(Control parent)
         {
             foreach (Control c in parent.Controls)
             {
@@ -429,12 +444,12 @@ namespace DorveDex.Tests
             }
         }
 
-        private static Control FindIn(Control parent, Func<Control, bool> match)
+        internal static Control FindIn(Control parent, Func<Control, bool> match)
         {
             return All(parent).First(match);
         }
 
-        private static void Call(object target, string method, params object[] args)
+        internal static void Call(object target, string method, params object[] args)
         {
             target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null)
                 .Invoke(target, args);
@@ -443,7 +458,7 @@ namespace DorveDex.Tests
         /// <summary>
         /// Pumps the window's messages until the condition holds (at most a minute).
         /// </summary>
-        private static void Wait(Func<bool> condition)
+        internal static void Wait(Func<bool> condition)
         {
             DateTime end = DateTime.Now.AddMinutes(1);
             while (!condition())
@@ -462,7 +477,7 @@ namespace DorveDex.Tests
         /// Runs the test's body on the tests' STA thread, where the windows live, and hands back
         /// its failure.
         /// </summary>
-        private static void OnUi(Action body)
+        internal static void OnUi(Action body)
         {
             lock (uiWork)
             {

@@ -576,7 +576,7 @@ namespace DorveDex.Tests
             return Convert.ToSingle(settings.GetType().GetProperty(name).GetValue(settings, null));
         }
 
-        private static string Pixels(Bitmap bitmap)
+        internal static string Pixels(Bitmap bitmap)
         {
             var s = new System.Text.StringBuilder();
             for (int y = 0; y < bitmap.Height; y += 4)
@@ -585,7 +585,7 @@ namespace DorveDex.Tests
             return s.ToString();
         }
 
-        private static T Get<T>(object owner, string field)
+        internal static T Get<T>(object owner, string field)
         {
             for (Type t = owner.GetType(); t != null; t = t.BaseType)
             {

@@ -99,11 +99,15 @@ namespace DorveDex.Tests
             return tm;
         }
 
-        /// <summary>Whether the top bar of the trial mark's T (light grey, at the lower right) is in a result.</summary>
+        /// <summary>
+        /// Whether the top bar of the trial mark's T (light grey, at the lower right, in cells of a
+        /// pixel or more as the result is larger) is in a result.
+        /// </summary>
         internal static bool HasWatermark(PhotoImage result)
         {
-            int x0 = result.Width - 31, y0 = result.Height - 9;
-            for (int x = x0; x < x0 + 5; x++)
+            int cell = Math.Max(1, Math.Min(Math.Min(result.Width, result.Height) / 60, result.Width / 40));
+            int x0 = result.Width - 31 * cell, y0 = result.Height - 9 * cell;
+            for (int x = x0; x < x0 + 5 * cell; x++)
                 for (int c = 0; c < 3; c++)
                     if (Math.Abs(TestImages.Sample(result, x, y0, c) - 0.9 * 255) > 1) return false;
             return true;
