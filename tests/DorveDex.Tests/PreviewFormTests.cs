@@ -1,12 +1,9 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using AldeFen;
 using AldeFen.Processing;
@@ -492,37 +489,15 @@ namespace DorveDex.Tests
 
         #region Helpers
 
-        private static readonly BlockingCollection<Action> uiWork = new BlockingCollection<Action>();
-
-        /// <summary>Runs the action on the tests' one STA thread, which pumps the windows' messages.</summary>
+        /// <summary>
+        /// Runs the action on the tests' one STA thread (the input window tests' thread), which
+        /// pumps the windows' messages. One thread for all windows: Mono's WinForms posts every
+        /// BackgroundWorker completion to the thread that made the first control.
+        /// </summary>
         private static void OnUi(Action action)
         {
-            lock (uiWork)
-            {
-                if (uiThread == null)
-                {
-                    uiThread = new Thread(() => { foreach (Action a in uiWork.GetConsumingEnumerable()) a(); });
-                    uiThread.IsBackground = true;
-                    uiThread.SetApartmentState(ApartmentState.STA);
-                    uiThread.Start();
-                }
-            }
-            Exception error = null;
-            using (var done = new ManualResetEventSlim())
-            {
-                uiWork.Add(() =>
-                {
-                    try { action(); }
-                    catch (Exception e) { error = e; }
-                    finally { done.Set(); }
-                });
-                done.Wait();
-            }
-            if (error != null)
-                ExceptionDispatchInfo.Capture(error).Throw();
+            ImageInputFormTests.OnUi(action);
         }
-
-        private static Thread uiThread;
 
         private static void Pump()
         {
