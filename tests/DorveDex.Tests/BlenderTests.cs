@@ -9,6 +9,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Fusing bracketed exposures without an HDR image.</summary>
+    [Collection("Library")]
     public class BlenderTests
     {
         private readonly string folder = TestImages.NewFolder();

@@ -10,6 +10,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Reports on a bracketed set's exposures; finding bracketed sets among files.</summary>
+    [Collection("Library")]
     public class BracketTests
     {
         private readonly string folder = TestImages.NewFolder();

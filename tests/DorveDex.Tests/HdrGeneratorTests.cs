@@ -11,6 +11,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Merging bracketed exposures into an HDR image.</summary>
+    [Collection("Library")]
     public class HdrGeneratorTests
     {
         private readonly string folder = TestImages.NewFolder();

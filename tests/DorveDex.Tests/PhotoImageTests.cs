@@ -9,6 +9,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Opening photos, reading their facts and metadata, saving results.</summary>
+    [Collection("Library")]
     public class PhotoImageTests
     {
         private readonly string folder = TestImages.NewFolder();

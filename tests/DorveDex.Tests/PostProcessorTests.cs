@@ -8,6 +8,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Finishing a result: contrast, saturation, sharpening, straightening.</summary>
+    [Collection("Library")]
     public class PostProcessorTests
     {
         private readonly string folder = TestImages.NewFolder();

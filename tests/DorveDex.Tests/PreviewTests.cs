@@ -9,6 +9,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Thumbnails and previews of photos.</summary>
+    [Collection("Library")]
     public class PreviewTests
     {
         private readonly string folder = TestImages.NewFolder();

@@ -5,6 +5,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>The licence state: every key is refused, so the copy is the unregistered edition.</summary>
+    [Collection("Library")]
     public class RegistrationTests
     {
         [Theory]

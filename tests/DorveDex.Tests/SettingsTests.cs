@@ -10,6 +10,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Presets: files, sticky settings, the built-in presets; undo and redo of settings and edits.</summary>
+    [Collection("Library")]
     public class SettingsTests
     {
         private readonly string folder = TestImages.NewFolder();

@@ -4,9 +4,19 @@ using System.IO;
 using System.Text;
 using AldeFen;
 using Photomatix.Misc;
+using Xunit;
 
 namespace DorveDex.Tests
 {
+    /// <summary>
+    /// The library's tests run one at a time, and not while other tests run: the program's window
+    /// tests wait on their windows, which share the drawing library with these tests' photos.
+    /// </summary>
+    [CollectionDefinition("Library", DisableParallelization = true)]
+    public class LibraryCollection
+    {
+    }
+
     /// <summary>
     /// The photos the library's tests make: one scene (a light gradient under a checker of blocks,
     /// red brighter than green brighter than blue) shot at several exposures, as 8- or 16-bit

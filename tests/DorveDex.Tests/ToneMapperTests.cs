@@ -10,6 +10,7 @@ using Xunit;
 namespace DorveDex.Tests
 {
     /// <summary>Tone mapping a merged HDR image.</summary>
+    [Collection("Library")]
     public class ToneMapperTests
     {
         private readonly string folder = TestImages.NewFolder();
