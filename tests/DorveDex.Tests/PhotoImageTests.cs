@@ -14,6 +14,15 @@ namespace DorveDex.Tests
     {
         private readonly string folder = TestImages.NewFolder();
 
+        /// <summary>
+        /// The channels to compare with the scene: a raw's red and blue follow the white balance
+        /// preferred for raws (a user's setting), its green does not.
+        /// </summary>
+        private static int[] Channels(PhotoImage photo)
+        {
+            return photo.IsRaw ? new[] { 1 } : new[] { 0, 1, 2 };
+        }
+
         [Theory]
         [InlineData("jpg", 8, EImageFormatType.JPEG)]
         [InlineData("tif", 8, EImageFormatType.TIFF8)]
@@ -43,7 +52,7 @@ namespace DorveDex.Tests
                 Assert.Equal(100, exif.ISO);
                 Assert.Equal("TestCam 1", exif.Model);
                 Assert.Equal(new DateTime(2021, 5, 4, 10, 20, 30), exif.Timestamp);
-                for (int c = 0; c < 3; c++)
+                foreach (int c in Channels(photo))
                 {
                     double expect = TestImages.Level(10, 4, c, 60);
                     Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - 3, expect + 3);
@@ -116,7 +125,7 @@ namespace DorveDex.Tests
             using (var photo = new PhotoImage(file))
             {
                 Assert.Equal(savedBps, photo.BitsPerSample);
-                for (int c = 0; c < 3; c++)
+                foreach (int c in Channels(photo))
                 {
                     double expect = TestImages.Level(10, 4, c, 60);
                     Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - tolerance - 1, expect + tolerance + 1);
