@@ -126,7 +126,8 @@ namespace DevExpress.XtraEditors
 
         public PictureEdit()
         {
-            SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer
+            // Not double-buffered: Mono draws nothing of a 24-bit bitmap through a double buffer.
+            SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.ResizeRedraw
                 | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
             properties = new RepositoryItemPictureEdit(this);
         }
