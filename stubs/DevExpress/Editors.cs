@@ -99,7 +99,10 @@ namespace DevExpress.XtraEditors
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
+            // With no colour of its own the face takes one that its text stands out on (the
+            // skins the program names are dark ones under light text).
             Color back = BackColor.A == 0 ? SystemColors.Control : BackColor;
+            if (ForeColor.GetBrightness() > 0.6f && back.GetBrightness() > 0.6f) back = Color.FromArgb(72, 72, 72);
             Color hi = SystemColors.Highlight;
             if (Down) back = Color.FromArgb((back.R + hi.R) / 2, (back.G + hi.G) / 2, (back.B + hi.B) / 2);
             using (Brush b = new SolidBrush(back))
