@@ -226,6 +226,16 @@ namespace DevExpress.XtraEditors
             get { return appearance.TextOptions.ToFlags(HorzAlignment.Near, VertAlignment.Top, false); }
         }
 
+        /// <summary>The height its text takes at its present width.</summary>
+        internal int TextHeight
+        {
+            get
+            {
+                Size room = new Size(Math.Max(1, Width - Padding.Horizontal), int.MaxValue);
+                return TextRenderer.MeasureText(DisplayText.Length == 0 ? " " : DisplayText, Font, room, Flags).Height + Padding.Vertical;
+            }
+        }
+
         private void FitToText()
         {
             if (FitMode != LabelAutoSizeMode.None) Size = Size;

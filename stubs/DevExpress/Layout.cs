@@ -277,7 +277,13 @@ namespace DevExpress.XtraLayout
             if (shown != visible && (shown != null || !visible)) control.Visible = visible;
             shown = visible;
             if (!visible) return;
-            if (fillControlToClientArea) control.Size = new Size(Math.Max(0, r.Width), Math.Max(0, r.Height));
+            if (fillControlToClientArea)
+            {
+                // A label keeps the height of its text, reaching into the padding below it if need be.
+                LabelControl label = control as LabelControl;
+                int h = label != null ? Math.Max(r.Height, Math.Min(label.TextHeight, r.Height + Padding.Bottom)) : r.Height;
+                control.Size = new Size(Math.Max(0, r.Width), Math.Max(0, h));
+            }
             Size cs = control.Size;
             int x = r.X, y = r.Y;
             int a = (int)controlAlignment;
@@ -465,6 +471,12 @@ namespace DevExpress.XtraLayout
                 item.Place(owner, inner, visible && item.Visibility == LayoutVisibility.Always);
         }
 
+        /// <summary>The caption colour: the group's own, else that of the groups around it.</summary>
+        private Color GroupCaptionColor(LayoutControl owner)
+        {
+            return appearanceGroup.GetForeColor(parent != null ? parent.GroupCaptionColor(owner) : owner.ForeColor);
+        }
+
         internal void Paint(Graphics g, LayoutControl owner, Point offset)
         {
             Rectangle r = new Rectangle(offset.X + bounds.X, offset.Y + bounds.Y, bounds.Width, bounds.Height);
@@ -479,7 +491,7 @@ namespace DevExpress.XtraLayout
                 if (TextVisible)
                 {
                     Rectangle cap = new Rectangle(r.X + Border + 4, r.Y + Border, r.Width - 2 * Border - 8, CaptionHeight);
-                    TextRenderer.DrawText(g, Text, appearanceGroup.GetFont(owner.Font), cap, appearanceGroup.GetForeColor(owner.ForeColor),
+                    TextRenderer.DrawText(g, Text, appearanceGroup.GetFont(owner.Font), cap, GroupCaptionColor(owner),
                         appearanceGroup.TextOptions.ToFlags(HorzAlignment.Near, VertAlignment.Center, false));
                 }
             }
@@ -572,7 +584,8 @@ namespace DevExpress.XtraLayout
                 Size s = new Size(ClientSize.Width, Math.Max(ClientSize.Height, content.Height));
                 root.SetPlace(Point.Empty, s);
                 root.bounds = new Rectangle(Point.Empty, s);
-                AutoScrollMinSize = AutoScroll && content.Height > ClientSize.Height ? new Size(0, content.Height) : Size.Empty;
+                // Setting AutoScrollMinSize turns AutoScroll on, so a layout that doesn't scroll leaves it alone.
+                if (AutoScroll) AutoScrollMinSize = content.Height > ClientSize.Height ? new Size(0, content.Height) : Size.Empty;
                 root.Place(this, AutoScrollPosition, true);
             }
             finally

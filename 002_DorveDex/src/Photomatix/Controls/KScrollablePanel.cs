@@ -38,7 +38,7 @@ namespace Photomatix.Controls
         private readonly Panel content = new Panel();
         private readonly KScrollBar vBar = new KScrollBar();
         private readonly HScrollBar hBar = new HScrollBar();
-        private bool verticalScrollEnabled = true, horizontalScrollEnabled = true, flipped, updating;
+        private bool verticalScrollEnabled = true, horizontalScrollEnabled, flipped, updating;
         private ECustomControlSize horizontalScrollSize = ECustomControlSize.Normal;
 
         /// <summary>
@@ -134,6 +134,10 @@ namespace Photomatix.Controls
             set { verticalScrollEnabled = value; UpdateScrolls(); }
         }
 
+        /// <summary>
+        /// Off unless set: the panel scrolls a column of content up and down, and what sticks out at
+        /// the side is cut off.
+        /// </summary>
         public bool HorizontalScrollEnabled
         {
             get { return horizontalScrollEnabled; }
