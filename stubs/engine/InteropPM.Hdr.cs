@@ -463,7 +463,7 @@ namespace AldeFen
         {
             float r, g, b;
             RgbeToFloat(p, out r, out g, out b);
-            return 0.2126f * r + 0.7152f * g + 0.0722f * b;
+            return ImgOps.Lum(r, g, b);
         }
 
         public static int GetHdrMinMax(int w, int h, PBuffer buf, long offset, float[] minMaxAvg)
