@@ -53,7 +53,7 @@ namespace AldeFen
             for (long y = 0; y < h; y++)
             {
                 byte* d = dst + y * w * 4;
-                if (w >= 8 && w < 32768 && p + 4 <= b.Length && b[p] == 2 && b[p + 1] == 2 && (b[p + 2] << 8 | b[p + 3]) == w)
+                if (w >= 8 && w < 32768 && p + 4 <= b.Length && b[p] == 2 && b[p + 1] == 2 && BE16(b, p + 2) == w)
                 {
                     p += 4;
                     for (int c = 0; c < 4; c++)

@@ -290,33 +290,32 @@ namespace AldeFen
         /// </summary>
         public static int trc_from_profile(byte[] icc, int len, float[] gamma)
         {
-            Func<int, uint> u32 = o => (uint)(icc[o] << 24 | icc[o + 1] << 16 | icc[o + 2] << 8 | icc[o + 3]);
             if (icc == null || len < 132 || len > icc.Length) return 0;
-            uint count = u32(128);
+            uint count = (uint)BE32(icc, 128);
             for (int t = 0; t < count && 144 + t * 12 <= len; t++)
             {
                 int e = 132 + t * 12;
-                if (u32(e) != 0x72545243) continue; // 'rTRC'
-                int o = (int)u32(e + 4);
+                if (BE32(icc, e) != 0x72545243) continue; // 'rTRC'
+                int o = BE32(icc, e + 4);
                 if (o + 16 > len) return 0;
-                uint type = u32(o);
+                int type = BE32(icc, o);
                 if (type == 0x63757276) // 'curv'
                 {
-                    int n = (int)u32(o + 8);
+                    int n = BE32(icc, o + 8);
                     if (n == 0) gamma[0] = 1f;
-                    else if (n == 1) gamma[0] = (icc[o + 12] << 8 | icc[o + 13]) / 256f;
+                    else if (n == 1) gamma[0] = BE16(icc, o + 12) / 256f;
                     else
                     {
                         int m = o + 12 + (n / 2) * 2;
                         if (m + 2 > len) return 0;
-                        float y = (icc[m] << 8 | icc[m + 1]) / 65535f, x = (n / 2) / (float)(n - 1);
+                        float y = BE16(icc, m) / 65535f, x = (n / 2) / (float)(n - 1);
                         gamma[0] = (float)(Math.Log(Math.Max(y, 1e-6f)) / Math.Log(x));
                     }
                     return 1;
                 }
                 if (type == 0x70617261) // 'para'
                 {
-                    gamma[0] = (int)u32(o + 12) / 65536f;
+                    gamma[0] = BE32(icc, o + 12) / 65536f;
                     return 1;
                 }
                 return 0;

@@ -34,7 +34,7 @@ namespace AldeFen
                     l.Add(new[] { m, p + 2, 0, p });
                     break;
                 }
-                int len = b[p + 2] << 8 | b[p + 3];
+                int len = BE16(b, p + 2);
                 l.Add(new[] { m, p + 4, len - 2, p });
                 p += 2 + len;
             }
@@ -62,16 +62,16 @@ namespace AldeFen
                     if (IsSof(s[0]))
                     {
                         bits = b[p];
-                        info[1] = b[p + 1] << 8 | b[p + 2];
-                        info[0] = b[p + 3] << 8 | b[p + 4];
+                        info[1] = BE16(b, p + 1);
+                        info[0] = BE16(b, p + 3);
                         info[2] = b[p + 5];
                         info[3] = bits;
                     }
                     else if (s[0] == 0xE0 && StartsWith(b, p, "JFIF\0") && (b[p + 7] == 1 || b[p + 7] == 2))
                     {
                         double k = b[p + 7] == 2 ? 2.54 : 1.0;
-                        info[4] = (int)((b[p + 8] << 8 | b[p + 9]) * k + 0.5);
-                        info[5] = (int)((b[p + 10] << 8 | b[p + 11]) * k + 0.5);
+                        info[4] = (int)(BE16(b, p + 8) * k + 0.5);
+                        info[5] = (int)(BE16(b, p + 10) * k + 0.5);
                     }
                     else if (s[0] == 0xE1 && StartsWith(b, p, "Exif\0\0"))
                     {
