@@ -11,15 +11,20 @@ namespace AldeFen
     {
         // 32-bit (HDR) images are held as RGBE: 4 bytes per pixel, rows packed at w * 4 bytes.
 
+        /// <summary>The factor of an RGBE pixel's mantissas by its exponent byte e: 2^(e - 128 - 8), 0 (black) for e = 0.</summary>
+        private static readonly float[] RgbeFactor = RgbeFactors();
+
+        private static float[] RgbeFactors()
+        {
+            var f = new float[256];
+            exp_lut(f, -8);
+            return f;
+        }
+
         /// <summary>Decodes one RGBE pixel into linear floats.</summary>
         internal static void RgbeToFloat(byte* p, out float r, out float g, out float b)
         {
-            if (p[3] == 0)
-            {
-                r = g = b = 0f;
-                return;
-            }
-            float f = (float)Math.Pow(2.0, p[3] - (128 + 8));
+            float f = RgbeFactor[p[3]];
             r = (p[0] + 0.5f) * f;
             g = (p[1] + 0.5f) * f;
             b = (p[2] + 0.5f) * f;
