@@ -112,12 +112,12 @@ namespace AldeFen
             }
 
             /// <summary>
-            /// Relative exposures of the frames: deltaT when every value is given, otherwise measured
-            /// between frames ordered by brightness from the pixels well exposed in both.
+            /// Relative exposures of the n frames: deltaT when every value is given, otherwise measured
+            /// between frames ordered by brightness from the pixels well exposed in both (the frames'
+            /// luminance, which frameLums gives, is only asked for then).
             /// </summary>
-            public static float[] Exposures(float[][] lum, float[] deltaT, float gamma)
+            public static float[] Exposures(int n, float[] deltaT, float gamma, Func<float[][]> frameLums)
             {
-                int n = lum.Length;
                 var e = new float[n];
                 bool ok = deltaT != null && deltaT.Length >= n;
                 for (int k = 0; ok && k < n; k++) ok = deltaT[k] > 0 && !float.IsInfinity(deltaT[k]);
@@ -126,6 +126,7 @@ namespace AldeFen
                     Array.Copy(deltaT, e, n);
                     return e;
                 }
+                float[][] lum = frameLums();
                 var mean = new float[n];
                 var order = new int[n];
                 for (int k = 0; k < n; k++)
@@ -210,8 +211,7 @@ namespace AldeFen
         {
             bool noCrop = dims[0] != 0;
             int refIndex = nb / 2;
-            var lum = new float[nb][];
-            for (int k = 0; k < nb; k++) lum[k] = ImgOps.FrameLum(big, k, w, h, spp, bps);
+            float[][] lum = ImgOps.FrameLums(big, nb, w, h, spp, bps);
             var tx = new float[nb];
             var ty = new float[nb];
             var an = new float[nb];
@@ -275,9 +275,7 @@ namespace AldeFen
         {
             float gamma = curve != null && curve.Length > 0 && curve[0] > 0.99f && curve[0] < 2.9f ? curve[0] : 2.2f;
             long frame = (long)w * h * spp * (bps >> 3);
-            var lum = new float[n][];
-            for (int k = 0; k < n; k++) lum[k] = ImgOps.FrameLum(big, k, w, h, spp, bps);
-            float[] e = ImgOps.Exposures(lum, deltaT, gamma);
+            float[] e = ImgOps.Exposures(n, deltaT, gamma, () => ImgOps.FrameLums(big, n, w, h, spp, bps));
             float med = ImgOps.Median(e);
             int dark = 0, bright = 0;
             for (int k = 1; k < n; k++)
@@ -317,9 +315,8 @@ namespace AldeFen
         public static int pm_ghost_detect(float[] p, int n, int w, int h, int spp, int bps, int useMask, int maskVal,
                                           float[] deltaT, PBuffer big, PBuffer ghostMask)
         {
-            var lum = new float[n][];
-            for (int k = 0; k < n; k++) lum[k] = ImgOps.FrameLum(big, k, w, h, spp, bps);
-            float[] e = ImgOps.Exposures(lum, deltaT, 2.2f);
+            float[][] lum = ImgOps.FrameLums(big, n, w, h, spp, bps);
+            float[] e = ImgOps.Exposures(n, deltaT, 2.2f, () => lum);
             for (int k = 0; k < n; k++) lum[k] = ImgOps.Blur(lum[k], w, h, 1);
             float thr = 1f + 0.6f / (1f + Math.Max(0f, p[0]));
             var g = new float[w * h];

@@ -189,11 +189,13 @@ namespace AldeFen
                     c[i] = n >= 256 ? camCurve[(int)(Math.Max(0f, Math.Min(1f, c[i])) * (n - 1) + 0.5f)] : Pow(c[i], 2.2f);
             }
 
-            /// <summary>Luminance of one frame of a packed big buffer, as 0..1 values.</summary>
-            public static float[] FrameLum(PBuffer big, int k, int w, int h, int spp, int bps)
+            /// <summary>Luminance of each of the nb frames of a packed big buffer, as 0..1 values.</summary>
+            public static float[][] FrameLums(PBuffer big, int nb, int w, int h, int spp, int bps)
             {
                 long frame = (long)w * h * spp * (bps >> 3);
-                return Lum(Read(big, k * frame, w, h, w * spp, spp, bps));
+                var lum = new float[nb][];
+                for (int k = 0; k < nb; k++) lum[k] = Lum(Read(big, k * frame, w, h, w * spp, spp, bps));
+                return lum;
             }
         }
 
@@ -254,8 +256,7 @@ namespace AldeFen
         public static int CalculateCurve(int nb, int w, int h, int bps, int spp, float[] deltaT, PBuffer big, float[] curve)
         {
             var est = new List<float>();
-            var lum = new float[nb][];
-            for (int k = 0; k < nb; k++) lum[k] = ImgOps.FrameLum(big, k, w, h, spp, bps);
+            float[][] lum = ImgOps.FrameLums(big, nb, w, h, spp, bps);
             int step = Math.Max(1, w * h / 20000);
             for (int a = 0; a < nb; a++)
                 for (int b = 0; b < nb; b++)
