@@ -294,11 +294,12 @@ namespace AldeFen
                                               PBuffer src, PBuffer dst, PhotomatixCallbacks.ProgressCallback cb)
         {
             float[] c = ImgOps.Read(src, 0, w, h, rowStride, spp, bpsIn);
+            for (int i = 0; i < c.Length; i++) c[i] = ImgOps.Pow(c[i], 2.2f);
             for (int k = 0; k < 4; k++)
             {
                 float e = (float)Math.Pow(2.0, -2.0 + 4.0 * k / 3.0);
                 var o = new float[c.Length];
-                for (int i = 0; i < c.Length; i++) o[i] = Math.Min(1f, ImgOps.Pow(ImgOps.Pow(c[i], 2.2f) * e, 1f / 2.2f));
+                for (int i = 0; i < c.Length; i++) o[i] = Math.Min(1f, ImgOps.Pow(c[i] * e, 1f / 2.2f));
                 ImgOps.Write(o, dst, k * (long)w * h * spp * (bpsOut >> 3), w, h, w * spp, spp, bpsOut, false);
                 ImgOps.Progress(cb, (k + 1) / 4f);
             }
