@@ -395,9 +395,10 @@ namespace AldeFen
         {
             if (occurNo == 0) return Encoding.UTF8.GetByteCount(SettingsBlock(20, method, prm, null));
             byte[] block = Encoding.UTF8.GetBytes(SettingsBlock(occurNo, method, prm, null));
-            int at = XmpText(xmp, oldLength).IndexOf("</rdf:RDF>", StringComparison.Ordinal);
+            string text = XmpText(xmp, oldLength);
+            int at = text.IndexOf("</rdf:RDF>", StringComparison.Ordinal);
             if (at < 0 || block.Length > extra) return -1;
-            at = Encoding.UTF8.GetByteCount(XmpText(xmp, oldLength).Substring(0, at));
+            at = Encoding.UTF8.GetByteCount(text.Substring(0, at));
             Array.Copy(xmp, at, xmp, at + block.Length, oldLength - at);
             Array.Copy(block, 0, xmp, at, block.Length);
             return oldLength + block.Length;
