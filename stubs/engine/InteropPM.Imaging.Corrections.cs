@@ -199,12 +199,7 @@ namespace AldeFen
                                    float[] sharpen, PBuffer hslMap, PBuffer inOut)
         {
             float[] c = ImgOps.Read(inOut, 0, w, h, rowStride, spp, bps);
-            for (int i = 0; x != 0 && i < c.Length; i += 3)
-            {
-                float r = c[i + 2];
-                c[i + 2] = c[i];
-                c[i] = r;
-            }
+            if (x != 0) ImgOps.SwapRB(c);
             byte* m = hslMap == null ? null : Ptr(hslMap);
             for (int i = 0; i < w * h; i++)
             {

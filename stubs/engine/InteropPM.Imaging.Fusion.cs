@@ -25,12 +25,7 @@ namespace AldeFen
                 for (int k = 0; k < nb; k++)
                 {
                     f[k] = Read(imgs, k * frame + top * row, d.wImage, d.hImage, d.rowIn, d.spp, d.bpsIn);
-                    for (int i = 0; d.isBGR != 0 && i < f[k].Length; i += 3)
-                    {
-                        float r = f[k][i + 2];
-                        f[k][i + 2] = f[k][i];
-                        f[k][i] = r;
-                    }
+                    if (d.isBGR != 0) SwapRB(f[k]);
                 }
                 return f;
             }

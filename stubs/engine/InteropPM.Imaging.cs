@@ -70,6 +70,17 @@ namespace AldeFen
                 Write(c, Ptr(b, off), w, h, row, spp, bps, swap);
             }
 
+            /// <summary>Swaps the first and third of the 3 values of each pixel (RGB to BGR and back).</summary>
+            public static void SwapRB(float[] c)
+            {
+                for (int i = 0; i < c.Length; i += 3)
+                {
+                    float r = c[i + 2];
+                    c[i + 2] = c[i];
+                    c[i] = r;
+                }
+            }
+
             public static float Lum(float r, float g, float b)
             {
                 return 0.2126f * r + 0.7152f * g + 0.0722f * b;
