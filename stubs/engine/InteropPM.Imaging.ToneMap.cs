@@ -92,10 +92,16 @@ namespace AldeFen
         /// </summary>
         public static int mem4enhancer(int docType, InteropPMStructs.dim_param_struct d, float[] tm, IntPtr[] hdrInfo, IntPtr[] len)
         {
-            long img = ((long)d.rowOut * d.hImage * (d.bpsOut >> 3) + 3) / 4 * 4;
+            long img = EnhancerMapOffset(d);
             hdrInfo[0] = new IntPtr(img);
             len[0] = new IntPtr(img + (long)d.wImage * d.hImage * 4);
             return 1;
+        }
+
+        /// <summary>Where the map starts in the Details Enhancer's result: after the image, on a 4-byte boundary.</summary>
+        private static long EnhancerMapOffset(InteropPMStructs.dim_param_struct d)
+        {
+            return ((long)d.rowOut * d.hImage * (d.bpsOut >> 3) + 3) / 4 * 4;
         }
 
         /// <summary>
@@ -115,7 +121,7 @@ namespace AldeFen
             float[] c = ImgOps.TmSource(docType == 0 || d.bpsIn == 32, d, camCurve, src, srcOff);
             float[] l = ImgOps.Lum(c), lg = ImgOps.Log2(l);
             ImgOps.LumStats(l, lum);
-            long map = resOff + ((long)d.rowOut * h * (d.bpsOut >> 3) + 3) / 4 * 4;
+            long map = resOff + EnhancerMapOffset(d);
             int mode = (int)tm[19];
             float sm = tm[16] == 0 ? tm[5] : (tm[17] + 10f) / 5f;
             float[] bl = mode == 1 ? ImgOps.ReadFloats(result, map, w * h)
