@@ -1,6 +1,5 @@
-// Stand-in for the DevExpress bar manager and popup menu (namespace DevExpress.XtraBars): the menu
-// only holds its items here, since the program builds one but never shows it.
-using System.Collections.Generic;
+// Stand-in for the DevExpress bar manager and popup menu (namespace DevExpress.XtraBars): the program
+// builds a menu but never shows it, so the menu and its items keep nothing here.
 using System.ComponentModel;
 
 namespace DevExpress.XtraBars
@@ -11,27 +10,17 @@ namespace DevExpress.XtraBars
 
     public class BarItem : Component
     {
-        public BarItem(BarManager manager, string caption)
-        {
-            Manager = manager;
-            Caption = caption;
-        }
-
-        public BarManager Manager { get; set; }
-        public string Caption { get; set; }
     }
 
     public class BarButtonItem : BarItem
     {
-        public BarButtonItem(BarManager manager, string caption) : base(manager, caption)
+        public BarButtonItem(BarManager manager, string caption)
         {
         }
     }
 
     public class PopupMenu : Component, ISupportInitialize
     {
-        private readonly List<BarItem> items = new List<BarItem>();
-
         public PopupMenu(IContainer container)
         {
             if (container != null) container.Add(this);
@@ -42,7 +31,6 @@ namespace DevExpress.XtraBars
 
         public void AddItem(BarItem item)
         {
-            items.Add(item);
         }
 
         public void BeginInit() { }

@@ -2,7 +2,6 @@
 // and DevExpress.XtraEditors.Repository): the Properties objects of the editors, editor buttons and
 // item lists, built on plain Windows Forms.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -29,17 +28,15 @@ namespace DevExpress.XtraEditors.Controls
             ImageLocation imageLocation, Image image, KeyShortcut shortcut, AppearanceObject appearance, string toolTip,
             object tag, SuperToolTip superTip, bool enableImageTransparency)
         {
-            Kind = kind;
             Caption = caption;
             if (appearance != null) this.appearance.Assign(appearance);
         }
 
-        public ButtonPredefines Kind { get; private set; }
         public string Caption { get; set; }
         public AppearanceObject Appearance { get { return appearance; } }
     }
 
-    public class EditorButtonCollection : IEnumerable
+    public class EditorButtonCollection
     {
         private readonly List<EditorButton> buttons = new List<EditorButton>();
 
@@ -50,15 +47,10 @@ namespace DevExpress.XtraEditors.Controls
         {
             buttons.AddRange(items);
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return buttons.GetEnumerator();
-        }
     }
 
     /// <summary>The items of a ComboBoxEdit: the list of the combo box itself.</summary>
-    public class ComboBoxItemCollection : IEnumerable
+    public class ComboBoxItemCollection
     {
         private readonly ComboBox.ObjectCollection items;
 
@@ -84,21 +76,10 @@ namespace DevExpress.XtraEditors.Controls
         {
             items.Clear();
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
     }
 
     public class ButtonPressedEventArgs : EventArgs
     {
-        public ButtonPressedEventArgs(EditorButton button)
-        {
-            Button = button;
-        }
-
-        public EditorButton Button { get; private set; }
     }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);

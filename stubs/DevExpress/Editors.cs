@@ -366,13 +366,12 @@ namespace DevExpress.XtraEditors
 
     public class ListBoxDrawItemEventArgs : EventArgs
     {
-        public ListBoxDrawItemEventArgs(Graphics graphics, AppearanceObject appearance, Rectangle bounds, object item, int index, DrawItemState state)
+        public ListBoxDrawItemEventArgs(Graphics graphics, AppearanceObject appearance, Rectangle bounds, object item, DrawItemState state)
         {
             Graphics = graphics;
             Appearance = appearance;
             Bounds = bounds;
             Item = item;
-            Index = index;
             State = state;
             AllowDrawSkinBackground = true;
         }
@@ -382,7 +381,6 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; private set; }
         public Rectangle Bounds { get; private set; }
         public object Item { get; private set; }
-        public int Index { get; private set; }
         public DrawItemState State { get; private set; }
         public bool AllowDrawSkinBackground { get; set; }
         /// <summary>True when the handler has drawn the item itself.</summary>

@@ -57,7 +57,6 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemComboBox Properties { get { return properties; } }
         public UserLookAndFeel LookAndFeel { get { return lookAndFeel; } }
-        public IStyleController StyleController { get; set; }
 
         public object EditValue
         {
@@ -74,7 +73,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnDropDown(e);
             if (ButtonClick != null && properties.Buttons.Count > 0)
-                ButtonClick(this, new ButtonPressedEventArgs(properties.Buttons[0]));
+                ButtonClick(this, new ButtonPressedEventArgs());
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
@@ -90,7 +89,7 @@ namespace DevExpress.XtraEditors
             app.ForeColor = selected ? SystemColors.HighlightText : ForeColor;
             app.Font = Font;
             object item = Items[e.Index];
-            ListBoxDrawItemEventArgs args = new ListBoxDrawItemEventArgs(e.Graphics, app, e.Bounds, item, e.Index, e.State);
+            ListBoxDrawItemEventArgs args = new ListBoxDrawItemEventArgs(e.Graphics, app, e.Bounds, item, e.State);
             if (DrawItem != null) DrawItem(this, args);
             if (args.Handled) return;
             using (Brush b = new SolidBrush(app.BackColor))

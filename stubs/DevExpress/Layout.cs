@@ -315,9 +315,6 @@ namespace DevExpress.XtraLayout
             this.group = group;
         }
 
-        public int Count { get { return group.items.Count; } }
-        public BaseLayoutItem this[int index] { get { return group.items[index]; } }
-
         public void AddRange(BaseLayoutItem[] items)
         {
             foreach (BaseLayoutItem item in items)

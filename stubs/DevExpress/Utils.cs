@@ -138,10 +138,7 @@ namespace DevExpress.Utils
     {
         public KeyShortcut(Keys key)
         {
-            Key = key;
         }
-
-        public Keys Key { get; private set; }
     }
 
     /// <summary>A rich tooltip; resources may hold one for an editor button.</summary>
