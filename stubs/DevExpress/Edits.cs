@@ -16,7 +16,6 @@ namespace DevExpress.XtraEditors
     {
         private readonly RepositoryItemCheckEdit properties;
         private readonly UserLookAndFeel lookAndFeel = new UserLookAndFeel();
-        private string toolTip;
 
         public CheckEdit()
         {
@@ -32,8 +31,8 @@ namespace DevExpress.XtraEditors
         /// <summary>Shown by the default ToolTipController.</summary>
         public string ToolTip
         {
-            get { return toolTip; }
-            set { toolTip = value; ToolTipController.DefaultController.SetToolTip(this, value); }
+            get { return ToolTipController.DefaultController.GetToolTip(this); }
+            set { ToolTipController.DefaultController.SetToolTip(this, value); }
         }
     }
 
