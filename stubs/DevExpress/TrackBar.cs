@@ -21,7 +21,7 @@ namespace DevExpress.XtraEditors
         internal const int ThumbWidth = 11, ThumbHeight = 21;
         private readonly RepositoryItemTrackBar properties;
         private readonly TrackBarViewInfo viewInfo;
-        private readonly ToolTip valueTip = new ToolTip();
+        private ToolTip valueTip;
         private int value, valueAtPress;
         private bool dragging;
 
@@ -79,8 +79,9 @@ namespace DevExpress.XtraEditors
         /// <summary>Shows the value next to the thumb when Properties.ShowValueToolTip is set.</summary>
         protected void ShowValue()
         {
-            if (properties.ShowValueToolTip)
-                valueTip.Show(value.ToString(), this, viewInfo.ThumbRect.Left, -ThumbHeight, 1000);
+            if (!properties.ShowValueToolTip) return;
+            if (valueTip == null) valueTip = new ToolTip();
+            valueTip.Show(value.ToString(), this, viewInfo.ThumbRect.Left, -ThumbHeight, 1000);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
