@@ -229,11 +229,13 @@ namespace DevExpress.XtraEditors
         /// <summary>The height its text takes at its present width.</summary>
         internal int TextHeight
         {
-            get
-            {
-                Size room = new Size(Math.Max(1, Width - Padding.Horizontal), int.MaxValue);
-                return TextRenderer.MeasureText(DisplayText.Length == 0 ? " " : DisplayText, Font, room, Flags).Height + Padding.Vertical;
-            }
+            get { return MeasureText(Math.Max(1, Width - Padding.Horizontal), Flags).Height + Padding.Vertical; }
+        }
+
+        /// <summary>The size of its text (of one blank line when it has none) in the given width.</summary>
+        private Size MeasureText(int width, TextFormatFlags flags)
+        {
+            return TextRenderer.MeasureText(DisplayText.Length == 0 ? " " : DisplayText, Font, new Size(width, int.MaxValue), flags);
         }
 
         private void FitToText()
@@ -249,7 +251,7 @@ namespace DevExpress.XtraEditors
                 bool horizontal = mode == LabelAutoSizeMode.Horizontal;
                 int room = horizontal ? int.MaxValue : Math.Max(1, width - Padding.Horizontal);
                 TextFormatFlags flags = horizontal ? TextFormatFlags.NoPrefix : Flags | TextFormatFlags.WordBreak;
-                Size text = TextRenderer.MeasureText(DisplayText.Length == 0 ? " " : DisplayText, Font, new Size(room, int.MaxValue), flags);
+                Size text = MeasureText(room, flags);
                 if (horizontal) width = text.Width + Padding.Horizontal;
                 height = text.Height + Padding.Vertical;
             }
