@@ -2181,7 +2181,8 @@ namespace AldeFen {
                     unsafe
                     {
                         byte* scan0 = (byte*)imageData.Scan0.ToPointer();
-                        for (int i = 0; i < Math.Min(this.bufImage.Length/2, (Int64)(imageData.Stride * theImage.Height)); i++)
+                        Int64 count = Math.Min(this.bufImage.Length/2, (Int64)(imageData.Stride * theImage.Height));
+                        for (int i = 0; i < count; i++)
                         {
         	                // Only the high byte of each little-endian 16-bit sample is kept,
         	                // which truncates to 8 bits.
