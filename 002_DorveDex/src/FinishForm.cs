@@ -134,8 +134,9 @@ namespace DorveDex
             Size size = new Size(Math.Max(1, (int)(current.Width * fit)), Math.Max(1, (int)(current.Height * fit)));
             if (shown != null)
                 shown.Dispose();
-            // Shown at 8 bits a sample.
-            shown = Copy(current, current.GetImageBufferCopy(), current.Size);
+            // Shown at 8 bits a sample. The reduction and the resize each make a buffer of their
+            // own, so the copy starts on a reference to the step's buffer.
+            shown = Copy(current, PBuffer.GetNewRef(current.ImageBuffer), current.Size);
             if (shown.BitsPerSample == 16)
                 shown.ReduceBitDepth();
             if (size != current.Size)
@@ -375,7 +376,8 @@ namespace DorveDex
                 return;
             PhotoImage current = steps.CurrentAction.StepImage;
             Size size = tools.SizeToResizeTo;
-            PhotoImage photo = size.IsEmpty ? current.GetNewRef() : Copy(current, current.GetImageBufferCopy(), current.Size);
+            // The resize makes a buffer of its own; the step's buffer is only read.
+            PhotoImage photo = size.IsEmpty ? current.GetNewRef() : Copy(current, PBuffer.GetNewRef(current.ImageBuffer), current.Size);
             try
             {
                 if (!size.IsEmpty)
