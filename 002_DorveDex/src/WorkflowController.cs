@@ -331,7 +331,6 @@ namespace DorveDex
             {
                 ToneMapper mapper = new ToneMapper(toneMapping.Method);
                 mapper.ApplySettings(toneMapping);
-                mapper.Method = toneMapping.Method;
                 mapper.InputPhotos = new[] { hdr };
                 processor = mapper;
             }
