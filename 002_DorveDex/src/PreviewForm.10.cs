@@ -132,7 +132,7 @@ namespace DorveDex
             lblProgressReport.Appearance.Options.UseTextOptions = true;
             lblProgressReport.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Center;
             lblProgressReport.Appearance.TextOptions.HAlignment = DevExpress.Utils.HorzAlignment.Center;
-            lblProgressReport.ForeColor = Color.FromArgb(216, 216, 216);
+            lblProgressReport.ForeColor = ForeColorStandard;
             lblProgressReport.Font = new Font("Tahoma", 9.0F, FontStyle.Regular);
             lblProgressReport.Location = new Point(400 - lblProgressReport.Width / 2, (pnlBorder.Top - lblProgressReport.Height) / 2);
 
