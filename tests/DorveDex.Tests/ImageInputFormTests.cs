@@ -126,18 +126,8 @@ namespace DorveDex.Tests
             {
                 using (var s = new Session())
                 {
-                    int ticks = 0;
-                    s.Click("btnBrowse", dialog =>
-                    {
-                        // Mono's file dialog lists the folder on another thread, and hangs when
-                        // Open is clicked before it is done: it is answered after a second.
-                        if (dialog.GetType().Name != "DialogForm" || ++ticks < 20) return false;
-                        // The file dialog's name box takes several quoted names.
-                        var name = (ComboBox)FindIn(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
-                        name.Text = string.Join(" ", photos.Select(p => "\"" + p + "\""));
-                        ((Button)FindIn(dialog, c => c is Button && c.Text == "Open")).PerformClick();
-                        return true;
-                    });
+                    // The file dialog's name box takes several quoted names.
+                    s.Click("btnBrowse", AnswerFileDialog(string.Join(" ", photos.Select(p => "\"" + p + "\"")), "Open"));
                     s.WaitIdle();
                     Assert.Equal(2, s.Thumbnails.Count);
                     Assert.Equal(folder, RegistryAccess.LastOpenDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -449,10 +439,41 @@ namespace DorveDex.Tests
             return All(parent).First(match);
         }
 
+        /// <summary>
+        /// A handler for Click that answers a file dialog with a name (or several, quoted) and
+        /// its button. Mono's file dialog lists the folder on another thread, and hangs when its
+        /// button is clicked before it is done: it is answered after a second.
+        /// </summary>
+        internal static Func<Form, bool> AnswerFileDialog(string names, string button)
+        {
+            int ticks = 0;
+            return dialog =>
+            {
+                if (dialog.GetType().Name != "DialogForm" || ++ticks < 20) return false;
+                var name = (ComboBox)FindIn(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
+                name.Text = names;
+                ((Button)FindIn(dialog, c => c is Button && c.Text == button)).PerformClick();
+                return true;
+            };
+        }
+
+        /// <summary>
+        /// Calls a method of the target or of a class it derives from, found by its name and its
+        /// number of parameters (so that a ref parameter, as WndProc's, is found too).
+        /// </summary>
         internal static void Call(object target, string method, params object[] args)
         {
-            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null)
-                .Invoke(target, args);
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+                if (m != null)
+                {
+                    m.Invoke(target, args);
+                    return;
+                }
+            }
+            throw new MissingMethodException(target.GetType().Name, method);
         }
 
         /// <summary>

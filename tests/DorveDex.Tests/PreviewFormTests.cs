@@ -518,7 +518,7 @@ namespace DorveDex.Tests
                 {
                     if (open is PreviewForm)
                         continue;
-                    Button accept = Descendants(open).OfType<Button>().FirstOrDefault(b => b.Text.Contains("Save") || b.Text.Contains("Open"));
+                    Button accept = ImageInputFormTests.All(open).OfType<Button>().FirstOrDefault(b => b.Text.Contains("Save") || b.Text.Contains("Open"));
                     if (accept != null)
                     {
                         timer.Dispose();
@@ -528,16 +528,6 @@ namespace DorveDex.Tests
                 }
             };
             timer.Start();
-        }
-
-        private static IEnumerable<Control> Descendants(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child))
-                    yield return grandChild;
-            }
         }
 
         private static void SendMessage(Form form, int msg)
@@ -571,16 +561,9 @@ namespace DorveDex.Tests
             throw new MissingFieldException(owner.GetType().Name, field);
         }
 
-        private static object Call(object owner, string method, params object[] args)
+        private static void Call(object owner, string method, params object[] args)
         {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-                if (m != null)
-                    return m.Invoke(owner, args);
-            }
-            throw new MissingMethodException(owner.GetType().Name, method);
+            ImageInputFormTests.Call(owner, method, args);
         }
 
         #endregion

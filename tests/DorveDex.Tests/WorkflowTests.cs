@@ -287,7 +287,7 @@ namespace DorveDex.Tests
                 FinishForm finish = Finish(Next(s));
                 string file = Save(s, finish, "open.jpg");
 
-                s.Click(Get<SimpleButton>(finish, "btnExport"), dialog => FileDialog(dialog, program, "Open"));
+                s.Click(Get<SimpleButton>(finish, "btnExport"), AnswerFileDialog(program, "Open"));
 
                 Wait(() => File.Exists(received) && new FileInfo(received).Length > 0);
                 Assert.Equal(file, File.ReadAllText(received).Trim());
@@ -409,23 +409,9 @@ namespace DorveDex.Tests
         private string Save(Session s, FinishForm finish, string name)
         {
             string file = Path.Combine(folder, name);
-            s.Click(Get<SimpleButton>(finish, "btnSave"), dialog => FileDialog(dialog, file, "Save"));
+            s.Click(Get<SimpleButton>(finish, "btnSave"), AnswerFileDialog(file, "Save"));
             Assert.True(File.Exists(file));
             return file;
-        }
-
-        private static int ticks;
-
-        /// <summary>
-        /// Answers a file dialog with a file name, once it has listed its folder (a second).
-        /// </summary>
-        private static bool FileDialog(Form dialog, string file, string button)
-        {
-            if (dialog.GetType().Name != "DialogForm" || ++ticks % 20 != 0) return false;
-            var name = (ComboBox)FindIn(dialog, c => c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown);
-            name.Text = file;
-            ((Button)FindIn(dialog, c => c is Button && c.Text == button)).PerformClick();
-            return true;
         }
 
         #endregion
