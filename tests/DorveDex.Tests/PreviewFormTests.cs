@@ -267,7 +267,7 @@ namespace DorveDex.Tests
                 form.ZoomLevelChanged += delegate
                 {
                     int scale = 4 << form.ZoomLevel;
-                    using (PhotoImage zoomed = Scene.Photo(60, Scene.Preview.Width * scale, Scene.Preview.Height * scale))
+                    using (PhotoImage zoomed = TestImages.Photo(60, w: Scene.Preview.Width * scale, h: Scene.Preview.Height * scale))
                         form.SetPreviewImage(zoomed);
                     form.SetZoomButtonsEnability(true);
                 };
@@ -300,7 +300,7 @@ namespace DorveDex.Tests
             OnUi(() => Use(Open(false), form =>
             {
                 var view = Get<ScrollableDisplayableImageControl>(form, "previewImage");
-                PhotoImage original = Scene.Photo(60, Scene.Preview.Width, Scene.Preview.Height);
+                PhotoImage original = TestImages.Photo(60, w: Scene.Preview.Width, h: Scene.Preview.Height);
                 form.ShowPreviewChanged += delegate { form.SetPreviewImage(form.ShowPreview ? Scene.Preview : original); };
                 CheckEdit check = Get<CheckEdit>(form, "chkShowPreview");
                 Assert.True(check.Visible && form.ShowPreview);
@@ -398,16 +398,9 @@ namespace DorveDex.Tests
 
             static Scene()
             {
-                PhotoImage[] shots = { Photo(250, W, H), Photo(60, W, H), Photo(15, W, H) };
-                var generator = new HdrGenerator();
-                generator.IsIntegre = false;
-                generator.DisposeInput = false;
-                generator.ResizeInputImagesAfterAlign = false;
-                generator.InputPhotos = shots;
+                PhotoImage[] shots = { TestImages.Photo(250, w: W, h: H), TestImages.Photo(60, w: W, h: H), TestImages.Photo(15, w: W, h: H) };
+                var generator = HdrGeneratorTests.PreviewPlateGenerator(shots);
                 generator.AlignImages = false;
-                generator.UseGlobalBuffer = false;
-                generator.DisposeBufferOnDisk = false;
-                generator.GuessMultipleEV = true;
                 generator.ExecuteProcess();
 
                 Mapper = new ToneMapper(EToneMappingMethod.DetailsEnhancer);
@@ -422,26 +415,6 @@ namespace DorveDex.Tests
                 Blender = new Blender(EBlendingType.Normal);
                 Blender.InputPhotos = shots;
                 ((PhotoProcessor)Blender).ProcessBGR2RGB = false;
-            }
-
-            /// <summary>A light gradient under a checker, shot at 1/den s (BGR rows, with EXIF).</summary>
-            public static PhotoImage Photo(int den, int w, int h)
-            {
-                var photo = new PhotoImage(w, h, 3, 8);
-                var buf = MemoryManager.AllocOptimal((long)photo.RowStride * h, false);
-                for (int y = 0; y < h; y++)
-                    for (int x = 0; x < w; x++)
-                        for (int c = 0; c < 3; c++)
-                        {
-                            double light = Math.Exp(6.0 * x / w - 3) * ((x * 8 / w + y * 8 / w) % 2 == 0 ? 1.0 : 0.3) * (1.0 - 0.25 * c * y / h);
-                            double v = Math.Min(1.0, Math.Pow(light * 20 / den, 1 / 2.2));
-                            buf.SetByte((long)y * photo.RowStride + x * 3 + 2 - c, (byte)(v * 255 + 0.5));
-                        }
-                photo.ImageBuffer = buf;
-                var exif = new int[60];
-                exif[0] = 1; exif[1] = den; exif[2] = 8; exif[3] = 1; exif[5] = 100;
-                photo.ExifBuffer = exif;
-                return photo;
             }
         }
 
