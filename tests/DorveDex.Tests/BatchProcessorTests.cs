@@ -17,13 +17,6 @@ namespace DorveDex.Tests
     {
         public const int W = 64, H = 48;
 
-        public static string NewFolder()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "dd-batch-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
         /// <summary>
         /// A scene of 6x6 blocks of random light, shot at 1/den s (kept in the EXIF), moved right by
         /// shift pixels; a ghost adds a dark square at (20,12)-(32,24).
@@ -91,22 +84,16 @@ namespace DorveDex.Tests
         }
 
         /// <summary>
-        /// Mean of the samples in a rectangle: 8 and 16 bits on the 0..255 scale, 32 bits (RGBE rows
-        /// of w*4 bytes) as linear values.
+        /// Mean of the samples in a rectangle: 8 and 16 bits on the 0..255 scale (TestImages.Sample),
+        /// 32 bits (RGBE) as linear values (TestImages.HdrPixel).
         /// </summary>
         public static double Mean(PhotoImage photo, Rectangle r)
         {
             double sum = 0;
-            int bytes = photo.BitsPerSample / 8;
-            PBuffer buf = photo.ImageBuffer;
             for (int y = r.Top; y < r.Bottom; y++)
                 for (int x = r.Left; x < r.Right; x++)
                     for (int c = 0; c < 3; c++)
-                    {
-                        long at = ((long)y * photo.RowStride + x * 3 + c) * bytes, rgbe = ((long)y * photo.Width + x) * 4;
-                        sum += bytes == 1 ? buf.GetByte(at) : bytes == 2 ? (buf.GetByte(at + 1) * 256 + buf.GetByte(at)) / 257.0
-                            : buf.GetByte(rgbe + 3) == 0 ? 0 : (buf.GetByte(rgbe + c) + 0.5) * Math.Pow(2, buf.GetByte(rgbe + 3) - 136);
-                    }
+                        sum += photo.BitsPerSample == 32 ? TestImages.HdrPixel(photo, x, y)[c] : TestImages.Sample(photo, x, y, c);
             return sum / (r.Width * r.Height * 3);
         }
     }
@@ -135,7 +122,7 @@ namespace DorveDex.Tests
             return batch;
         }
 
-        private static string[] Names(string folder, string pattern)
+        internal static string[] Names(string folder, string pattern)
         {
             string[] files = Directory.GetFiles(folder, pattern);
             for (int i = 0; i < files.Length; i++)
@@ -147,7 +134,7 @@ namespace DorveDex.Tests
         [Fact]
         public void TwoBracketedSets_GiveOneToneMappedImagePerSet_NamedAsAsked()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             var named = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer);
             named.PresetName = "Vivid Sky";
             var batch = NewBatch(BatchTestFiles.Concat(BatchTestFiles.Set(folder, "t"), BatchTestFiles.Set(folder, "u")), new[] { 3, 3 }, output);
@@ -175,7 +162,7 @@ namespace DorveDex.Tests
         [Fact]
         public void PreviewWithSeveralPresets_RendersEachPresetForTheSet()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             string natural = Path.Combine(folder, "natural.xmp");
             new BlendingSettings(EBlendingType.AdjustedNoBlur).SaveXmpParams(natural);
             var batch = NewBatch(BatchTestFiles.Set(folder, "p"), new[] { 3 }, output);
@@ -199,7 +186,7 @@ namespace DorveDex.Tests
         [Fact]
         public void SaveCustomSettings_ExportsEachSetsSettingsAsPresets()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             var named = new ToneMappingSettings(EToneMappingMethod.ContrastOptimizer);
             named.PresetName = "Deep";
             var batch = NewBatch(BatchTestFiles.Concat(BatchTestFiles.Set(folder, "c"), BatchTestFiles.Set(folder, "d")), new[] { 3, 3 }, output);
@@ -216,7 +203,7 @@ namespace DorveDex.Tests
         [Fact]
         public void SmallestCrop_CutsEveryResultToTheSizeCommonToTheSets()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             // The second set moved between shots: aligning it crops its results.
             var batch = NewBatch(BatchTestFiles.Concat(BatchTestFiles.Set(folder, "e"), BatchTestFiles.Set(folder, "f", 4)), new[] { 3, 3 }, output);
             batch.InputSettings = new List<XmpSettings> { new BlendingSettings(EBlendingType.AdjustedNoBlur), new BlendingSettings(EBlendingType.AdjustedNoBlur) };
@@ -241,7 +228,7 @@ namespace DorveDex.Tests
         /// <summary>The merged HDR of a set whose first shot holds a ghost, with or without a mask on it.</summary>
         private static PhotoImage MergeWithGhost(string maskText)
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             string[] photos = BatchTestFiles.Set(folder, "g");
             BatchTestFiles.Save(BatchTestFiles.Photo(240, 0, 8, true), photos[0], EImageFormatType.TIFF8);
             var batch = NewBatch(photos, new[] { 3 }, output);
@@ -269,7 +256,7 @@ namespace DorveDex.Tests
         [Fact]
         public void UnreadablePhoto_IsReportedWithTheBatchProgramsErrorCode()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             string[] photos = BatchTestFiles.Set(folder, "b");
             File.WriteAllBytes(photos[1], new byte[] { 1, 2, 3, 4 });
             var batch = NewBatch(photos, new[] { 3 }, output);
@@ -286,7 +273,7 @@ namespace DorveDex.Tests
         [Fact]
         public void OutputRelativeToSource_WritesEachSetBesideItsPhotos_NumberedBySet()
         {
-            string folder = BatchTestFiles.NewFolder(), one = Path.Combine(folder, "one"), two = Path.Combine(folder, "two");
+            string folder = TestImages.NewFolder(), one = Path.Combine(folder, "one"), two = Path.Combine(folder, "two");
             Directory.CreateDirectory(one);
             Directory.CreateDirectory(two);
             var batch = NewBatch(BatchTestFiles.Concat(BatchTestFiles.Set(one, "r"), BatchTestFiles.Set(two, "r")), new[] { 3, 3 }, "results");

@@ -45,7 +45,7 @@ namespace DorveDex.Tests
         [Fact]
         public void HdrFile_IsToneMappedWithEachSelectedMethod_WithoutOverwritingEarlierResults()
         {
-            string folder = BatchTestFiles.NewFolder(), output = Path.Combine(folder, "out");
+            string folder = TestImages.NewFolder(), output = Path.Combine(folder, "out");
             Directory.CreateDirectory(output);
             string hdr = HdrFile(folder, "scene.hdr");
             var log = new List<string>();
@@ -60,9 +60,7 @@ namespace DorveDex.Tests
             conv.StartBatchProcess();
             conv.StartBatchProcess();
 
-            string[] names = Array.ConvertAll(Directory.GetFiles(output), Path.GetFileName);
-            Array.Sort(names, StringComparer.Ordinal);
-            Assert.Equal(new[] { "scene_Compressor.tif", "scene_Compressor_1.tif", "scene_Enhancer.tif", "scene_Enhancer_1.tif" }, names);
+            Assert.Equal(new[] { "scene_Compressor.tif", "scene_Compressor_1.tif", "scene_Enhancer.tif", "scene_Enhancer_1.tif" }, BatchProcessorTests.Names(output, "*"));
             using (var enhanced = new PhotoImage(Path.Combine(output, "scene_Enhancer.tif")))
             {
                 Assert.Equal(8, enhanced.BitsPerSample);
@@ -78,7 +76,7 @@ namespace DorveDex.Tests
         public void OnePhoto_BecomesA32BitHdrFile(EImageFormatType format, string extension)
         {
             // The conversion loads raw photos and 16-bit TIFFs.
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string photo = BatchTestFiles.Save(BatchTestFiles.Photo(120, 0, 16), Path.Combine(folder, "single.tif"), EImageFormatType.TIFF8);
             var conv = NewConverter(EConvertType.Ldr2Hdr, photo, folder, new List<string>());
             conv.OutputImageFormat = format;
@@ -95,21 +93,21 @@ namespace DorveDex.Tests
         [Fact]
         public void WatermarkRemoval_IsRefusedInTheUnregisteredCopy_AndWritesNoFile()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string photo = BatchTestFiles.Save(BatchTestFiles.Photo(120), Path.Combine(folder, "marked.jpg"), EImageFormatType.JPEG);
             var log = new List<string>();
             var conv = NewConverter(EConvertType.Watermark, photo, folder, log);
 
             conv.StartBatchProcess();
 
-            Assert.Equal(new[] { "marked.jpg" }, Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName));
+            Assert.Equal(new[] { "marked.jpg" }, BatchProcessorTests.Names(folder, "*"));
             Assert.Contains(log, m => m.StartsWith("## Watermark removal refused for marked.jpg"));
         }
 
         [Fact]
         public void LargeFileToneMapper_ToneMapsTheFileOnDiskIntoTheDestination()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string hdr = HdrFile(folder, "large.hdr"), dest = Path.Combine(folder, "large-mapped.tif");
             var mapper = new LargeFileToneMapper(EToneMappingMethod.DetailsEnhancerTM, hdr, dest, EImageFormatType.Tiff8);
             mapper.InputPhoto = new PhotoImage(hdr, false);

@@ -11,7 +11,7 @@ namespace DorveDex.Tests
         [Fact]
         public void Photos_AreLoadedIntoOneSharedBuffer_EachAtItsSlot()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string[] files = BatchTestFiles.Set(folder, "l");
             var loader = new ImageLoader();
             loader.InputPhotos = new[] { new PhotoImage(files[0], false), new PhotoImage(files[2], false) };

@@ -12,7 +12,7 @@ namespace DorveDex.Tests
         [Fact]
         public void Photos_SplitIntoSets_EachGetsAnHdrPreview_AndTheUserMovesBetweenThem()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             // The second set is a different view of the scene.
             string[] photos = BatchTestFiles.Concat(BatchTestFiles.Set(folder, "m"), BatchTestFiles.Set(folder, "n", 0, 12));
             var options = new MultiBracketController.BatchProcessingOptions { NumberOfImagesPerSet = 3 };

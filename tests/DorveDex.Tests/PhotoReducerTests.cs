@@ -30,7 +30,7 @@ namespace DorveDex.Tests
             for (long i = 0; i < pixels.Length; i++)
                 pixels.SetByte(i, (byte)random.Next(70, 131));
             noisy.ImageBuffer = pixels;
-            var photo = new PhotoImage(BatchTestFiles.Save(noisy, Path.Combine(BatchTestFiles.NewFolder(), "noisy.tif"), EImageFormatType.TIFF8));
+            var photo = new PhotoImage(BatchTestFiles.Save(noisy, Path.Combine(TestImages.NewFolder(), "noisy.tif"), EImageFormatType.TIFF8));
             double before = Spread(photo);
             // The noise reduction is the user's choice for TIFF photos (the "General" preferences).
             string value = "ReduceNoise" + (int)EImageFormatType.TIFF8;

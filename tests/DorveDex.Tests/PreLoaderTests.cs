@@ -11,7 +11,7 @@ namespace DorveDex.Tests
         [Fact]
         public void Set_IsLoadedAsABatch_IntoTheProcessorsBuffer()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string[] files = BatchTestFiles.Set(folder, "q");
             var loader = new PreLoader();
             loader.InputPhotos = new[] { new PhotoImage(files[0], false), new PhotoImage(files[2], false) };

@@ -11,7 +11,7 @@ namespace DorveDex.Tests
         [Fact]
         public void RawPhoto_GivesFourExposures_EachWithItsOwnPixels()
         {
-            string folder = BatchTestFiles.NewFolder();
+            string folder = TestImages.NewFolder();
             string raw = BatchTestFiles.Save(BatchTestFiles.Photo(120, 0, 16), Path.Combine(folder, "shot.dng"), EImageFormatType.DRDNG);
             var source = new PhotoImage(raw);
             Assert.True(source.IsRaw);
