@@ -13,23 +13,11 @@ namespace DorveDex.Tests
 {
     public class ConverterTests
     {
-        /// <summary>A Radiance file of the test scene: RGBE pixels, light from 0.01 to 100.</summary>
+        /// <summary>A Radiance file of the test scene (TestImages.Hdr, 4 times its light).</summary>
         private static string HdrFile(string folder, string name)
         {
-            var hdr = new PhotoImage(BatchTestFiles.W, BatchTestFiles.H, 3, 32);
-            var buf = MemoryManager.AllocOptimal((long)BatchTestFiles.W * BatchTestFiles.H * 4, false);
-            for (int y = 0; y < BatchTestFiles.H; y++)
-                for (int x = 0; x < BatchTestFiles.W; x++)
-                {
-                    double light = Math.Pow(10, 4.0 * x / BatchTestFiles.W - 2) * (y < 24 ? 1 : 0.5);
-                    int e = (int)Math.Ceiling(Math.Log(light, 2) + 1e-6);
-                    long at = ((long)y * BatchTestFiles.W + x) * 4;
-                    for (int c = 0; c < 3; c++)
-                        buf.SetByte(at + c, (byte)(light * (1 - 0.1 * c) / Math.Pow(2, e) * 256));
-                    buf.SetByte(at + 3, (byte)(e + 128));
-                }
-            hdr.ImageBuffer = buf;
-            return BatchTestFiles.Save(hdr, Path.Combine(folder, name), EImageFormatType.HDR);
+            using (var hdr = TestImages.Hdr(4.0))
+                return TestImages.Save(hdr, Path.Combine(folder, name), EImageFormatType.HDR);
         }
 
         private static Converter NewConverter(EConvertType type, string input, string output, List<string> log)
