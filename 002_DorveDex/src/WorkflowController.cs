@@ -29,7 +29,6 @@ namespace DorveDex
         private const int ThumbnailSide = 116;
 
         private readonly ImageInputForm inputForm;
-        private readonly AutomationClientHandler handler;
         private PreviewForm previewForm;
         private FinishForm finishForm;
         private BackgroundWorker renderWorker;
@@ -46,11 +45,10 @@ namespace DorveDex
 
         /// <param name="inputForm">The input window (step 1) that creates this controller.</param>
         /// <param name="handler">The link to the image editor's plug-in; null when the program was
-        /// not started by the plug-in.</param>
+        /// not started by the plug-in. The steps after step 1 ask nothing of it.</param>
         public WorkflowController(ImageInputForm inputForm, AutomationClientHandler handler)
         {
             this.inputForm = inputForm;
-            this.handler = handler;
         }
 
         /// <summary>
