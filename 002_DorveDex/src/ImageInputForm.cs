@@ -17,6 +17,7 @@ using AxWMPLib;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraLayout;
 using Photomatix.Controls;
 using Photomatix.Controls.Win32;

@@ -11,7 +11,9 @@ using Photomatix.Misc;
 using Photomatix.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraLayout;
+using DevExpress.XtraLayout.Customization;
 
 namespace DorveDex
 {

@@ -5,8 +5,12 @@ using System.Drawing;
 using System.Reflection;
 
 using DevExpress.XtraEditors;
+using DevExpress.XtraLayout;
 using DevExpress.Utils;
+using DevExpress.LookAndFeel;
+using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.DXErrorProviderExtensions;
 
 
 using DorveDex.Misc;

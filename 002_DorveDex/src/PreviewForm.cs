@@ -1,7 +1,9 @@
 namespace DorveDex
 {
+  using DevExpress.Utils.Win;
   using DevExpress.XtraEditors;
   using DevExpress.XtraLayout;
+  using DevExpress.XtraLayout.Utils;
   using Photomatix.Controls;
   using Photomatix.Controls.Win32;
   using DorveDex.Controls;

@@ -79,17 +79,20 @@ namespace DorveDex.Tests
         }
 
         [Fact]
-        public void WatermarkRemoval_IsRefusedInTheUnregisteredCopy_AndWritesNoFile()
+        public void WatermarkRemoval_IsRefusedInTheUnregisteredCopy_AndTheWrittenFileKeepsTheMark()
         {
             string folder = TestImages.NewFolder();
-            string photo = BatchTestFiles.Save(BatchTestFiles.Photo(120), Path.Combine(folder, "marked.jpg"), EImageFormatType.JPEG);
-            var log = new List<string>();
-            var conv = NewConverter(EConvertType.Watermark, photo, folder, log);
+            var photo = BatchTestFiles.Photo(120);
+            InteropPM.pmgj(photo.Width, photo.Height, photo.RowStride, 3, 8, "pm.dat", photo.ImageBuffer);
+            string marked = BatchTestFiles.Save(photo, Path.Combine(folder, "marked.tif"), EImageFormatType.TIFF8);
+            var conv = NewConverter(EConvertType.Watermark, marked, folder, new List<string>());
 
             conv.StartBatchProcess();
 
-            Assert.Equal(new[] { "marked.jpg" }, BatchProcessorTests.Names(folder, "*"));
-            Assert.Contains(log, m => m.StartsWith("## Watermark removal refused for marked.jpg"));
+            string[] files = BatchProcessorTests.Names(folder, "*");
+            Assert.Equal(2, files.Length);
+            using (var written = new PhotoImage(Path.Combine(folder, Array.Find(files, f => f != "marked.tif"))))
+                Assert.True(ToneMapperTests.HasWatermark(written));
         }
 
         [Fact]

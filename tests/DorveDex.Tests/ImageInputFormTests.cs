@@ -8,6 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using AldeFen;
@@ -208,14 +210,53 @@ namespace DorveDex.Tests
             {
                 using (var s = new Session())
                 {
+                    var pages = NavigationRecorder.Attach(PreviewFormTests.Get<WebBrowser>(s.Form, "helpBrowser"));
                     var link = s.Find<LinkLabel>("lnkBracketed");
                     Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
 
                     Form help = Application.OpenForms.Cast<Form>().Single(f => f != s.Form && f.Visible);
                     Assert.True(FindIn(help, c => c is WebBrowser).Visible);
-                    Assert.True(File.Exists(Path.Combine(RegistryAccess.MainApplicationPath, "doc", "BracketedPhotos.html")));
+                    string page = Assert.Single(pages).Replace('\\', Path.DirectorySeparatorChar);
+                    Assert.Equal(Path.Combine(RegistryAccess.MainApplicationPath, "doc", "BracketedPhotos.html"), page);
+                    Assert.True(File.Exists(page));
                 }
             });
+        }
+
+        /// <summary>
+        /// Keeps the addresses a WebBrowser is sent to: Mono's WebBrowser has no engine here and drops
+        /// them, so its engine object is wrapped and every call but the navigation's is passed on.
+        /// </summary>
+        private class NavigationRecorder : RealProxy
+        {
+            private readonly object target;
+            private readonly List<string> pages;
+
+            private NavigationRecorder(Type type, object target, List<string> pages) : base(type)
+            {
+                this.target = target;
+                this.pages = pages;
+            }
+
+            public static List<string> Attach(WebBrowser browser)
+            {
+                var pages = new List<string>();
+                FieldInfo host = typeof(WebBrowserBase).GetField("webHost", BindingFlags.NonPublic | BindingFlags.Instance);
+                host.SetValue(browser, new NavigationRecorder(host.FieldType, host.GetValue(browser), pages).GetTransparentProxy());
+                return pages;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var method = (MethodInfo)call.MethodBase;
+                object result = method.Invoke(target, call.Args);
+                if (method.Name == "get_Navigation")
+                    result = new NavigationRecorder(method.ReturnType, result, pages).GetTransparentProxy();
+                else if (method.Name == "Go" && call.ArgCount == 1 && call.Args[0] is string)
+                    pages.Add((string)call.Args[0]);
+                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
         }
 
         [Fact]

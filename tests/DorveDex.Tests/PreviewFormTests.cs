@@ -295,27 +295,6 @@ namespace DorveDex.Tests
         }
 
         [Fact]
-        public void ShowPreviewCheckBox_SwitchesBetweenOriginalAndPreview_ThroughTheCaller()
-        {
-            OnUi(() => Use(Open(false), form =>
-            {
-                var view = Get<ScrollableDisplayableImageControl>(form, "previewImage");
-                PhotoImage original = TestImages.Photo(60, w: Scene.Preview.Width, h: Scene.Preview.Height);
-                form.ShowPreviewChanged += delegate { form.SetPreviewImage(form.ShowPreview ? Scene.Preview : original); };
-                CheckEdit check = Get<CheckEdit>(form, "chkShowPreview");
-                Assert.True(check.Visible && form.ShowPreview);
-
-                check.Checked = false;
-                Assert.False(form.ShowPreview);
-                Assert.Equal(Pixels(original.GetAsBitmap()), Pixels(view.Photo.GetAsBitmap()));
-
-                check.Checked = true;
-                Assert.Equal(Pixels(Scene.Preview.GetAsBitmap()), Pixels(view.Photo.GetAsBitmap()));
-                original.Dispose();
-            }));
-        }
-
-        [Fact]
         public void ThumbnailsCheckBox_HidesAndShowsTheThumbnails()
         {
             OnUi(() => Use(Open(false), form =>

@@ -50,20 +50,6 @@ namespace DorveDex.Tests
             Assert.True(TestImages.Sample(result, 21, 20, 1) > 1.1 * TestImages.Sample(result, 18, 20, 1), "edge between blocks");
         }
 
-        [Fact]
-        public void ToneMap_MergedShots_AsThePreviewPlateDoes_RendersTheScene()
-        {
-            var mapper = PlateMapper(PlateHdr());
-            mapper.CurrentSettings.SetDefault();
-            Assert.True(mapper.ExecuteProcess());
-            AssertRendersTheScene(mapper.OutputPhoto, 8);
-            using (Bitmap bmp = mapper.OutputPhoto.GetAsBitmap())
-            {
-                Color px = bmp.GetPixel(24, 4);
-                Assert.True(px.R > px.B + 10);
-            }
-        }
-
         /// <summary>Each method by the name the program's preset thumbnails give it.</summary>
         [Theory]
         [InlineData(EToneMappingMethod.Details)]
@@ -78,6 +64,11 @@ namespace DorveDex.Tests
             mapper.Method = settings.Method;
             Assert.True(mapper.ExecuteProcess());
             AssertRendersTheScene(mapper.OutputPhoto, 8);
+            using (Bitmap bmp = mapper.OutputPhoto.GetAsBitmap())
+            {
+                Color px = bmp.GetPixel(24, 4);
+                Assert.True(px.R > px.B + 10);
+            }
         }
 
         /// <summary>An HDR file of the scene (4 times its light) opened as the batch conversion opens one.</summary>

@@ -3,13 +3,40 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using DevExpress.XtraLayout.Customization.Controls;
+using DevExpress.XtraLayout;
+using DevExpress.XtraLayout.Helpers;
+using DevExpress.XtraLayout.Resizing;
 using DevExpress.XtraLayout.Utils;
 using System.Windows.Forms.Layout;
 using System.Windows.Forms.VisualStyles;
 using System.Xml.Serialization;
 
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraEditors.DXErrorProvider;
+using DevExpress.XtraEditors.ColorPickEditControl;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.EditorPickerControl;
+using DevExpress.XtraEditors.Popup;
+using DevExpress.XtraEditors.ViewInfo;
 
+using DevExpress.Utils;
+using DevExpress.Utils.Provider;
+using DevExpress.Utils.Menu;
+using DevExpress.Utils.Drawing;
+using DevExpress.Utils.Serializing;
+using DevExpress.Utils.Frames;
+using DevExpress.Utils.Animation;
+using DevExpress.Utils.Win;
+using DevExpress.Utils.Win32;
+using DevExpress.Utils.WXPaint;
+using DevExpress.Utils.Registrator;
+using DevExpress.Utils.Drawing.Helpers;
+using DevExpress.Data;
+using DevExpress.LookAndFeel;
 
+using DevExpress.Data.Utils;
 
 namespace DorveDex.Controls
 {

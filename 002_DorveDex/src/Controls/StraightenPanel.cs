@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using DevExpress.XtraEditors;
 using DorveDex;
 using Photomatix.Utils;
 

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
+using DevExpress.LookAndFeel;
 
 using DorveDex.Misc;
 

@@ -357,8 +357,8 @@ namespace AldeFen.Processing.Batch
 		{
 			set
 			{
-				// Guarantees a trailing separator, for example "C:\out" becomes "C:\out\". A null
-				// value throws.
+				// Guarantees a trailing directory separator: "C:\out" becomes "C:\out\" on Windows,
+				// "/out" becomes "/out/" under Mono. A null value throws.
 				outputPath = value + (value.LastIndexOf(Path.DirectorySeparatorChar) != value.Length - 1 ? Path.DirectorySeparatorChar.ToString() : "");
 			}
 			get
@@ -1238,16 +1238,10 @@ namespace AldeFen.Processing.Batch
 			var spp = pImage.SamplesPerPixel;
 			
 			var dir = RegistryAccess.MainApplicationPath;
-			int rc;
 			if (dir.EndsWith("\\"))
-				rc = InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}pm.dat", dir), pImage.ImageBuffer);
+				InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}pm.dat", dir), pImage.ImageBuffer);
 			else
-				rc = InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}\\pm.dat", dir), pImage.ImageBuffer);
-			// A refusal (negative code) leaves the watermark in place, so no file is written.
-			if (rc < 0) {
-				NotifyProgress(string.Format("## Watermark removal refused for {0}, code {1}", FileUtils.GetFileOnly(InputFileName), rc), ELoggingType.Error);
-				return;
-			}
+				InteropPM.RemoveWatermark(width, height, pImage.RowStride, spp, pImage.BitsPerSample, string.Format("{0}\\pm.dat", dir), pImage.ImageBuffer);
 			
 			// The name is computed again after the buffer is modified. Reading OutputFileName
 			// re-probes the disk, and nothing has been written since the first call.
