@@ -95,6 +95,7 @@ namespace DorveDex
         private void LoadCalculationImage()
         {
             PhotoImage tmp = new PhotoImage(inputImage);
+            tmp.FileName = inputImage.FileName;
             try
             {
                 // The full-size buffer is handed to the copy, so the input photo keeps none.
@@ -105,10 +106,10 @@ namespace DorveDex
                 if (tmp.BitsPerSample == 16)
                     tmp.ReduceBitDepth();
 
-                // Only shrinks; a smaller photo keeps its size.
+                // Only shrinks; a smaller photo keeps its size, and is copied the same way into the
+                // managed buffer that the calculations read.
                 Size calcSize = ImageBrowserElement.GetProportionalSize(tmp.Size, Constants.PreviewResizedSize);
-                if (tmp.Width > calcSize.Width || tmp.Height > calcSize.Height)
-                    tmp.Resize(calcSize, false);
+                tmp.Resize(tmp.Width > calcSize.Width || tmp.Height > calcSize.Height ? calcSize : tmp.Size, false);
 
                 tmp.ExifBuffer = inputImage.ExifBuffer;
                 tmp.IccProfile = inputImage.IccProfile;

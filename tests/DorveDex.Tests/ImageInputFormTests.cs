@@ -85,6 +85,21 @@ namespace DorveDex.Tests
         }
 
         [Fact]
+        public void CheckExposures_PhotosSmallerThanTheCalculationSize_ShowsTheReport()
+        {
+            string[] photos = Photos("a", "b", "c");
+            OnUi(() =>
+            {
+                using (var s = new Session(photos))
+                {
+                    s.WaitIdle();
+                    Call(s.Form, "HandleCheckExposureClicked", null, EventArgs.Empty);
+                    Assert.True(PreviewFormTests.Get<WebBrowser>(s.Form, "lblHtmlExposureInfo").Visible);
+                }
+            });
+        }
+
+        [Fact]
         public void CommandLine_ATextFileAmongThePhotos_IsReportedAndSkipped()
         {
             string text = Path.Combine(folder, "notes.txt");

@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Photomatix.Misc;
 
 namespace Photomatix.Utils
@@ -129,10 +131,20 @@ namespace Photomatix.Utils
             return Uri.UnescapeDataString(url);
         }
 
-        /// <summary>Opens the address or file with the program the desktop associates with it.</summary>
+        /// <summary>
+        /// Opens the address or file with the program the desktop associates with it; where none
+        /// opens it, a message names it.
+        /// </summary>
         public static void OpenUrlInBrowser(string url)
         {
-            Process.Start(url);
+            try
+            {
+                Process.Start(url);
+            }
+            catch (Win32Exception e)
+            {
+                MessageBox.Show(string.Format("{0} could not be opened: {1}", url, e.Message));
+            }
         }
 
         #endregion
