@@ -289,8 +289,8 @@ namespace AldeFen
         /// Blends inOut (rowOut samples at bpsOut) with a source: with several frames (packed, rowIn
         /// samples at bpsIn) the one whose relative EV is nearest to prm[52], with one the RGBE image
         /// shown at 2^prm[52], gamma 2.2. The opacity is prm[51] (0..100). isBGR says the sources are
-        /// in BGR order, as results are; RGB sources (0: an RGBE image) have their channels reversed.
-        /// Returns 0 when there is nothing to blend.
+        /// in BGR order, as results are; RGB sources (0: photos loaded for a merge, or an RGBE image)
+        /// have their channels reversed. Returns 0 when there is nothing to blend.
         /// </summary>
         public static int pm_blend(int nbProc, InteropPMStructs.dim_param_struct d, int nEV, float[] prm, float[] relEV,
                                    PBuffer localMap, PBuffer sources, PBuffer inOut)

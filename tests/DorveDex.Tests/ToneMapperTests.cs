@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using AldeFen;
 using AldeFen.Processing;
 using AldeFen.Processing.Settings;
@@ -147,6 +148,26 @@ namespace DorveDex.Tests
             // Fully opaque, the longest shot (+2 EV) shows as it is.
             for (int c = 0; c < 3; c++)
                 Assert.InRange(TestImages.Sample(mapper.OutputPhoto, 5, 25, c), TestImages.Level(5, 25, c, 15) - 3, TestImages.Level(5, 25, c, 15) + 3);
+        }
+
+        [Fact]
+        public void ToneMap_BlendedWithThePhotosOfAMergedSet_ShowsTheirColours()
+        {
+            // As a program on the library merges photo files, then blends the final result with them.
+            var generator = new HdrGenerator();
+            generator.InputPhotos = TestImages.Set(folder, "s", HdrGeneratorTests.Dens).Select(f => new PhotoImage(f, false)).ToArray();
+            generator.AlignImages = false;
+            Assert.True(generator.ExecuteProcess());
+            var settings = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer, XmpSettings.ESettingsType.Default);
+            settings.BlendOpacity = 100;
+            var tm = FinalMapper(generator.OutputPhoto, settings);
+            tm.BlendingSourceImages = generator.InputPhotosBuffer;
+            tm.BpsSourcePhotos = 8;
+            tm.RelativeEV = new float[] { -2, 0, 2 };
+            Assert.True(tm.ExecuteProcess());
+            // Fully opaque, the 0 EV shot (1/60 s) shows with its own colours.
+            for (int c = 0; c < 3; c++)
+                Assert.InRange(TestImages.Sample(tm.OutputPhoto, 5, 25, c), TestImages.Level(5, 25, c, 60) - 3, TestImages.Level(5, 25, c, 60) + 3);
         }
     }
 }

@@ -932,9 +932,9 @@ namespace AldeFen.Processing {
 					dimensionParams.colorPlanes = 0;
 					dimensionParams.pluginPS = 0;
 
-					// Channels are in BGR order only for a bracketed set of more than one
-					// exposure.
-					dimensionParams.isBGR = RelativeEV.Length > 1 ? 1 : 0;
+					// The sources keep the channel order of the merged image: RGB where the
+					// result is turned to BGR (ProcessBGR2RGB), as for photos loaded from files.
+					dimensionParams.isBGR = ProcessBGR2RGB ? 0 : 1;
 					int err = InteropPM.pm_blend(processors, dimensionParams, RelativeEV.Length, tmParams, RelativeEV, LocalAdjustmentMap, BlendingSourceImages, toneMappedBuffer);
 				}
 				if (!NeedsBlending && needsBlendingOnly)
