@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Threading;
 using AldeFen;
 using AldeFen.Processing;
+using Photomatix.Misc;
 using Xunit;
 
 namespace DorveDex.Tests
@@ -42,6 +44,29 @@ namespace DorveDex.Tests
 
                 Assert.True(controller.GoToPreviousSetIndex());
                 Assert.Equal(firstMean, BatchTestFiles.Mean(controller.GetCurrentHdrImage(), area), 6);
+            }
+        }
+
+        [Fact]
+        public void Photos_SplitIntoSets_OneWithAnUnreadableFile_IsReported_AndTheOtherGetsItsPreview()
+        {
+            string folder = TestImages.NewFolder();
+            string[] broken = BatchTestFiles.Set(folder, "m"), readable = BatchTestFiles.Set(folder, "n", 0, 12);
+            File.WriteAllText(broken[0], "not a photo");
+            var options = new MultiBracketController.BatchProcessingOptions { NumberOfImagesPerSet = 3 };
+            using (var controller = new MultiBracketController(BatchTestFiles.Concat(broken, readable), options))
+            {
+                var done = new ManualResetEvent(false);
+                controller.HdrGenerationFinished += (sender, e) => done.Set();
+
+                controller.StartMultiBracketProcess(new HdrGenerator { AlignImages = false });
+
+                Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)), "the sets weren't processed");
+                Assert.Equal(string.Format(LocalText.TextBatchPreviewErrorProcessingSet, "m1.tif", LocalText.TextMsgBatchErrload),
+                             Assert.Single(controller.BracketErrors));
+                Assert.Equal(readable, controller.AllPhotoFileNames);
+                Assert.False(controller.HasNextSet);
+                Assert.Equal(new Size(BatchTestFiles.W, BatchTestFiles.H), controller.GetCurrentHdrImage().Size);
             }
         }
     }

@@ -579,7 +579,8 @@ namespace AldeFen.Processing
 				{
 					foreach (PhotoImage p in arr)
 					{
-						filenames.Add(p.FileName);
+						if (p != null)
+							filenames.Add(p.FileName);
 					}
 				}
 
@@ -675,18 +676,22 @@ namespace AldeFen.Processing
 
 			foreach (PhotoImage[] arr in Images2Batch)
 			{
-				Size OriginalSize = arr[0].Size;
-				Size resized = GetSizeForMegaPixels(OriginalSize, 2.7f);
-				// Only true downscaling takes the thumbnail path; otherwise full-quality buffers
-				// are loaded.
-				bool bHasBeenResized = resized.Width < OriginalSize.Width && resized.Height < OriginalSize.Height;
-
 				List<PhotoImage> resizedSet = new List<PhotoImage>(arr.Length);
 
 				bool bAddError = false;
 
 				try
 				{
+					// A photo that couldn't be read is a null entry: its set can't be processed.
+					if (Array.IndexOf(arr, null) >= 0)
+						throw new IOException(LocalText.TextMsgBatchErrload);
+
+					Size OriginalSize = arr[0].Size;
+					Size resized = GetSizeForMegaPixels(OriginalSize, 2.7f);
+					// Only true downscaling takes the thumbnail path; otherwise full-quality buffers
+					// are loaded.
+					bool bHasBeenResized = resized.Width < OriginalSize.Width && resized.Height < OriginalSize.Height;
+
 					// Cache current set
 					float currentSetZoomFactor = 0.0f;
 					bool bIsSetRaw = false;
@@ -891,8 +896,10 @@ namespace AldeFen.Processing
 				}
 				catch(Exception exc)
 				{
+					// The set is named by its first photo; an unreadable one by its name among those given.
 					BracketErrors.Add(string.Format(LocalText.TextBatchPreviewErrorProcessingSet,
-					                                arr[0].ShortFileName,
+					                                arr[0] != null ? arr[0].ShortFileName
+					                                               : FileUtils.GetFileOnly(photoNames[Array.IndexOf(Images2Batch, arr) * arr.Length]),
 					                                exc.Message));
 
 					bAddError = true;
@@ -905,7 +912,8 @@ namespace AldeFen.Processing
 					TotalNumberOfImages--;
 
 					foreach (PhotoImage p in arr)
-						AllPhotoFileNames.Remove(p.FileName);
+						if (p != null)
+							AllPhotoFileNames.Remove(p.FileName);
 
 					if (OneHdrGenerationFailed != null)
 						OneHdrGenerationFailed(this, null);
