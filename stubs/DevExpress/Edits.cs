@@ -38,12 +38,14 @@ namespace DevExpress.XtraEditors
 
     /// <summary>
     /// A combo box drawn item by item: DrawItem gets each item's appearance to change before it is
-    /// drawn. Opening the list raises ButtonClick for the first editor button.
+    /// drawn. Opening the list raises ButtonClick for the first editor button; ShowPopup called
+    /// from there does nothing, as the list is already opening.
     /// </summary>
     public class ComboBoxEdit : ComboBox
     {
         private readonly RepositoryItemComboBox properties;
         private readonly UserLookAndFeel lookAndFeel = new UserLookAndFeel();
+        private bool droppingDown;
 
         public ComboBoxEdit()
         {
@@ -65,14 +67,16 @@ namespace DevExpress.XtraEditors
 
         public void ShowPopup()
         {
-            if (!DroppedDown) DroppedDown = true;
+            if (!DroppedDown && !droppingDown) DroppedDown = true;
         }
 
         protected override void OnDropDown(EventArgs e)
         {
             base.OnDropDown(e);
+            droppingDown = true;
             if (ButtonClick != null && properties.Buttons.Count > 0)
                 ButtonClick(this, new ButtonPressedEventArgs());
+            droppingDown = false;
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
