@@ -75,7 +75,7 @@ namespace DorveDex
             resultSaved = false;
 
             PMHdrImageDocument document = PMHdrImageDocument.Instance;
-            document.MergedHdrForPreview = Merge(photos, null);
+            document.MergedHdrForPreview = Merge(photos, null, true);
             document.OutputName = Path.Combine(Path.GetDirectoryName(files[0]),
                 Path.GetFileNameWithoutExtension(files[0]) + "_" + Constants.ApplicationName);
 
@@ -89,9 +89,10 @@ namespace DorveDex
             previewForm.SetToneMappingSettings(toneMapping);
             previewForm.SetMethod(1);
 
-            // The thumbnails are rendered from thumbnail-sized photos and their merge.
+            // The thumbnails are rendered from thumbnail-sized photos and their merge, uncropped:
+            // the window fuses the photos unaligned, so both kinds of thumbnail keep their size.
             PhotoImage[] thumbPhotos = Array.ConvertAll(photos, p => Reduced(p, PhotomatixLib.GetProportionalSize(p.Size, ThumbnailSide)));
-            PhotoImage thumbHdr = Merge(thumbPhotos, null);
+            PhotoImage thumbHdr = Merge(thumbPhotos, null, false);
             using (ToneMapper mapper = new ToneMapper(EToneMappingMethod.DetailsEnhancer))
             using (Blender blender = new Blender(EBlendingType.Normal))
             {
@@ -253,7 +254,7 @@ namespace DorveDex
             try
             {
                 if (settings is ToneMappingSettings && document.MergedHdrFullResolution == null)
-                    document.MergedHdrFullResolution = Merge(fullPhotos, notifier);
+                    document.MergedHdrFullResolution = Merge(fullPhotos, notifier, true);
                 PhotoImage result = Render(settings, false, notifier, document.MergedHdrFullResolution, fullPhotos);
                 if (document.FinalImageFullResolution != null)
                     document.FinalImageFullResolution.Dispose();
@@ -285,10 +286,10 @@ namespace DorveDex
 
         /// <summary>
         /// Merges photos to an HDR image as the input window's preview does: several photos are
-        /// aligned and cropped to their common area, and their exposures guessed when their EXIF
-        /// has none.
+        /// aligned and, when crop is set, cropped to their common area, and their exposures guessed
+        /// when their EXIF has none.
         /// </summary>
-        private static PhotoImage Merge(PhotoImage[] inputs, ProgressNotifier notifier)
+        private static PhotoImage Merge(PhotoImage[] inputs, ProgressNotifier notifier, bool crop)
         {
             using (HdrGenerator generator = new HdrGenerator())
             {
@@ -297,7 +298,7 @@ namespace DorveDex
                 generator.ResizeInputImagesAfterAlign = false;
                 generator.InputPhotos = inputs;
                 generator.AlignImages = inputs.Length > 1;
-                generator.AlignmentCrop = true;
+                generator.AlignmentCrop = crop;
                 generator.AlignmentType = EAlignmentType.Sharp;
                 generator.UseGlobalBuffer = false;
                 generator.DisposeBufferOnDisk = false;
