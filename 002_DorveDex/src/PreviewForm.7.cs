@@ -189,6 +189,8 @@ namespace DorveDex
             pnlImage.Controls.Add(this.btnZoomIn);
             pnlImage.Controls.Add(this.btnZoomOut);
             pnlImage.Controls.Add(chkShowPreview);
+            // In front of the progress label, which lies over the box (empty in this step).
+            chkShowPreview.BringToFront();
 
             this.laySettings.Controls.Add(chkShowPreset);
 
