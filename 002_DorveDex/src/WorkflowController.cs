@@ -111,7 +111,15 @@ namespace DorveDex
             thumbHdr.Dispose();
             Array.ForEach(thumbPhotos, p => p.Dispose());
 
-            using (PhotoImage preview = Render(previewForm.CurrentSettings, true, null))
+            // The window opens as it was last closed (PreviewForm_FormClosing stores it): its size
+            // over the minimum and its maximised state, both kept outside low-resolution mode, where
+            // the thumbnails show; its zoom level, at which the first preview is rendered. It is
+            // maximised once shown, as by the user, so that it fits the preview to its new size.
+            bool restoreSize = !previewForm.IsInLowResolutionMode;
+            if (restoreSize)
+                previewForm.Size = new Size(previewForm.MinimumSize.Width + LightRegistry.WidthDiff, previewForm.MinimumSize.Height + LightRegistry.HeightDiff);
+            previewForm.ZoomLevel = LightRegistry.PreviewZoom;
+            using (PhotoImage preview = RenderPreview(previewForm.CurrentSettings, previewForm.ZoomLevel, true))
                 previewForm.SetPreviewImage(preview);
 
             renderWorker = new BackgroundWorker();
@@ -126,6 +134,8 @@ namespace DorveDex
 
             inputForm.Hide();
             previewForm.Show();
+            if (restoreSize && LightRegistry.PreviewWindowMaximized)
+                previewForm.WindowState = FormWindowState.Maximized;
         }
 
         /// <summary>
@@ -160,11 +170,18 @@ namespace DorveDex
         private void RenderPreviewWork(object sender, DoWorkEventArgs e)
         {
             object[] request = (object[])e.Argument;
+            e.Result = RenderPreview((SharedProcessingSettings)request[0], (int)request[1], (bool)request[2]);
+        }
+
+        /// <summary>
+        /// The preview rendered with the settings, or the original, at the zoom level.
+        /// </summary>
+        private PhotoImage RenderPreview(SharedProcessingSettings settings, int zoom, bool showPreview)
+        {
             // The original is the middle exposure.
-            PhotoImage image = (bool)request[2] ? Render((SharedProcessingSettings)request[0], true, null)
-                                                : photos[photos.Length / 2].GetNewRef();
+            PhotoImage image = showPreview ? Render(settings, true, null)
+                                           : photos[photos.Length / 2].GetNewRef();
             // Each zoom level doubles or halves the preview.
-            int zoom = (int)request[1];
             if (zoom != 0)
             {
                 float factor = (float)Math.Pow(2, zoom);
@@ -172,7 +189,7 @@ namespace DorveDex
                 image.Dispose();
                 image = zoomed;
             }
-            e.Result = image;
+            return image;
         }
 
         private void RenderPreviewCompleted(object sender, RunWorkerCompletedEventArgs e)

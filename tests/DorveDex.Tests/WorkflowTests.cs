@@ -42,6 +42,9 @@ namespace DorveDex.Tests
             Directory.CreateDirectory(folder);
             LightRegistry.SaveSizeIndex = 0;
             LightRegistry.CropRatioIsFixed = false;
+            // Step 2 opens at the zoom and maximised state it was closed with.
+            LightRegistry.PreviewZoom = 0;
+            LightRegistry.PreviewWindowMaximized = false;
         }
 
         public void Dispose()
