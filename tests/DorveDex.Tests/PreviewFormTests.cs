@@ -209,6 +209,35 @@ namespace DorveDex.Tests
         }
 
         [Fact]
+        public void PresetsList_OpenedByAClick_ListsThePresetSavedThroughIt_WhichLoadsBack()
+        {
+            OnUi(() => Use(Open(false), form =>
+            {
+                var list = Get<ComboBoxEdit>(form, "cbxPresets");
+                SliderItem strength = Get<SliderItem>(form, "itemStrengthDE");
+                strength.SliderControl.Value = 42;
+                var saved = (XmpSettings)((XmpSettings)form.CurrentSettings).Clone();
+                Directory.CreateDirectory(RegistryAccess.XmpSettingsPath);
+                Get<SaveFileDialog>(form, "saveXmpDialog").FileName = RegistryAccess.XmpSettingsPath + "my look.xmp";
+                AcceptNextFileDialog();
+                list.SelectedIndex = 1;
+                strength.SliderControl.Value = 80;
+
+                // A click drops the list down, and its button asks the window to show the list.
+                int opened = 0;
+                list.DropDown += delegate { opened++; };
+                list.DroppedDown = true;
+                Assert.True(list.DroppedDown);
+                Assert.Equal(1, opened);
+                list.SelectedIndex = list.FindStringExact("my look");
+                list.DroppedDown = false;
+
+                Assert.Equal(saved, form.CurrentSettings);
+                Assert.Equal(42f, strength.Value);
+            }));
+        }
+
+        [Fact]
         public void Sliders_EachChangesItsSetting_AndSettingsChangedCarriesIt()
         {
             // Slider (or the light smoothing box), its method, the setting it drives.
