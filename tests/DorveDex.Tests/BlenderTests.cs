@@ -33,6 +33,27 @@ namespace DorveDex.Tests
         }
 
         [Fact]
+        public void Fuse_ShotsAlignedAndCropped_KeepsTheRowsOfTheCroppedWidth()
+        {
+            // As the program's preview fuses its photos: aligned, cropped to their common area.
+            var blender = new Blender(EBlendingType.Fusion);
+            blender.InputPhotos = TestImages.Set(folder, "c", HdrGeneratorTests.Dens, 2).Select(f => new PhotoImage(f, false)).ToArray();
+            blender.AlignImages = true;
+            blender.AlignmentCrop = true;
+            blender.AlignmentType = EAlignmentType.Sharp;
+            blender.ResizeInputImagesAfterAlign = false;
+            blender.IsPreview = true;
+            Assert.True(blender.ExecuteProcess());
+            PhotoImage result = blender.OutputPhoto;
+            Assert.InRange(result.Width, TestImages.W - 8, TestImages.W - 1);
+            // Rows 2 and 6 cross the same blocks: they match where each row starts where it should.
+            double diff = 0;
+            for (int x = 0; x < result.Width; x++)
+                diff += Math.Abs(TestImages.Sample(result, x, 2, 1) - TestImages.Sample(result, x, 6, 1));
+            Assert.InRange(diff / result.Width, 0, 3);
+        }
+
+        [Fact]
         public void Fuse_FinalResult_Gives16BitsWithTheTrialMark()
         {
             var blender = new Blender(EBlendingType.Intensive);

@@ -1384,8 +1384,10 @@ LocalText.TextReducingNoiseOnImage, txt),
       }
 
       // The size must be recomputed after alignment may have shrunk w and h, because later steps
-      // index frames by it.
+      // index frames by it; so must the row stride that the result is written with.
       size = InputPhoto.GetBoundedImageBufferSize(loadAsBatch);
+      if (w != oldW)
+        stride = PhotomatixLib.CalcRowStride(w, spp);
     }
 
     private void LensCorrectImages()
