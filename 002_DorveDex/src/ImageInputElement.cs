@@ -106,10 +106,17 @@ namespace DorveDex
                 if (tmp.BitsPerSample == 16)
                     tmp.ReduceBitDepth();
 
-                // Only shrinks; a smaller photo keeps its size, and is copied the same way into the
-                // managed buffer that the calculations read.
+                // Only shrinks; a smaller photo keeps its size, its samples copied to a managed
+                // buffer as a shrunk one holds them, since the calculations read that array.
                 Size calcSize = ImageBrowserElement.GetProportionalSize(tmp.Size, Constants.PreviewResizedSize);
-                tmp.Resize(tmp.Width > calcSize.Width || tmp.Height > calcSize.Height ? calcSize : tmp.Size, false);
+                if (tmp.Width > calcSize.Width || tmp.Height > calcSize.Height)
+                    tmp.Resize(calcSize, false);
+                else
+                {
+                    PBuffer managed = MemoryManager.AllocManaged(typeof(byte), tmp.ImageBuffer.Length);
+                    MemoryManager.CopyPBuffer(tmp.ImageBuffer, 0, managed, 0, managed.Length);
+                    tmp.ImageBuffer = managed;
+                }
 
                 tmp.ExifBuffer = inputImage.ExifBuffer;
                 tmp.IccProfile = inputImage.IccProfile;
