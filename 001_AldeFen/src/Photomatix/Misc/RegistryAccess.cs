@@ -83,10 +83,13 @@ namespace Photomatix.Misc
             }
         }
 
-        /// <summary>The user's presets; ends with a separator, as the preview window joins file names to it.</summary>
+        /// <summary>
+        /// The user's presets, created when asked for (the save dialog opens there); ends with a
+        /// separator, as the preview window joins file names to it.
+        /// </summary>
         public static string XmpSettingsPath
         {
-            get { return Path.Combine(UserDataPath, "Presets") + Path.DirectorySeparatorChar; }
+            get { return Directory.CreateDirectory(Path.Combine(UserDataPath, "Presets")).FullName + Path.DirectorySeparatorChar; }
         }
 
         /// <summary>The settings each method kept from its last use; created when asked for.</summary>
