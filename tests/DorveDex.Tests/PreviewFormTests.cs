@@ -217,7 +217,6 @@ namespace DorveDex.Tests
                 SliderItem strength = Get<SliderItem>(form, "itemStrengthDE");
                 strength.SliderControl.Value = 42;
                 var saved = (XmpSettings)((XmpSettings)form.CurrentSettings).Clone();
-                Directory.CreateDirectory(RegistryAccess.XmpSettingsPath);
                 Get<SaveFileDialog>(form, "saveXmpDialog").FileName = RegistryAccess.XmpSettingsPath + "my look.xmp";
                 AcceptNextFileDialog();
                 list.SelectedIndex = 1;
