@@ -5,10 +5,12 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
+using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Utils;
+using DevExpress.XtraLayout.Helpers;
 
 using Photomatix.Controls;
 using Photomatix.Controls.Win32;

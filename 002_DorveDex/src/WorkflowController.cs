@@ -112,11 +112,12 @@ namespace DorveDex
             Array.ForEach(thumbPhotos, p => p.Dispose());
 
             // The window opens as it was last closed (PreviewForm_FormClosing stores it): its size
-            // over the minimum and its maximised state, both kept outside low-resolution mode, where
-            // the thumbnails show; its zoom level, at which the first preview is rendered. It is
-            // maximised once shown, as by the user, so that it fits the preview to its new size.
+            // over the minimum (with none stored, its designed size) and its maximised state, both
+            // kept outside low-resolution mode, where the thumbnails show; its zoom level, at which
+            // the first preview is rendered. It is maximised once shown, as by the user, so that it
+            // fits the preview to its new size.
             bool restoreSize = !previewForm.IsInLowResolutionMode;
-            if (restoreSize)
+            if (restoreSize && LightRegistry.WidthDiff >= 0 && LightRegistry.HeightDiff >= 0)
                 previewForm.Size = new Size(previewForm.MinimumSize.Width + LightRegistry.WidthDiff, previewForm.MinimumSize.Height + LightRegistry.HeightDiff);
             previewForm.ZoomLevel = LightRegistry.PreviewZoom;
             using (PhotoImage preview = RenderPreview(previewForm.CurrentSettings, previewForm.ZoomLevel, true))

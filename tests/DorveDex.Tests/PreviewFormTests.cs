@@ -32,7 +32,7 @@ namespace DorveDex.Tests
     [Collection("PreviewForm")]
     public class PreviewFormTests : IDisposable
     {
-        private const string KeyPath = @"Software\RallaNo\DorveDex";
+        internal const string KeyPath = @"Software\RallaNo\DorveDex";
         private readonly string folder = Path.Combine(Path.GetTempPath(), "dd-preview-tests", Guid.NewGuid().ToString("N"));
         private readonly string oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         // The window state that closing the window stores, put back after each test.

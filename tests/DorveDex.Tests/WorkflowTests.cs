@@ -11,6 +11,7 @@ using AldeFen.Utils;
 using DevExpress.XtraEditors;
 using DorveDex.Controls;
 using DorveDex.Misc;
+using Microsoft.Win32;
 using Photomatix.Controls;
 using Xunit;
 using Session = DorveDex.Tests.ImageInputFormTests.Session;
@@ -98,6 +99,34 @@ namespace DorveDex.Tests
 
                 using (var saved = new Bitmap(file))
                     Assert.Equal(new Size(240, 160), saved.Size);
+            });
+        }
+
+        [Fact]
+        public void Next_OpensStep2AtItsDesignedSize_ThenAtTheSizeAndZoomItWasClosedWith()
+        {
+            // A new account: no size stored.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath))
+            {
+                key.DeleteValue("PreviewWidthDiff", false);
+                key.DeleteValue("PreviewHeightDiff", false);
+            }
+            Run(input.Photos("a", "b", "c"), s =>
+            {
+                PreviewForm preview = Next(s);
+                // Its designed client size (1070 x 800), which its layout may widen.
+                Assert.Equal(800, preview.ClientSize.Height);
+                Assert.True(preview.ClientSize.Width >= 1070);
+                Size closed = new Size(preview.Width + 30, preview.Height + 20);
+                preview.Size = closed;
+                preview.ZoomLevel = -1;
+                WaitRendered(s);
+                preview.Close();
+
+                preview = Next(s);
+
+                Assert.Equal(closed, preview.Size);
+                Assert.Equal(-1, preview.ZoomLevel);
             });
         }
 

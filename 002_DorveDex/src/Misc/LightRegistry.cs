@@ -100,20 +100,20 @@ namespace DorveDex.Misc
         }
 
         /// <summary>
-        /// How much wider than its minimum the preview window was left.
+        /// How much wider than its minimum the preview window was left; -1 when none is stored.
         /// </summary>
         public static int WidthDiff
         {
-            get { return GetInt("PreviewWidthDiff", 0); }
+            get { return GetInt("PreviewWidthDiff", -1); }
             set { SetValue("PreviewWidthDiff", value); }
         }
 
         /// <summary>
-        /// How much taller than its minimum the preview window was left.
+        /// How much taller than its minimum the preview window was left; -1 when none is stored.
         /// </summary>
         public static int HeightDiff
         {
-            get { return GetInt("PreviewHeightDiff", 0); }
+            get { return GetInt("PreviewHeightDiff", -1); }
             set { SetValue("PreviewHeightDiff", value); }
         }
 
