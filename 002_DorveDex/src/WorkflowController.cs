@@ -117,8 +117,9 @@ namespace DorveDex
             // the first preview is rendered. It is maximised once shown, as by the user, so that it
             // fits the preview to its new size.
             bool restoreSize = !previewForm.IsInLowResolutionMode;
-            if (restoreSize && LightRegistry.WidthDiff >= 0 && LightRegistry.HeightDiff >= 0)
-                previewForm.Size = new Size(previewForm.MinimumSize.Width + LightRegistry.WidthDiff, previewForm.MinimumSize.Height + LightRegistry.HeightDiff);
+            int widthDiff = LightRegistry.WidthDiff, heightDiff = LightRegistry.HeightDiff;
+            if (restoreSize && widthDiff >= 0 && heightDiff >= 0)
+                previewForm.Size = new Size(previewForm.MinimumSize.Width + widthDiff, previewForm.MinimumSize.Height + heightDiff);
             previewForm.ZoomLevel = LightRegistry.PreviewZoom;
             using (PhotoImage preview = RenderPreview(previewForm.CurrentSettings, previewForm.ZoomLevel, true))
                 previewForm.SetPreviewImage(preview);
