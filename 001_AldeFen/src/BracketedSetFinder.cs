@@ -23,6 +23,7 @@ namespace AldeFen
         private readonly bool allowEvenSets;
         private readonly double maxTimeDifference;
         private readonly double maxTimeDifferenceRAW;
+        private readonly Predicate<FileInfo> searchCriteria;
 
         ///<param name="maxTimeDifference">Maximum delay between set frames in seconds</param>
         ///<param name="minImages">Minimum size of set</param>
@@ -33,6 +34,7 @@ namespace AldeFen
             int minImages, int maxImages, bool allowEvenSets, Predicate<FileInfo> searchCriteria)
             : this(maxTimeDifference, maxTimeDifference, minImages, maxImages, allowEvenSets)
         {
+            this.searchCriteria = searchCriteria;
         }
 
         /// <summary>
@@ -190,6 +192,8 @@ namespace AldeFen
             ArrayList photos = new ArrayList();
             foreach (FileInfo i in files)
             {
+                if (searchCriteria != null && !searchCriteria(i))
+                    continue;
                 try
                 {
                     PhotoImage image = new PhotoImage(i.FullName, false);
