@@ -104,7 +104,7 @@ namespace AldeFen
                 if (s.Trim() == "") return MissingDateTime;
                 try
                 {
-                    return DateTime.ParseExact(s, "yyyy:MM:dd HH:mm:ss", DateTimeFormatInfo.CurrentInfo, DateTimeStyles.AllowWhiteSpaces);
+                    return DateTime.ParseExact(s, "yyyy:MM:dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces);
                 }
                 catch (FormatException)
                 {
