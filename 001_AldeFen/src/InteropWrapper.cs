@@ -405,6 +405,9 @@ namespace AldeFen
                                    w, h, spp, nBytes * 8);
                 // nBytes is bytes per sample; the native call takes bits, so 2 becomes 16.
                 int retCode = InteropPM.ReadTiffFile(fileName, 0, w, h, spp, nBytes * 8, pImage, offset);
+                if (retCode < 0)
+                    throw new Excep.CantOpenHdrException(retCode,
+                                                         Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
             }
             else
             {
@@ -412,6 +415,9 @@ namespace AldeFen
                                    w, h, spp, nBytes * 8);
                 int retCode = InteropPM.ReadTiffFileAsDib(fileName, 0, w, h, rowStride, spp, nBytes * 8,
                                                           pImage, offset);
+                if (retCode < 0)
+                    throw new Excep.CantOpenHdrException(retCode,
+                                                         Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
             }
         }
 
@@ -434,6 +440,9 @@ namespace AldeFen
                     MiscUtils.TraceMsg("Reading tiff file RGB: fn={0}, w={1}, h={2}, spp={3}, nb={4}",
                                        fileName, w, h, spp, nBytes * 8);
                     int retCode = InteropPM.ReadTiffFile(fileName, 0, w, h, spp, nBytes * 8, pImage, 0);
+                    if (retCode < 0)
+                        throw new Excep.CantOpenHdrException(retCode,
+                                                             Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
                 }
                 else
                 {
@@ -441,6 +450,9 @@ namespace AldeFen
                                        fileName, w, h, spp, nBytes * 8);
                     int retCode = InteropPM.ReadTiffFileAsDib(fileName, 0, w, h, rowStride, spp, nBytes * 8,
                                                               pImage, 0);
+                    if (retCode < 0)
+                        throw new Excep.CantOpenHdrException(retCode,
+                                                             Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
                 }
                 MiscUtils.TraceMsg("read tiff after read");
                 return pImage;
@@ -459,6 +471,9 @@ namespace AldeFen
             int retCode = InteropPM.ReadPsdFile(isBgr?0:1,fileName,psdInfo.InfoBuffer,
                         isBatch?psdInfo.Width*psdInfo.SamplesPerPixel:rowStride,
                         pImage,offset);
+            if(retCode < 0)
+                throw new Excep.CantOpenHdrException(retCode,
+                                                     Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
         }
 
         public static imMisc.PBuffer ReadPsdFile(bool isBatch, bool isBgr, string fileName,
@@ -482,6 +497,9 @@ namespace AldeFen
                 int retCode = InteropPM.ReadPsdFile(isBgr?0:1,fileName,psdInfo.InfoBuffer,
                                                     isBatch?psdInfo.Width*psdInfo.SamplesPerPixel:rowStride,
                                                     pImage,0);
+                if(retCode < 0)
+                    throw new Excep.CantOpenHdrException(retCode,
+                                                         Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
                 return pImage;
             }
             catch (Exception) {
@@ -780,6 +798,7 @@ namespace AldeFen
 
                 int overheadMemory = 0;
                 long extraMemory = 0;
+                bool ownsResult = false;
                 // With no result buffer given, one is sized here from the pyramid length for two
                 // bytes per sample plus the extra working memory the fusion step reports it needs.
                 if(resImage == null) {
@@ -797,6 +816,7 @@ namespace AldeFen
                     if(overheadMemory>0)
                         extraMemory = (long)out_param[0];
                     resImage = imMisc.MemoryManager.AllocOptimal(sizeImage*spp*2 + extraMemory,false);
+                    ownsResult = true;
                 }
 
                 // adjustParam[7] non-zero turns dithering on.
@@ -825,8 +845,10 @@ namespace AldeFen
                 {// make resulting image smaller
                         imMisc.PBuffer tmp =imMisc.MemoryManager.AllocMem((long)outRowStride*(long)h*(bpsOut>>3));
                         InteropPM.copyAndConvertImageRows(w,h,w*spp,outRowStride,spp,bpsOut,0,resImage,tmp);
-                    // The larger buffer is not disposed here once resImage points at the compact
-                    // copy.
+                    // The larger buffer is disposed here when it was allocated above, once resImage
+                    // points at the compact copy.
+                    if(ownsResult)
+                        resImage.Dispose();
                     resImage= tmp;
                 }
 
@@ -1274,10 +1296,10 @@ namespace AldeFen
                 return null;
 
             long bufLen;
-            // LDR output is rowStrideOut*height*(bps/8); this product is computed in int before it
-            // is widened to long. 32-bit output gets twice the source length.
+            // LDR output is rowStrideOut*height*(bps/8); this product is computed in long.
+            // 32-bit output gets twice the source length.
             if(bps < 32)
-                bufLen = rowStrideOut * height * (bps>>3);
+                bufLen = (long)rowStrideOut * height * (bps>>3);
             else
                 bufLen = sourceImage.Length*2;
 
@@ -1567,6 +1589,7 @@ namespace AldeFen
 
                 curIndex++;
             }
+            imMisc.MemoryManager.FreeMem(lensListBuf);
             result.Lenses = lenses.ToArray();
             return result;
         }
