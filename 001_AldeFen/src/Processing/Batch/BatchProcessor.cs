@@ -641,11 +641,11 @@ namespace AldeFen.Processing.Batch {
                 args.AppendFormat("{0}",
                     "-a" + ((int)AlignmentType + 1));
 
-                // When NoCrop and SaveAlignedOutput are both set, this appends "ns", and the next
-                // check then adds another "n". The option becomes "ns" followed by "n".
+                // When NoCrop and SaveAlignedOutput are both set, this appends "ns" and the other
+                // checks are skipped.
                 if (NoCrop && SaveAlignedOutput)
                     args.Append("ns");
-                if (NoCrop)
+                else if (NoCrop)
                     args.Append("n");
                 else if (SaveAlignedOutput)
                     args.Append("s");
