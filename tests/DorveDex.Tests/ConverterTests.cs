@@ -44,11 +44,13 @@ namespace DorveDex.Tests
             conv.DetailsEnhancerSettings = new ToneMappingSettings(EToneMappingMethod.DetailsEnhancer);
             conv.ToneCompress = true;
             conv.ToneCompressorSettings = new ToneMappingSettings(EToneMappingMethod.ToneCompressor);
+            conv.ContrastOptimize = true;
+            conv.ContrastOptimizerSettings = new ToneMappingSettings(EToneMappingMethod.ContrastOptimizer);
 
             conv.StartBatchProcess();
             conv.StartBatchProcess();
 
-            Assert.Equal(new[] { "scene_Compressor.tif", "scene_Compressor_1.tif", "scene_Enhancer.tif", "scene_Enhancer_1.tif" }, BatchProcessorTests.Names(output, "*"));
+            Assert.Equal(new[] { "scene_Compressor.tif", "scene_Compressor_1.tif", "scene_Enhancer.tif", "scene_Enhancer_1.tif", "scene_Optimizer.tif", "scene_Optimizer_1.tif" }, BatchProcessorTests.Names(output, "*"));
             using (var enhanced = new PhotoImage(Path.Combine(output, "scene_Enhancer.tif")))
             {
                 Assert.Equal(8, enhanced.BitsPerSample);

@@ -674,7 +674,7 @@ namespace AldeFen.Processing.Batch
 					else
 						filePath = string.Format("{0}{1}{3}{4}.{2}", OutputPath, file,
 						                         OutputFileExt,
-						                         includeSuffix ? "_Compressor" : "", Suffix);
+						                         includeSuffix ? GetMethodSuffix(method) : "", Suffix);
 				} else {
 					if (method == EToneMappingMethod.DetailsEnhancer)
 						filePath = string.Format("{0}\\{1}{3}{4}.{2}", OutputPath, file,
@@ -683,12 +683,24 @@ namespace AldeFen.Processing.Batch
 					else
 						filePath = string.Format("{0}\\{1}{3}{4}.{2}", OutputPath, file,
 						                         OutputFileExt,
-						                         includeSuffix ? "_Compressor" : "", Suffix);
+						                         includeSuffix ? GetMethodSuffix(method) : "", Suffix);
 				}
 				filePath = PreventFileOverwriting(filePath);
 				return filePath;
 			} else {
 				return OutputImages[indexImage];
+			}
+		}
+		
+		private static string GetMethodSuffix(EToneMappingMethod method)
+		{
+			switch (method) {
+			case EToneMappingMethod.ContrastOptimizer:
+				return "_Optimizer";
+			case EToneMappingMethod.ToneBalancer:
+				return "_Balancer";
+			default:
+				return "_Compressor";
 			}
 		}
 		
@@ -1255,6 +1267,7 @@ namespace AldeFen.Processing.Batch
 				pImage.SaveAsTiff();
 				break;
 			}
+			pImage.Dispose();
 		}
 		
 		private void ProcessLdrToHdr()
