@@ -55,13 +55,12 @@ namespace AldeFen.Processing
 				// whether the blend pass must run. Block 0 is the global settings, block i+1 is
 				// selection i, so selection 0 reads index 111.
 				bool needsBlending = blendingParams[51] > 0.0;
-				if (!needsBlending && SelectionParametersList != null)
+				if (!needsBlending && HasSelectiveAdjustment && SelectionParametersList != null)
 				{
 					for (int i = 0; i < SelectionParametersList.Count; i++)
 					{
 						// A block of this index exists only when GetBlendingParams appended
-						// selective settings; with HasSelectiveAdjustment false and a non-empty
-						// list, this read would go past the array.
+						// selective settings, which it does with HasSelectiveAdjustment set.
 						if (blendingParams[(i + 1) * 60 + 51] > 0.0)
 						{
 							needsBlending = true;
