@@ -34,6 +34,14 @@ namespace DorveDex.Tests
         }
 
         [Fact]
+        public void Report_WithNoShotChecked_SaysNothing()
+        {
+            List<CheckablePhoto> photos = Checkable(TestImages.Set(folder, "u", new[] { 250, 60, 15 }, 0, true, null, 0, 200, 150));
+            photos.ForEach(p => p.isChecked = false);
+            Assert.Equal("", BracketedPhotosAnalyzer.analyseSourcePhotos(photos, false));
+        }
+
+        [Fact]
         public void Report_ShotsBracketedPartlyByIso_RanksThemByTheLightTheyTook()
         {
             // The second shot takes as much light as the first: a quarter of the time at four

@@ -204,6 +204,11 @@ namespace AldeFen.Processing
 			//=========================
 			
 			if (liste_valeurs.Count!=n) return "";
+			if (n==0)
+			{
+				if (isGoingToStep2) { excludedPhotosArr=new int[0]; return null; }
+				return "";
+			}
 			
 			// Exposure comparison needs usable EXIF for every checked photo and at least two
 			// photos.
