@@ -353,8 +353,8 @@ namespace AldeFen.Processing
 
         /// <summary>
         /// Merges the loaded images into tmp, optionally deghosting first. Out-of-memory errors are
-        /// rethrown with user-facing hints; any other exception is only traced, and OutputPhoto is
-        /// then not set.
+        /// rethrown with user-facing hints; any other exception is traced and rethrown, and
+        /// OutputPhoto is then not set.
         /// </summary>
         protected override void ProcessPhoto()
         {
@@ -643,7 +643,7 @@ namespace AldeFen.Processing
                                 ileft2 += bigLenI;
                                 // deltaTG holds the exposure of each reference photo in
                                 // indexFixedExpo order.
-                                deltaTG[curan] = deltaTTemp[indexFixedExpo[curan]];
+                                deltaTG[curan] = deltaT[indexFixedExpo[curan]];
                                 MiscUtils.TraceMsg("{3}x{4} cntExpo: {5}    nbImages: {6}    spp: {7}    bpsIn: {8} indexFixedExpo: {0}     exposureTimes:  {1:F2}     normalized:  {2:F2}",
                                       indexFixedExpo[curan], deltaTTemp[indexFixedExpo[curan]], deltaTG[curan], w, h, dg, NbImages, spp, bpsIn);
                             }
@@ -855,6 +855,7 @@ namespace AldeFen.Processing
             catch (Exception e)
             {
                 MiscUtils.TraceMsg("({0}) Exception processing photo: {1}", Name, e);
+                throw;
             }
             finally
             {
