@@ -1122,6 +1122,7 @@ namespace AldeFen.Processing
           p.SamplesPerPixel = 3;
           p.GlobalImageBuffer = big3CompBuffer;
         }
+        imagesBuffer.Dispose();
         imagesBuffer = big3CompBuffer;
       }
       MiscUtils.TraceMsg("({0})Waiting for all Loading done", Name);
@@ -1468,13 +1469,17 @@ LocalText.TextReducingNoiseOnImage, txt),
           PBuffer mem2 = MemoryManager.AllocMem(bSizeNew);
           if (mem2 == null)
           {
+            temp.Dispose();
             break;
           }
           r = InteropPM.extract_crop(1, oldW, oldH, spp, oldW * spp, bpsIn, newW, newH, 0, 0, temp, mem2);
+          temp.Dispose();
           // Each frame is cropped from its old offset into i*bSizeNew, compacting in place. Each
           // read copies to temp before any later write. A failure stops the loop and leaves w and
           // h unchanged.
-          if (r > 0) MemoryManager.CopyPBuffer(mem2, 0, imagesBuffer, i * bSizeNew, bSizeNew); else break;
+          if (r > 0) MemoryManager.CopyPBuffer(mem2, 0, imagesBuffer, i * bSizeNew, bSizeNew);
+          mem2.Dispose();
+          if (r <= 0) break;
           i++;
         }
 
