@@ -81,24 +81,32 @@ namespace AldeFen.Processing
 					(long)3;
 
 				PBuffer hslMapBuffer = MemoryManager.AllocMem(hslMapBufferLength);
-				hslMapRowStride = InputPhoto.RowStride;
-				// get_hsl works on a clone so the image buffer itself is left untouched before
-				// post_adj.
-				using (PBuffer clone = MemoryManager.ClonePBuffer(InputPhoto.ImageBuffer))
+				try
 				{
-					int rc = InteropPM.get_hsl(NumberOfProcessorsToUse,
-											   InputPhoto.Width,
-											   InputPhoto.Height,
-											   InputPhoto.SamplesPerPixel,
-											   1,
-											   hslMapRowStride,
-											   InputPhoto.BitsPerSample,
-											   clone,
-											   hslMapBuffer);
-					// The map is kept only on a positive return; otherwise hslMap stays null and
-					// is retried on the next run.
-					if (rc > 0)
-						SetHslMap(hslMapBuffer);
+					hslMapRowStride = InputPhoto.RowStride;
+					// get_hsl works on a clone so the image buffer itself is left untouched before
+					// post_adj.
+					using (PBuffer clone = MemoryManager.ClonePBuffer(InputPhoto.ImageBuffer))
+					{
+						int rc = InteropPM.get_hsl(NumberOfProcessorsToUse,
+												   InputPhoto.Width,
+												   InputPhoto.Height,
+												   InputPhoto.SamplesPerPixel,
+												   1,
+												   hslMapRowStride,
+												   InputPhoto.BitsPerSample,
+												   clone,
+												   hslMapBuffer);
+						// The map is kept only on a positive return; otherwise hslMap stays null and
+						// is retried on the next run.
+						if (rc > 0)
+							SetHslMap(hslMapBuffer);
+					}
+				}
+				finally
+				{
+					if (hslMap != hslMapBuffer)
+						hslMapBuffer.Dispose();
 				}
 			}
 			
