@@ -215,7 +215,7 @@ namespace AldeFen.Processing.Settings
         public override void SetDefault()
         {
             this.Brightness = this.Contrast = this.Red = this.Orange = this.Yellow = this.Green = this.Aqua =
-                this.Blue = this.Purple = this.Magenta = 0;
+                this.Blue = this.Purple = this.Magenta = this.Darks = this.Shadows = 0;
             this.SharpenAmount = 0;
             this.SharpenRadius = 1f;
             this.SharpenThreshold = 4;
