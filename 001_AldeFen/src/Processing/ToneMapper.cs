@@ -441,14 +441,21 @@ namespace AldeFen.Processing {
 				}
 				else
 				{
-					// The map buffer is reused when its size still fits. Whatever the native call
-					// fills in becomes the new cached map.
+					// The map buffer is reused when its size still fits. What a successful native
+					// call fills in becomes the new cached map.
 					PBuffer tmpBuffer = CoreRenderedMap;
 					if (CoreRenderedMap == null || CoreRenderedMap.Length != len_CoreRenderedMap)
 						tmpBuffer = MemoryManager.AllocOptimal(len_CoreRenderedMap, false);
 					err = InteropPM.pm_tm_balancer(dimensionParams, optimParams, 0, 
 													tmParams, LocalAdjustmentMap, tmpBuffer, InputPhoto.ImageBuffer, workBuffer);
 					CoreRenderedMap = tmpBuffer;
+					if (err < 0) CoreRenderedMap = null;
+				}
+				if (err < 0)
+				{
+					if (err == (int)TMAPPER.TMAPPER_MEMORY_ERROR)
+						throw new OutOfMemoryException();
+					throw new Exception(String.Format("Error in Tone Balancer: {0}", err));
 				}
             }
             catch (Exception)
@@ -738,7 +745,7 @@ namespace AldeFen.Processing {
 					if (IsBrushStrokeDrawing)
 					{
 						PBuffer tmpBuf = RenderedPreviewImage;
-						MemoryManager.CopyPBuffer(workBuffer1result, 0, tmpBuf, resultBufferOffset, (long)(w_loc * hRendered * spp));
+						MemoryManager.CopyPBuffer(workBuffer1result, 0, tmpBuf, resultBufferOffset, (long)stride * (long)hRendered);
 	                    workBuffer1result.Dispose();
 	                    workBuffer1result = tmpBuf.GetNewRef();
 					}
