@@ -109,8 +109,8 @@ namespace AldeFen.Processing
 			float apertureh_init=0;
 			float exptime=0;
 			float apertureh_tmp=0;
-			int compacchart_init=0;
-			int filenumber=0;
+			int iso_init=0;
+			int iso=0;
 			float underexp=0;
 			// Flags telling whether shutter, aperture or ISO changed
 			bool exptimebool=false,aperturehbool=false,isobool=false;
@@ -136,20 +136,18 @@ namespace AldeFen.Processing
 						{
 							apertureh_tmp = ((float)exifBuffer[2] / (float)exifBuffer[3]);
 						}
-						filenumber = exifBuffer[5];
+						iso = exifBuffer[5];
 						// Detect changes of shutter, aperture or ISO
 						if (pixelsizetab.Count>= 1)
 						{
 							if (exptime != exptime_init) exptimebool = true;
 							if (apertureh_tmp != apertureh_init) aperturehbool = true;
-							// The value from EXIF index 5 is stored in filenumber and compared as
-							// the ISO of the shot.
-							if (filenumber != compacchart_init) isobool = true;
+							if (iso != iso_init) isobool = true;
 						}
 						else {
 							exptime_init = exptime;
 							apertureh_init = apertureh_tmp;
-							compacchart_init = filenumber;
+							iso_init = iso;
 						}	
 
 						// A relative exposure value is formed as the aperture squared divided by
@@ -285,10 +283,10 @@ namespace AldeFen.Processing
 					recommendationsAndReports["RecommendationShootingMode"]=s;
 				
 				//Analyse for min ISO
-				if (!isobool && compacchart_init>800)
+				if (!isobool && iso_init>800)
 				{
 					s=LocalText.TextExposureReportIsoTooHigh;
-					recommendationsAndReports["RecommendationISO"]=string.Format(s,compacchart_init);
+					recommendationsAndReports["RecommendationISO"]=string.Format(s,iso_init);
 				}
 			}//PixelSize
 
@@ -337,7 +335,7 @@ namespace AldeFen.Processing
 				else x = -2;
 
 			// Raising the ISO is suggested only when the ISO stayed the same and is under 400.
-			bool isisovalue=(!isobool && compacchart_init < 400);
+			bool isisovalue=(!isobool && iso_init < 400);
 
 			switch (k)
 			{
