@@ -435,25 +435,7 @@ namespace AldeFen
 
                 MiscUtils.TraceMsg("read tiff after pinning");
 
-                if (isBatch)
-                {
-                    MiscUtils.TraceMsg("Reading tiff file RGB: fn={0}, w={1}, h={2}, spp={3}, nb={4}",
-                                       fileName, w, h, spp, nBytes * 8);
-                    int retCode = InteropPM.ReadTiffFile(fileName, 0, w, h, spp, nBytes * 8, pImage, 0);
-                    if (retCode < 0)
-                        throw new Excep.CantOpenHdrException(retCode,
-                                                             Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
-                }
-                else
-                {
-                    MiscUtils.TraceMsg("Reading tiff file BGR: fn={0}, w={1}, h={2}, spp={3}, nb={4}",
-                                       fileName, w, h, spp, nBytes * 8);
-                    int retCode = InteropPM.ReadTiffFileAsDib(fileName, 0, w, h, rowStride, spp, nBytes * 8,
-                                                              pImage, 0);
-                    if (retCode < 0)
-                        throw new Excep.CantOpenHdrException(retCode,
-                                                             Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
-                }
+                ReadTiffFile(isBatch, fileName, w, h, rowStride, spp, nBytes, pImage, 0);
                 MiscUtils.TraceMsg("read tiff after read");
                 return pImage;
             }
@@ -494,12 +476,7 @@ namespace AldeFen
                                                                                               (long)psdInfo.Height*
                                                                                               sizeof(int),false));
 
-                int retCode = InteropPM.ReadPsdFile(isBgr?0:1,fileName,psdInfo.InfoBuffer,
-                                                    isBatch?psdInfo.Width*psdInfo.SamplesPerPixel:rowStride,
-                                                    pImage,0);
-                if(retCode < 0)
-                    throw new Excep.CantOpenHdrException(retCode,
-                                                         Excep.CantOpenHdrException.ExceptionLocation.PhotomatixLibHdr);
+                ReadPsdFile(isBatch, isBgr, fileName, psdInfo, rowStride, pImage, 0);
                 return pImage;
             }
             catch (Exception) {
