@@ -1013,8 +1013,8 @@ namespace AldeFen {
                 if (this.HasBuffer) this.RemoveBuffer();
                 this.bufImage = InteropWrapper.ReadTiffFile(isBatch, this.FileName, this.w, this.h, this.RowStride, this.spp, this.BytesPerPixel);
             }
-            // The reduction runs in place on the global buffer, at this image's slot.
-            if (Load16As8) ReduceBitDepth(isBatch, 8); //only done for Loaded images: able show them flawlessly
+            // The reduction runs in place, on the global buffer at this image's slot or on its own buffer.
+            if (Load16As8) ReduceBitDepth(isBatch, 8, this.bufImage); //only done for Loaded images: able show them flawlessly
         }
 
         private void ImportFromPsd(bool isBatch)
@@ -1033,7 +1033,7 @@ namespace AldeFen {
             }
             if (this.imageFormat == EImageFormatType.PSD16)
             {
-                if (Load16As8) ReduceBitDepth(isBatch, 8); //only done for Loaded images: able show them flawlessly
+                if (Load16As8) ReduceBitDepth(isBatch, 8, this.bufImage); //only done for Loaded images: able show them flawlessly
             }
             else
             {
@@ -1161,7 +1161,7 @@ namespace AldeFen {
                 this.Height = this.info.Height;
                 RawColorScalingNoHL = info.RawColorScalingNoHL;
                 MiscUtils.TraceMsg("Raw conversion took: {0}", (DateTime.Now - staart).TotalMilliseconds);
-                if (Load16As8) ReduceBitDepth(true, 8);
+                if (Load16As8) ReduceBitDepth(true, 8, outBuf);
                 // Raw output rows are packed at width*spp. When the width is not a multiple of 4,
                 // the rows are spread out to RowStride in place. This applies only to private
                 // buffers.
@@ -2760,7 +2760,7 @@ namespace AldeFen {
         /// Photoshop plugin. Reduce image to specified bit depth. We change then format if 16 bit to 8 bit
         /// The PS original buffer handler is notified that the buffer is flat and that RGB values have been introduced
         /// </summary>
-        public void ReduceBitDepth(bool isBatch, int newBps)
+        public void ReduceBitDepth(bool isBatch, int newBps, PBuffer ownBuffer)
         {
             // Only a 16-to-8 reduction is supported. Any other pair throws instead of converting
             // silently.
@@ -2770,9 +2770,10 @@ namespace AldeFen {
             int rowWidth = isBatch ? (this.w * this.spp) : this.RowStride;
             // The offset is halved because GetBoundedImageBufferSize still counts 2 bytes per
             // sample here, before bps is lowered, while the 8-bit slots are half that size. The
-            // reduction works in place on GlobalImageBuffer at this image's slot.
-            Int64 offset = GlobalIndex * this.GetBoundedImageBufferSize(isBatch) / 2;
-            InteropPM.from16to8(this.w, h, this.spp, rowWidth * 2, this.GlobalImageBuffer, offset);
+            // reduction works in place on GlobalImageBuffer at this image's slot, or on ownBuffer
+            // from its start for an image outside a global batch.
+            Int64 offset = GlobalIndex >= 0 ? GlobalIndex * this.GetBoundedImageBufferSize(isBatch) / 2 : 0;
+            InteropPM.from16to8(this.w, h, this.spp, rowWidth * 2, GlobalIndex >= 0 ? this.GlobalImageBuffer : ownBuffer, offset);
             // bps must be updated only after conversion, because the size calculation above
             // depends on the old 16-bit value.
             this.bps = newBps;

@@ -79,6 +79,30 @@ namespace DorveDex.Tests
             }
         }
 
+        /// <summary>A 16-bit photo opened alone, outside a merge's shared buffer, reduced to 8 bits as it loads.</summary>
+        [Theory]
+        [InlineData("tif")]
+        [InlineData("psd")]
+        [InlineData("dng")]
+        public void Open_16BitPhotoAs8Bits_OutsideABatch_KeepsItsPixels(string ext)
+        {
+            string file = Path.Combine(folder, "shot." + ext);
+            if (ext == "psd") TestImages.WritePsd(file, 60, 16);
+            else if (ext == "dng") file = TestImages.RawSet(folder, "raw", new[] { 60 })[0];
+            else using (var p = TestImages.Photo(60, 16)) TestImages.Save(p, file, EImageFormatType.TIFF8);
+            using (var photo = new PhotoImage(file, false))
+            {
+                photo.Load16As8 = true;
+                photo.LoadBuffer();
+                Assert.Equal(8, photo.BitsPerSample);
+                foreach (int c in Channels(photo))
+                {
+                    double expect = TestImages.Level(10, 4, c, 60);
+                    Assert.InRange(TestImages.Sample(photo, 10, 4, c), expect - 3, expect + 3);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("hdr", EImageFormatType.HDR)]
         [InlineData("exr", EImageFormatType.EXR)]
