@@ -129,14 +129,10 @@ namespace AldeFen
 								flatBuffIn, stridedBuff);
 		}
 
-		/// <summary>
-		/// This overload calls itself with the same argument types, so control never reaches native
-		/// code.
-		/// </summary>
 		public static void FillRowStride(int w, int h, int spp, int bps, int inRowStride,
 			int outRowStride, byte[] flatBuffIn, byte[] stridedBuff)
 		{
-			FillRowStride(w, h, spp, bps, inRowStride, outRowStride,
+			InteropPM.fillRowStride(w, h, spp, bps, inRowStride, outRowStride,
 				flatBuffIn, stridedBuff);
 		}
 

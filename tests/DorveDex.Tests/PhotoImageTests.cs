@@ -103,6 +103,14 @@ namespace DorveDex.Tests
             }
         }
 
+        [Fact]
+        public void FillRowStride_OfByteArrays_SpreadsPackedRowsToTheirStride()
+        {
+            byte[] packed = { 1, 2, 3, 4, 5, 6 }, strided = new byte[8];
+            PhotomatixLib.FillRowStride(1, 2, 3, 8, 3, 4, packed, strided);
+            Assert.Equal(new byte[] { 1, 2, 3, 0, 4, 5, 6, 0 }, strided);
+        }
+
         [Theory]
         [InlineData("hdr", EImageFormatType.HDR)]
         [InlineData("exr", EImageFormatType.EXR)]
