@@ -29,6 +29,7 @@ namespace DorveDex.Tests
 
                 Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)), "the previews weren't made");
                 Assert.Empty(controller.BracketErrors);
+                Assert.All(controller.ResultPhotos, result => Assert.True(result.HasBuffer));
                 var area = new Rectangle(0, 0, BatchTestFiles.W, BatchTestFiles.H);
                 PhotoImage first = controller.GetCurrentHdrImage();
                 Assert.Equal(32, first.BitsPerSample);

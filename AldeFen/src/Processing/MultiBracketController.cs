@@ -822,8 +822,8 @@ namespace AldeFen.Processing
 
 					if (bSuccessGenerating)
 					{
-						// Save current result
-						resultPhotos.Add(setGenerator.OutputPhoto);
+						// Save current result, with its own reference: the generator's is disposed below
+						resultPhotos.Add(setGenerator.OutputPhoto.GetNewRef());
 
 						// Read Big Buffer
                         setGenerator.ReadBigBufferFromDisk();
