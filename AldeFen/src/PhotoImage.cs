@@ -806,7 +806,6 @@ namespace AldeFen {
 
             if (bps == 32)
             {
-                PBuffer outBuf = MemoryManager.AllocMem(h * w * 4);
                 // 32-bit data is used in place from the mapping, so the mapping must outlive this
                 // image. Other depths are copied out, and the caller may close the mapping.
                 newPhoto.ImageBuffer = PBuffer.MakeExternalBuffer(bufSize, mappingName);
