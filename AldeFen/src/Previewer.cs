@@ -44,6 +44,7 @@ namespace AldeFen
         {
             photoQueue = new Queue();
             mainThread = new Thread(ImageListener);
+            mainThread.IsBackground = true;
             mainThread.Start();
         }
 
@@ -101,7 +102,7 @@ namespace AldeFen
         private void ImageListener()
         {
             // This is a busy wait: the loop polls the queue without sleeping, and it ends only
-            // when Dispose aborts the thread.
+            // when Dispose aborts the thread or the program ends (it is a background thread).
             while (mainThread.IsAlive)
             {
                 if (photoQueue.Count > 0)
